@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AutoScroll : MonoBehaviour {
+
+    
+    public Scrollbar VerticalScrollbar;
+    public float ScrollSpeed;
+
+    private bool initalized = false;
+    private bool reachedEnd = false;
+    /// <summary>
+    /// Every enable jumps back to the top. reachedEnd is never cleared, though, so after the first
+    /// time the scrollbar reaches 0, later enables do not scroll again.
+    /// </summary>
+    private void OnEnable()
+    {
+        VerticalScrollbar.value = 1f;
+        initalized = true;
+    }
+
+    // Update is called once per frame
+    void Update () {
+        if (!initalized || reachedEnd)
+        {
+            return;
+        }
+            
+        // Example: with ScrollSpeed 0.1, a full scroll from 1 to 0 takes 10 seconds.
+        VerticalScrollbar.value -= ScrollSpeed * Time.deltaTime;
+        if (VerticalScrollbar.value <= 0f)
+        {
+            reachedEnd = true;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Evdarel
+{
+    /// <summary>
+    /// Pushes the player's position into every child renderer whose shader name contains
+    /// "DistanceAlpha", each fixed step.
+    /// </summary>
+    public class SharedDistanceShaderPlayerData : MonoListener
+    {
+        List<Renderer> rends;
+        PlayerView P = null;
+
+        bool initalized = false;
+
+        Camera cam = null;
+        bool isDevMode = false;
+        private int shaderPropID;
+
+        // Use this for initialization
+        public void Start()
+        {
+            Ini(false);
+            UIMethods.OnSettingsChanged += onSettingsChanged;
+        }
+
+        private void OnDestroy()
+        {
+            UIMethods.OnSettingsChanged -= onSettingsChanged;
+        }
+
+        private void onSettingsChanged()
+        {
+            // Any stored value above zero counts as dev mode.
+            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+        }
+
+        public void AddRenderer(Renderer mat)
+        {
+            if (!rends.Contains(mat))
+            {
+                // Only renderers using the distance shader are tracked. Others are ignored, so
+                // adding them has no effect.
+                if (mat.sharedMaterial.shader.name.Contains("DistanceAlpha"))
+                {
+                    rends.Add(mat);
+                }
+            }
+        }
+
+        public void RemoveRenderer(Renderer mat)
+        {
+            if (rends.Contains(mat))
+                rends.Remove(mat);
+        }
+
+        /// <summary>
+        /// Without reIni, a second call does nothing. If there is no player yet, it returns before
+        /// setting initalized, so a later call can try again.
+        /// </summary>
+        public void Ini(bool reIni = false)
+        {
+            if (!reIni)
+            {
+                if (initalized)
+                    return;
+            }
+
+            P = GameView.Instance.Player;
+
+            if (P == null)
+                return;
+
+            cam = Camera.main;
+            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            // The renderer list is captured here. Children added later must be registered through
+            // AddRenderer.
+            rends = gameObject.GetComponentsInChildren<Renderer>().ToList<Renderer>();
+            shaderPropID = Shader.PropertyToID("_PlayerPos");
+            initalized = true;
+        }
+
+        private void FixedUpdate()
+        {
+            if (!initalized)
+                return;
+
+            adjustPlayerPos();
+        }
+
+        private void adjustPlayerPos()
+        {
+            foreach (var item in rends)
+            {
+                if (item == null)
+                    continue;
+
+                // This writes to the shared material, so every object using that material sees the
+                // same player position.
+                item.sharedMaterial.SetVector(shaderPropID, P.transform.position);
+            }
+        }
+
+        private void adjustCameraPos()
+        {
+            foreach (var item in rends)
+            {
+                if (item == null)
+                    continue;
+
+                item.sharedMaterial.SetVector(shaderPropID, cam.transform.position);
+            }
+        }
+    }
+}

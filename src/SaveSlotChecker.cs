@@ -1,0 +1,40 @@
+using Evdarel;
+using UnityEngine;
+
+/// <summary>
+/// Child 0 is shown when MySlot has a save, child 1 when it does not.
+/// </summary>
+public class SaveSlotChecker : MonoBehaviour
+{
+    public int MySlot;
+
+    void check()
+    {
+        if (PlayerProgress.HasSaveGame(MySlot))
+        {
+            transform.GetChild(0).gameObject.SetActive(true);
+            transform.GetChild(1).gameObject.SetActive(false);
+        }
+        else
+        {
+            transform.GetChild(1).gameObject.SetActive(true);
+            transform.GetChild(0).gameObject.SetActive(false);
+        }
+    }
+
+    public void OnClickLoad()
+    {
+        if (PlayerProgress.HasSaveGame(MySlot))
+        {
+            // The second argument tells SetSlot whether the slot already holds a save. Both
+            // branches then go to the main menu.
+            PlayerProgress.SetSlot(MySlot, true);
+            GameView.Instance.SetGameState(name, GameController.State.MAINMENU_SCREEN);
+        }
+        else
+        {
+            PlayerProgress.SetSlot(MySlot, false);
+            GameView.Instance.SetGameState(name, GameController.State.MAINMENU_SCREEN);
+        }
+    }
+}
