@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine.Time: a fixed step of 1/60 s per frame, scaled by timeScale.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public const float FrameStep = 1f / 60f;
+		static float s_TimeScale = 1f;
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
+		public static float fixedTime { get; internal set; }
+		public static int frameCount { get; private set; }
+		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		static float s_LevelLoadTime;
+		public static float timeScale
+		{
+			get { return s_TimeScale; }
+			set { s_TimeScale = Mathf.Max(0f, value); }
+		}
+
+		internal static void Advance()
+		{
+			frameCount++;
+			unscaledDeltaTime = FrameStep;
+			unscaledTime += FrameStep;
+			deltaTime = FrameStep * s_TimeScale;
+			time += deltaTime;
+		}
+
+		internal static void LevelLoaded() { s_LevelLoadTime = time; }
+	}
+}
