@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using EvdarelHelpers.Usables;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils.Helpers;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Evdarel;
 using Evdarel.CameraManagement;
-using Evdarel.GameData;
 using UnityEngine;
 
 public class AnimationEventRelais : MonoListener

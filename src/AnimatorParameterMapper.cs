@@ -1,5 +1,4 @@
 using Evdarel;
-using ClassExtension;
 using UnityEngine;
 
 public class AnimatorParameterMapper : MonoBehaviour

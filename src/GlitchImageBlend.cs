@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Evdarel;
-using EvdarelHelpers;
 using Kino;
 using UnityEngine;
 using Utils.Helpers;

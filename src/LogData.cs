@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Evdarel.StoryView;
+using CharacterImageEnum = Evdarel.StoryView.CharacterImageEnum;
 using Evdarel;
 
 /// <summary>

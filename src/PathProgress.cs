@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Evdarel;
-using Evdarel.Services;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using EZObjectPools;
 using System;
 using Evdarel;
 using System.Linq;

@@ -100,7 +100,7 @@ public class SentinelMovementVisualizer : Evdarel.MonoListener
     /// The reached node is cleared after the update, so the stored current node is always null
     /// here.
     /// </summary>
-    void onNodeReached(Evdarel.INode node)
+    void onNodeReached(INode node)
     {
         updateStruct();
         currentNodes.CurrentNode = null;

@@ -1,6 +1,5 @@
 using Evdarel;
 using UnityEngine;
-using DG.Tweening;
 
 public class ShutDownLibriaNodeEffect : NodeEffect
 {

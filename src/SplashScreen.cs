@@ -2,7 +2,6 @@ using Evdarel;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Splash screens that run one after another. Each registers itself in a static list, and the

@@ -374,7 +374,7 @@ public class StoryController : MonoBehaviour
                 foreach(StoryOption so in sv.StoryOptions)
                 {
                     // Close actions get no button of their own.
-                    if (so.StoryAction.StoryActionType == StoryActionType.STORY_CLOSE)
+                    if (so.StoryAction.StoryActionType == StoryOptionAction.StoryActionEnum.CLOSE)
                     {
                         continue;
                     }
@@ -411,7 +411,7 @@ public class StoryController : MonoBehaviour
 
                 foreach (StoryOption so in sv.StoryOptions)
                 {
-                    if (so.StoryAction.StoryActionType == StoryActionType.STORY_CLOSE)
+                    if (so.StoryAction.StoryActionType == StoryOptionAction.StoryActionEnum.CLOSE)
                     {
                         continue;
                     }

@@ -7,5 +7,5 @@ using UnityEngine;
 public class StoryOption
 {
     public string StoryOptionText;
-    public Evdarel.StoryOptionAction StoryAction;
+    public StoryOptionAction StoryAction;
 }

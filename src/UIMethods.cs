@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utils;
+using Helpers = Utils.Helpers;
 
 public class UIMethods : MonoBehaviour
 {

@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 using Evdarel;
-using EvdarelEngine.Util;
-using EvdarelHelpers;
 using Utils.Helpers;
-using Evdarel.Models;
 
 /// <summary>
 /// Picks one story at random when the game enters the die or game-over screen and publishes it

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using Math = System.Math;
 using Utils.Helpers;
-using EvdarelHelpers.Usables;
-using EvdarelEngine.Util;
 using Evdarel;
 
 public class UITextBlinker : MonoBehaviour {

@@ -5,9 +5,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Cinemachine;
-using Evdarel.Systems;
-using Evdarel.LevelDesign;
 using Utils;
+using Helpers = Utils.Helpers;
 
 namespace Evdarel
 {   
@@ -797,7 +796,7 @@ namespace Evdarel
 
                     // Stepping from a VERTICAL node onto a HORIZONTAL one is a climb-out when
                     // going up and a climb-down start when going down.
-                    if(LastNode.NodeAlignment == NodeView.NodeAlignmentEnum.VERTICAL && CurrentPosition.NodeAlignment == NodeView.NodeAlignmentEnum.HORIZONTAL)
+                    if(LastNode.NodeAlignment == NodeView.NodeAlignmentEnum.VERTICAL && CurrentPosition.NodeAlignment == NodeView.NodeAlignmentEnum.PLANAR)
                     {
                         if(CurrentPosition.MyTransform.position.y > LastNode.MyTransform.position.y)
                         {
@@ -975,7 +974,7 @@ namespace Evdarel
                         {
                             if(myAnimator.ContainsParam("VerticalClimbDir") && myAnimator.GetInteger("VerticalClimbDir") > 0)
                                 theEasing = runtimeModel.NodeClimbMoveEasingUp;
-                            else if(myAnimator.ContainsParam("VerticalClimbDir") && myAnimator.GetFloat("VerticalClimbDir") < 0)
+                            else if(myAnimator.ContainsParam("VerticalClimbDir") && myAnimator.GetInteger("VerticalClimbDir") < 0)
                                 theEasing = runtimeModel.NodeClimbMoveEasingDown;
                             else
                                 theEasing = runtimeModel.NodeClimbMoveEasingHorizontal;

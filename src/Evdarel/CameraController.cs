@@ -4,7 +4,6 @@ using System.Linq;
 using CydaNix.Analytics;
 using UnityEngine;
 using Utils.Helpers;
-using Utils.MathTools;
 
 namespace Evdarel
 {

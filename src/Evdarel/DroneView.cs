@@ -948,7 +948,7 @@ namespace Evdarel
 
             // The midline shows the sweep axis: for VERTICAL it runs across the rectangle,
             // otherwise from the top edge's middle to the bottom edge's middle.
-            if(Model.DetectorMoveDirection == DroneModel.DetectorMoveDir.VERTICAL)
+            if(Model.DetectorMoveDirection == DroneModel.DetectorMoveDirEnum.VERTICAL)
             {
                 midLeft = (topLeftPoint + bottomLeftPoint) / 2f;
                 midRight = (topRightPoint + bottomRightPoint) / 2f;

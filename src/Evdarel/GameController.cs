@@ -57,6 +57,7 @@ namespace Evdarel
 			GAMEKEY_WON_SCREEN,
 			CHEAT_MENU,
 			PLAYERGUIDANCE_MODAL_DEACTIVATE,
+			FLASH_BACK,
 		}
 
 		[ReadOnly] public State CurrentState;

@@ -3,7 +3,6 @@ using Utils.Helpers;
 using UnityEngine.Events;
 using Cinemachine;
 using UnityEngine.SceneManagement;
-using UnityStandardAssets.ImageEffects;
 using Evdarel;
 
 namespace Evdarel

@@ -5,13 +5,12 @@ using System.Linq;
 using Evdarel.CameraManagement;
 using CydaNix;
 using CydaNix.Analytics;
-using CydaNix.Localization;
 using Cinemachine;
-using DarkArtsStudios.ScreenshotCreator;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utils;
+using Helpers = Utils.Helpers;
 
 namespace Evdarel
 {

@@ -1,6 +1,5 @@
-using Evdarel.Utils.Behaviours;
-using Evdarel.Utils.Helpers;
-using DarkArtsStudios.ScreenshotCreator.Runtime;
+using Utils.Behaviours;
+using Utils.Helpers;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using DarkArtsStudios.ScreenshotCreator.Runtime;
 
 namespace Evdarel.Interfaces
 {
