@@ -67,6 +67,7 @@ namespace UnityEngine
 		public bool isPaused { get { return m_Paused; } }
 		public bool isEmitting { get { return isPlaying && emissionSettings.enabled; } }
 		public float time { get { return m_Time; } set { m_Time = value; } }
+		[System.Obsolete] public float duration { get { return settings.duration; } }
 		public int particleCount { get { return isEmitting ? 1 : 0; } }
 
 		void AutoPlay()

@@ -8,10 +8,14 @@ using UnityEngine.Rendering;
 namespace UnityEngine.Rendering
 {
 	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
+	public enum LightProbeUsage { Off, BlendProbes, UseProxyVolume = 2, CustomProvided = 4 }
 }
 
 namespace UnityEngine
 {
+	public enum MotionVectorGenerationMode { Camera, Object, ForceNoMotion }
+
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
@@ -171,6 +175,9 @@ namespace UnityEngine
 		public bool receiveShadows = true;
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
+		public ReflectionProbeUsage reflectionProbeUsage = ReflectionProbeUsage.BlendProbes;
+		public LightProbeUsage lightProbeUsage = LightProbeUsage.BlendProbes;
+		public MotionVectorGenerationMode motionVectorGenerationMode;
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 

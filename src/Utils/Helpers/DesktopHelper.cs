@@ -3,6 +3,7 @@ using System.IO;
 using System.ComponentModel;
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace Utils.Helpers
 {
