@@ -32,8 +32,13 @@ namespace UnityEngine
 			public void Dispose()
 			{
 				if (--suspended > 0) return;
-				var wake = pendingWake.ToArray();
+				var wake = pendingWake.Distinct().ToArray();
 				pendingWake.Clear();
+				foreach (GameObject go in wake)
+					if (!go.m_Destroyed)
+						foreach (GameObject g in GameObject.Descendants(go, true))
+							foreach (Component c in g.m_Components)
+								if (c is MonoBehaviour) Object.FillSerializedDefaults(c);
 				foreach (GameObject go in wake)
 					if (!go.m_Destroyed) SyncTree(go);
 			}

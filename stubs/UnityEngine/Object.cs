@@ -61,7 +61,14 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return Engine.FindActive(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindActive(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindActive(type).ToArray(); }
+		/// <summary>An array of the asked type, as the engine returns it (so `as T[]` works).</summary>
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			Object[] found = Engine.FindActive(type).ToArray();
+			Array typed = Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return (Object[])typed;
+		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null, null); }
@@ -82,7 +89,7 @@ namespace UnityEngine
 				var map = new Dictionary<object, object>();
 				Object copy = (Object)CloneOf(original.GetType());
 				map[original] = copy;
-				CopyFields(original, copy, map, true);
+				CopyFields(original, copy, map, original.GetType().Assembly == typeof(Object).Assembly);
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -154,6 +161,54 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// What loading a scene or asset gives: Unity's serializer leaves no serialized string, list, array,
+		/// event or [Serializable] class field null. Applied to what the host builds and to Instantiate's copies.
+		/// </summary>
+		internal static void FillSerializedDefaults(object o, int depth = 0)
+		{
+			if (o == null || depth > 7) return;
+			for (Type t = o.GetType(); t != null && t != typeof(object); t = t.BaseType)
+			{
+				if (Array.IndexOf(s_EngineBases, t) >= 0 || t.Assembly == typeof(Object).Assembly) continue;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || !Serialized(f)) continue;
+					object v = f.GetValue(o);
+					if (v == null) { v = DefaultFor(f.FieldType, depth); if (v != null) f.SetValue(o, v); }
+					else if (f.FieldType.IsValueType && Nested(f.FieldType)) { FillSerializedDefaults(v, depth + 1); f.SetValue(o, v); }
+					else if (Nested(f.FieldType)) FillSerializedDefaults(v, depth + 1);
+					else if (v is IList list && !(v is Array && f.FieldType.GetElementType().IsValueType))
+					{
+						Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+						if (!Nested(e) && e != typeof(string)) continue;
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (list[i] == null) list[i] = DefaultFor(e, depth);
+							else if (!e.IsValueType) FillSerializedDefaults(list[i], depth + 1);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>A [Serializable] class or struct of the game's own, whose fields the serializer writes.</summary>
+		static bool Nested(Type t)
+		{
+			return !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !t.IsAbstract && !t.IsInterface
+				&& !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && t.Assembly != typeof(Object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
+		}
+
+		static object DefaultFor(Type t, int depth)
+		{
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (typeof(Events.UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract) return Activator.CreateInstance(t);
+			if (Nested(t) && !t.IsValueType) { object n = CloneOf(t); FillSerializedDefaults(n, depth + 1); return n; }
+			return null;
+		}
+
 		static bool Serialized(FieldInfo f)
 		{
 			if (f.IsDefined(typeof(NonSerializedAttribute))) return false;
@@ -170,7 +225,8 @@ namespace UnityEngine
 			if (v == null) return null;
 			if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
 			Type t = v.GetType();
-			if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
+			if (t.IsPrimitive || t.IsEnum || v is string) return v;
+			if (t.IsValueType) { if (Nested(t)) { object copy = v; CopyFields(v, copy, map, engine); return copy; } return v; }
 			if (v is Delegate d) return RemapDelegate(d, map);
 			if (map.TryGetValue(v, out object done)) return done;
 			if (v is Array a)
