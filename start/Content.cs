@@ -6,7 +6,7 @@ using Evdarel;
 using UnityEngine;
 using UnityEngine.Audio;
 
-static class Content
+static partial class Content
 {
 	public static GameModel GameModel;
 	public static AudioMixer Mixer;
@@ -23,7 +23,38 @@ static class Content
 		Mixer = new AudioMixer { name = "MainMixer" };
 		foreach (string group in new[] { "SFX", "Ambient", "UI", "Vocals", "Music", "Meta_Dev" }) Mixer.AddGroup(group);
 
-		string csv = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Localization.csv"));
-		Host.RegisterResource("Localization", new TextAsset(csv) { name = "Localization" });
+		Host.RegisterResource("Localization", new TextAsset(LocalizationTable()) { name = "Localization" });
+
+		CreateLevels();
+		CreateAbilities();
+		CreateStories();
+		CreateServices();
+		CreateCheats();
+		CreatePrefabs();
+	}
+
+	// Each area of the game adds its own assets and Resources.
+	static partial void CreateLevels();
+	static partial void CreateAbilities();
+	static partial void CreateStories();
+	static partial void CreateServices();
+	static partial void CreateCheats();
+	static partial void CreatePrefabs();
+
+	/// <summary>The text table, one CSV per area of the game (Key,Character,English,German), joined under one header.</summary>
+	static string LocalizationTable()
+	{
+		var table = new System.Text.StringBuilder();
+		string dir = Path.Combine(System.AppContext.BaseDirectory, "Localization");
+		string[] files = Directory.GetFiles(dir, "*.csv");
+		System.Array.Sort(files, System.StringComparer.Ordinal);
+		foreach (string file in files)
+		{
+			string text = File.ReadAllText(file).TrimEnd('\r', '\n');
+			int headerEnd = text.IndexOf('\n');
+			table.Append(table.Length == 0 ? text : headerEnd < 0 ? "" : text.Substring(headerEnd));
+			table.Append('\n');
+		}
+		return table.ToString();
 	}
 }

@@ -10,13 +10,14 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static class Program
+static partial class Program
 {
-	static readonly Vector2 Center = new Vector2(Screen.width / 2f, Screen.height / 2f);
+	public static readonly Vector2 Center = new Vector2(Screen.width / 2f, Screen.height / 2f);
 
 	static int Main()
 	{
 		Console.OutputEncoding = System.Text.Encoding.UTF8;
+		RegisterCommands();
 		Content.Create();
 		Scenes.Register();
 		GameController.OnGameStateChanged += s => Console.WriteLine("state: " + s);
@@ -39,7 +40,11 @@ static class Program
 		return 0;
 	}
 
-	static float Number(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
+	/// <summary>Commands that an area of the game adds for an input the basic ones can't give (name, usage, handler).</summary>
+	public static readonly System.Collections.Generic.Dictionary<string, Action<string[]>> Extra = new System.Collections.Generic.Dictionary<string, Action<string[]>>();
+	static partial void RegisterCommands();
+
+	public static float Number(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
 	static bool Run(string[] cmd)
 	{
@@ -59,6 +64,7 @@ static class Program
 			case "state": PrintState(); return true;
 			case "texts": PrintTexts(); return true;
 		}
+		if (Extra.TryGetValue(cmd[0], out Action<string[]> extra)) { extra(cmd); return true; }
 		return false;
 	}
 

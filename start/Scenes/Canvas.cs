@@ -17,7 +17,29 @@ static partial class Scenes
 
 		BuildMainMenu();
 		BuildLoading();
+		BuildMenuCanvases();
+		BuildSaveCanvases();
+		BuildLevelCanvases();
+		BuildGameCanvases();
+		BuildEnemyCanvases();
+		BuildAbilityCanvases();
+		BuildStoryCanvases();
+		BuildOutroCanvases();
+		BuildCheatCanvases();
+		BuildEffectCanvases();
 	}
+
+	// Each area of the game adds its own canvases.
+	static partial void BuildMenuCanvases();
+	static partial void BuildSaveCanvases();
+	static partial void BuildLevelCanvases();
+	static partial void BuildGameCanvases();
+	static partial void BuildEnemyCanvases();
+	static partial void BuildAbilityCanvases();
+	static partial void BuildStoryCanvases();
+	static partial void BuildOutroCanvases();
+	static partial void BuildCheatCanvases();
+	static partial void BuildEffectCanvases();
 
 	static void BuildMainMenu()
 	{
