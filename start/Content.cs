@@ -25,21 +25,29 @@ static partial class Content
 
 		Host.RegisterResource("Localization", new TextAsset(LocalizationTable()) { name = "Localization" });
 
+		CreateMenus();
+		CreateSaves();
 		CreateLevels();
+		CreateEnemies();
 		CreateAbilities();
 		CreateStories();
-		CreateServices();
+		CreateOutro();
 		CreateCheats();
-		CreatePrefabs();
+		CreateServices();
+		CreateEffects();
 	}
 
-	// Each area of the game adds its own assets and Resources.
+	// Each area of the game adds its own assets, Resources and extra commands.
+	static partial void CreateMenus();
+	static partial void CreateSaves();
 	static partial void CreateLevels();
+	static partial void CreateEnemies();
 	static partial void CreateAbilities();
 	static partial void CreateStories();
-	static partial void CreateServices();
+	static partial void CreateOutro();
 	static partial void CreateCheats();
-	static partial void CreatePrefabs();
+	static partial void CreateServices();
+	static partial void CreateEffects();
 
 	/// <summary>The text table, one CSV per area of the game (Key,Character,English,German), joined under one header.</summary>
 	static string LocalizationTable()

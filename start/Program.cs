@@ -17,7 +17,6 @@ static partial class Program
 	static int Main()
 	{
 		Console.OutputEncoding = System.Text.Encoding.UTF8;
-		RegisterCommands();
 		Content.Create();
 		Scenes.Register();
 		GameController.OnGameStateChanged += s => Console.WriteLine("state: " + s);
@@ -42,7 +41,6 @@ static partial class Program
 
 	/// <summary>Commands that an area of the game adds for an input the basic ones can't give (name, usage, handler).</summary>
 	public static readonly System.Collections.Generic.Dictionary<string, Action<string[]>> Extra = new System.Collections.Generic.Dictionary<string, Action<string[]>>();
-	static partial void RegisterCommands();
 
 	public static float Number(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
