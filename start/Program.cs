@@ -96,7 +96,7 @@ static partial class Program
 	static void PrintState()
 	{
 		var view = GameView.Instance;
-		Console.WriteLine("state: " + (view != null ? view.CurrentState.ToString() : "none") + ", scene: " + SceneManager.GetActiveScene().name);
+		Console.WriteLine("state: " + (view != null ? view.CurrentState.ToString() : "none") + ", scene: " + SceneManager.GetActiveScene().name + Scenes.PlayerState());
 	}
 
 	static void PrintTexts()

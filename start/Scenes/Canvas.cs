@@ -57,9 +57,9 @@ static partial class Scenes
 
 	static void BuildLoading()
 	{
-		UICanvas loading = Build.Canvas("Canvas_Loading", State.LOADING);
+		UICanvas loading = Build.Canvas("Canvas_Loading", State.LOADING, State.LOADED_CONFIRM);
 		Transform p = loading.Panel();
-		loading.gameObject.Add<LoadingScreenController>(c =>
+		Loading = loading.gameObject.Add<LoadingScreenController>(c =>
 		{
 			c.MainTitle = Build.Text(p, "LoadingTitle", "");
 			c.MainText = Build.Text(p, "LoadingText", "");

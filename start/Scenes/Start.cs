@@ -41,6 +41,7 @@ static partial class Scenes
 		{
 			m.Mixer = Content.Mixer;
 			m.MenuMusic = Build.Silent("MenuMusic", 120f);
+			m.MusicStates = Content.MusicStates;
 			m.LevelTrack = levelTrack;
 			m.OutroTrack = outroTrack;
 		});

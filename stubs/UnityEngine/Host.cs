@@ -77,7 +77,12 @@ namespace UnityEngine
 			s_Release.Add(key);
 		}
 
-		public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches; }
+		public static void SetTouches(params Touch[] touches)
+		{
+			Input.s_Touches = touches;
+			if (Input.simulateMouseWithTouches && touches.Length > 0)
+				SetMouse(touches[0].position, touches[0].phase != TouchPhase.Ended && touches[0].phase != TouchPhase.Canceled);
+		}
 
 		public static void SetMouse(Vector3 position, bool button0)
 		{

@@ -49,6 +49,8 @@ namespace UnityEngine
 		static readonly Gyroscope s_Gyro = new Gyroscope();
 
 		public static bool multiTouchEnabled { get; set; } = true;
+		/// <summary>As on a device: the first touch also acts as mouse button 0 at its position.</summary>
+		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static bool touchSupported { get { return true; } }
 		public static int touchCount { get { return s_Touches.Length; } }
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
