@@ -36,6 +36,7 @@ static partial class Program
 			catch (FormatException) { Console.WriteLine("error: bad arguments in '" + line + "'"); }
 			catch (IndexOutOfRangeException) { Console.WriteLine("error: missing arguments in '" + line + "'"); }
 		}
+		Host.Quit();
 		return 0;
 	}
 

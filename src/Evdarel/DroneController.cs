@@ -239,7 +239,7 @@ namespace Evdarel
                         if (iActorHit != null && iActorHit.CanBeSeenByMachine && iActorHit is PlayerView && !(iActorHit as PlayerView).Detected)
                         {
                             (iActorHit as PlayerView).SetDetected(true);
-                            (iActorHit as PlayerView).LogDetection(AnalyticsCommon.EvLabel.BySentinel);    
+                            (iActorHit as PlayerView).LogDetection(AnalyticsCommon.EvLabel.ByDrone);    
                             detectedPlayers.Add(hit);
                         }
                     }

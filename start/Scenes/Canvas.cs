@@ -52,6 +52,7 @@ static partial class Scenes
 		Build.Button(p, "LevelSelectButton", UI.GoToLevelSelection, "00_LEVELSELECT");
 		Build.Button(p, "OptionsButton", UI.GoToOptions, "00_OPTIONS");
 		Build.Button(p, "CreditsButton", UI.GoToCredits, "00_CREDITS");
+		Build.Text(p, "VersionText", "").gameObject.Add<DisplayVersion>(d => d.versionText = d.GetComponent<Text>());
 		p.gameObject.Add<NewGameLoadChecker>(c => { c.NewGameMyButton = newGame; c.ContinueButton = cont; c.SecretsButton = secrets; });
 	}
 

@@ -28,6 +28,8 @@ static partial class Scenes
 		RectTransform indication = Build.Ui("LoadingIndication", loader.transform);
 		indication.gameObject.SetActive(false);
 		loader.Add<SplashScreenLoader>(l => { l.SceneIndexToLoad = 8; l.LoadingIndication = indication.gameObject; });
+		Build.Go("DownloadObb").Add<DownloadObbExample>();
+		Build.Go("Metrics").Add<Utils.Metrics.Metrics>().gameObject.Add<DontDestroyOnLoad>();
 		Frames.OnFrame += WatchSplash;
 	}
 

@@ -50,6 +50,12 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 
+		/// <summary>The player's end: every object of the loaded scenes is destroyed (OnDisable, OnDestroy), as at quit.</summary>
+		public static void Quit()
+		{
+			foreach (GameObject go in Roots().ToArray()) Engine.DestroyNow(go);
+		}
+
 		static readonly List<KeyCode> s_Release = new List<KeyCode>();
 
 		/// <summary>One frame, with the input set for it; per-frame input (key down/up, touch phases) is cleared after.</summary>

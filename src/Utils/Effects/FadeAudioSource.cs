@@ -47,7 +47,7 @@ namespace Utils.Effects {
         protected override void UpdateEffect () {
             float value;
             if (Start > End) {
-                value = Start - Ease.GetEase (EaseFunction, currentTime / Duration, End, Start);
+                value = Start + End - Ease.GetEase (EaseFunction, currentTime / Duration, End, Start);
             } else {
                 value = Ease.GetEase (EaseFunction, currentTime / Duration, Start, End);
             }

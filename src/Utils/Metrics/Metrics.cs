@@ -110,7 +110,7 @@ namespace Utils.Metrics
 
             SessionStartTime = DateTime.Now;
             // The stream is owned by the singleton and closed only in its OnDestroy.
-            stream = new StreamWriter(File.Open(Application.persistentDataPath + "/Metrics.csv", FileMode.OpenOrCreate));
+            stream = new StreamWriter(File.Open(Application.persistentDataPath + "/Metrics.csv", FileMode.Append));
             WriteData(new Data("Application started"));
 
             Application.logMessageReceived += HandleLogMessages;
@@ -156,6 +156,7 @@ namespace Utils.Metrics
             }
 
             WriteData(new Data("Application quit"));
+            Application.logMessageReceived -= HandleLogMessages;
             stream.Close();
             stream.Dispose();
         }
