@@ -50,9 +50,11 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 
-		/// <summary>The player's end: every object of the loaded scenes is destroyed (OnDisable, OnDestroy), as at quit.</summary>
+		/// <summary>The player's end: OnApplicationQuit, then every object of the loaded scenes is destroyed (OnDisable, OnDestroy).</summary>
 		public static void Quit()
 		{
+			foreach (MonoBehaviour mb in Engine.behaviours.ToArray())
+				if (mb.m_Awoken && !mb.m_Destroyed) Engine.SendMessage(mb, "OnApplicationQuit");
 			foreach (GameObject go in Roots().ToArray()) Engine.DestroyNow(go);
 		}
 
