@@ -17,7 +17,7 @@ public static class LevelProgress
     
     private static string saveGameFileName = "levelProgress";
 
-    static int currentSlot;
+    static int currentSlot { get { return PlayerProgress.CurrentSlot; } }
     // Slot the game should save to and read from
     public static int CurrentSlot
     {

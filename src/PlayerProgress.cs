@@ -241,7 +241,6 @@ public class PlayerProgress
             foreach (AbilityModel ability in thisLevelAbilities)
             {
                 GameView.Instance.CollectAbility(ability, false);
-                CurrentProgress.Abilities.Add(ability.AbilityName);
 
             }
             //show all found maps
@@ -445,7 +444,7 @@ public class PlayerProgress
 				// Loop through versions of files and apply the migration one at a time
 				unmigratedSaveVersion++;
 				// Uses C# reflection to create the object at runtime https://msdn.microsoft.com/en-us/library/System.Activator.aspx
-				fileMigration = Activator.CreateInstance (System.Type.GetType (string.Format ("Migration{0}", unmigratedSaveVersion))) as IMigration;
+				fileMigration = Activator.CreateInstance (System.Type.GetType (string.Format ("Migration{0}", unmigratedSaveVersion - 1))) as IMigration;
 				migratedSaveFile = fileMigration.ApplyMigration (migratedSaveFile);
 
 			} catch (Exception exc) {

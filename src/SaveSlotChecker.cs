@@ -8,6 +8,11 @@ public class SaveSlotChecker : MonoBehaviour
 {
     public int MySlot;
 
+    void OnEnable()
+    {
+        check();
+    }
+
     void check()
     {
         if (PlayerProgress.HasSaveGame(MySlot))

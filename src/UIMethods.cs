@@ -431,16 +431,16 @@ public class UIMethods : MonoBehaviour
 
     public void ReallyDeleteSaveGame()
     {
-        // Deletes the whole persistent data folder, then clears the in-memory progress, level
-        // progress and log data.
+        // Clears the progress, level progress and log data (which writes fresh files), then deletes
+        // the whole persistent data folder.
+        PlayerProgress.ClearProgress();
+        LevelProgress.ClearAll();
+        LogController.DeleteLogData();
+
         if (Directory.Exists(Application.persistentDataPath + "/"))
         {
             Directory.Delete(Application.persistentDataPath + "/", true);
         }
-
-        PlayerProgress.ClearProgress();
-        LevelProgress.ClearAll();
-        LogController.DeleteLogData();
     }
 
     public void ReallyStartNewGame(int buildIndex)

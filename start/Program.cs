@@ -20,6 +20,7 @@ static partial class Program
 		Content.Create();
 		Scenes.Register();
 		GameController.OnGameStateChanged += s => Console.WriteLine("state: " + s);
+		Host.SceneRequested += i => Console.WriteLine("scene requested: " + i);
 		SceneManager.sceneLoaded += (s, mode) => Console.WriteLine("scene loaded: " + s.name + " (" + mode + ")");
 		Host.LoadFirstScene(0);
 

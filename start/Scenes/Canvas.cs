@@ -52,6 +52,8 @@ static partial class Scenes
 		Build.Button(p, "LevelSelectButton", UI.GoToLevelSelection, "00_LEVELSELECT");
 		Build.Button(p, "OptionsButton", UI.GoToOptions, "00_OPTIONS");
 		Build.Button(p, "CreditsButton", UI.GoToCredits, "00_CREDITS");
+		Build.Button(p, "SaveSlotsButton", () => UI.SetGameState((int)State.SAVESLOTS), "00_SAVESLOTS");
+		Build.Button(p, "DeleteSaveButton", UI.DeleteSaveGame, "00_DELETESAVE");
 		p.gameObject.Add<NewGameLoadChecker>(c => { c.NewGameMyButton = newGame; c.ContinueButton = cont; c.SecretsButton = secrets; });
 	}
 

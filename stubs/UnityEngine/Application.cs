@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug, Application, Screen, SystemInfo, PlayerPrefs (a file under GAME_DATA_DIR),
+// Stand-in for UnityEngine.Debug, Application, Screen, SystemInfo, PlayerPrefs (a file beside GAME_DATA_DIR),
 // Resources (what the host registers), TextAsset, JsonUtility and Gizmos.
 using System;
 using System.Collections;
@@ -119,11 +119,11 @@ namespace UnityEngine
 		public static bool supportsGyroscope { get { return true; } }
 	}
 
-	/// <summary>Kept in a text file under persistentDataPath, written on every change.</summary>
+	/// <summary>Kept in a text file beside persistentDataPath (as in Unity, not inside it), written on every change.</summary>
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, object> s_Prefs;
-		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
+		static string FilePath { get { return Path.TrimEndingDirectorySeparator(Application.persistentDataPath) + ".prefs"; } }
 
 		static Dictionary<string, object> Prefs
 		{

@@ -48,6 +48,10 @@ namespace UnityEngine
 
 		public static void LoadFirstScene(int buildIndex) { SceneManager.LoadNow(buildIndex); }
 
+		/// <summary>Raised when the game asks to load a scene by build index, before the build settings are checked.</summary>
+		public static event Action<int> SceneRequested;
+		internal static void RaiseSceneRequested(int buildIndex) { SceneRequested?.Invoke(buildIndex); }
+
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 
 		static readonly List<KeyCode> s_Release = new List<KeyCode>();

@@ -116,9 +116,11 @@ namespace UnityEngine.SceneManagement
 			return e;
 		}
 
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { pending.Add((Entry(sceneBuildIndex), mode, null)); }
+		static BuildEntry Requested(int index) { Host.RaiseSceneRequested(index); return Entry(index); }
+
+		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { pending.Add((Requested(sceneBuildIndex), mode, null)); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { pending.Add((Entry(sceneName), mode, null)); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return QueueAsync(Entry(sceneBuildIndex), mode); }
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return QueueAsync(Requested(sceneBuildIndex), mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return QueueAsync(Entry(sceneName), mode); }
 
 		static AsyncOperation QueueAsync(BuildEntry e, LoadSceneMode mode)
