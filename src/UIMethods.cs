@@ -863,6 +863,7 @@ public class UIMethods : MonoBehaviour
             int nodeviz = BFPlayerPrefs.GetInt("nodeviz", 1);
             NodeVizToggle.isOn = nodeviz > 0 ? true : false;
         }
+        if (DevModeToggle != null) DevModeToggle.isOn = BFPlayerPrefs.GetInt("devmode", 0) > 0;
     }
     
     public void ToggleCheatState()
