@@ -48,7 +48,19 @@ namespace UnityEngine
 
 		public static void LoadFirstScene(int buildIndex) { SceneManager.LoadNow(buildIndex); }
 
+		/// <summary>Raised when the game asks to load a scene by build index, before the build settings are checked.</summary>
+		public static event Action<int> SceneRequested;
+		internal static void RaiseSceneRequested(int buildIndex) { SceneRequested?.Invoke(buildIndex); }
+
 		public static bool QuitRequested { get { return Application.quitRequested; } }
+
+		/// <summary>The player's end: OnApplicationQuit, then every object of the loaded scenes is destroyed (OnDisable, OnDestroy).</summary>
+		public static void Quit()
+		{
+			foreach (MonoBehaviour mb in Engine.behaviours.ToArray())
+				if (mb.m_Awoken && !mb.m_Destroyed) Engine.SendMessage(mb, "OnApplicationQuit");
+			foreach (GameObject go in Roots().ToArray()) Engine.DestroyNow(go);
+		}
 
 		static readonly List<KeyCode> s_Release = new List<KeyCode>();
 
