@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Evdarel;
 using Evdarel.CameraManagement;
 using UnityEngine;
-using UnityEngine.UI;
 
 static partial class Content
 {

@@ -1,6 +1,5 @@
 // The canvases of play in "CanvasScene": the HUD of GAME_SCREEN (path progress, save indicator, pause and ability
 // wheel buttons) and the pause screen.
-using Evdarel;
 using UnityEngine;
 using UnityEngine.UI;
 using State = Evdarel.GameController.State;

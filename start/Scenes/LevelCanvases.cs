@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using Evdarel;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using State = Evdarel.GameController.State;
 

@@ -134,16 +134,18 @@ static partial class Scenes
 	}
 
 	/// <summary>
-	/// The start node with a dead end west, the finish two steps south, the hub north with its gates, and east a
-	/// corridor of node effects, in this order: Node_Right, Node_Right2, Node_Camera, Node_FadeOut, Node_Checkpoint,
-	/// Node_FadeIn, Node_Hide, Node_Jump, Node_AutoRun, Node_StopPoint, Node_Speed, Node_Sound, Node_Platform,
-	/// Node_SneakPeek, Node_State.
+	/// The start node with a dead end west, the finish two steps south past the checkpoint Node_Down, the hub north
+	/// with its gates, and east a corridor of node effects, in this order: Node_Right, Node_Right2, Node_Camera,
+	/// Node_FadeOut, Node_Checkpoint, Node_FadeIn, Node_Hide, Node_Jump, Node_AutoRun, Node_StopPoint, Node_Speed,
+	/// Node_Sound, Node_Platform, Node_SneakPeek, Node_State.
 	/// </summary>
 	static void BuildDemoLevel(Level l)
 	{
 		NodeView start = StartNode(l);
 		l.Add("Node_Left", start, Level.West);
 		NodeView down = l.Add("Node_Down", start, Level.South);
+		down.gameObject.Add<CameraChangeNodeEffect>(e => e.NewCamera = l.GameCamera);
+		down.gameObject.Add<CheckPointNodeEffect>();
 		FinishNode(l, down, Level.South);
 		l.EffectGate = l.Add("Node_EffectGate", down, Level.West);
 		NodeView hub = l.Add("Node_Hub", l.Add("Node_Up", start, Level.North), Level.North);
@@ -251,16 +253,16 @@ static partial class Scenes
 		l.Intro = intro.Add<AnimationEventRelais>(r => { r.TargetCamera = l.GameCamera; r.AllowSkip = true; r.IntroStories = new List<StoryView>(); });
 	}
 
-	/// <summary>IntroCamPos's clip: the story at 0.5 s (when there is one), the switch to the game camera at 2.5 s.</summary>
+	/// <summary>IntroCamPos's clip: the story at 1 s (when there is one), the switch to the game camera at 5 s.</summary>
 	static void BuildIntroClip(Level l)
 	{
-		var clip = new AnimationClip { name = "IntroCamPos", length = 3f };
+		var clip = new AnimationClip { name = "IntroCamPos", length = 6f };
 		if (l.IntroStory != null)
 		{
 			l.Intro.IntroStories.Add(l.IntroStory);
-			clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "ShowStory", objectReferenceParameter = l.IntroStory });
+			clip.AddEvent(new AnimationEvent { time = 1f, functionName = "ShowStory", objectReferenceParameter = l.IntroStory });
 		}
-		clip.AddEvent(new AnimationEvent { time = 2.5f, functionName = "SwitchToCamera" });
+		clip.AddEvent(new AnimationEvent { time = 5f, functionName = "SwitchToCamera" });
 		l.Intro.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "IntroAnimator" }.AddState("IntroCamPos", clip);
 	}
 
