@@ -25,6 +25,7 @@ static partial class Content
 
 		Host.RegisterResource("Localization", new TextAsset(LocalizationTable()) { name = "Localization" });
 
+		CreateAbilityModels();
 		CreateMenus();
 		CreateSaves();
 		CreateLevels();
