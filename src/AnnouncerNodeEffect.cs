@@ -84,6 +84,7 @@ public class AnnouncerNodeEffect : NodeEffect
         // Waits for the Delay field rather than the delay parameter; both receive the same value
         // here.
         yield return new WaitForSeconds(Delay);
+        InGameAnnouncer.Instance.ShowAnnouncement(AnnouncementText);
 
         announceRoutine = null;
     }

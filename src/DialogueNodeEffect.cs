@@ -18,9 +18,8 @@ public class DialogueNodeEffect : NodeEffect
 
     public override void ReallyDoEffect(IActor actor)
     {
-        // The game-state object name is passed as the source of the change; the Dialogue field is
-        // not used here.
-        GameView.Instance.SetGameState(gameObject.name, GameController.State.DIALOGUE_SCREEN);
+        // The dialogue screen shows the Dialogue and sets DIALOGUE_SCREEN.
+        StoryController.OnDialogue(Dialogue);
     }
 
     public override void ReallyUndoEffect(IActor actor)

@@ -63,11 +63,11 @@ public class StoryController : MonoBehaviour
 
     /// <summary>
     /// AO holds only the most recent voice clip. Stopping it before a new clip plays keeps two
-    /// voice-overs from overlapping.
+    /// voice-overs from overlapping; a voice paused by a choice screen (not isPlaying) is stopped too.
     /// </summary>
     public void StopVoiceIfPlaying()
     {
-        if (AO != null && AO.Source.isPlaying)
+        if (AO != null)
         {
             AO.Source.Stop();
         }
@@ -192,9 +192,10 @@ public class StoryController : MonoBehaviour
                 if (StoryStash.Count > 0)
                 {
                     StoryView sv = StoryStash.First();
-                    onStory(sv, false);
-                    // Removed after onStory returns. If onStory throws, the story stays queued.
+                    // Removed before it is shown: a canvas without a transition that hides for the
+                    // story ends its transition at once, while CurrentState still reads GAME_SCREEN.
                     StoryStash.RemoveAt(0);
+                    onStory(sv, false);
                 }
                 break;
             }
@@ -440,6 +441,8 @@ public class StoryController : MonoBehaviour
             }
             TextEl.text = localizedText;
         }
+        // The text is typed out at the game model's TypewriterSpeed.
+        TextEl.GetComponent<UITypeWriter>().StartTypeWriting(localizedText);
 
         if (sv.VoiceOver != null)
         {

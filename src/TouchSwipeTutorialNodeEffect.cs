@@ -49,7 +49,9 @@ public class TouchSwipeTutorialNodeEffect : NodeEffect
 
     public override void ReallyDoEffect(IActor actor)
     {
-        showInstruction();
+        // Once seen (saved below), the controls tutorial is not shown again.
+        if (!PlayerProgress.CurrentProgress.SeenControlsTutorial)
+            showInstruction();
     }
 
     public override void ReallyUndoEffect(IActor actor)

@@ -16,6 +16,7 @@ static partial class Scenes
 		Build.Button(confirm, "LoadContinueButton", UI.ContinueAfterLoad, "LEVEL_CONTINUE");
 
 		UICanvas start = Build.Canvas("Canvas_LevelStart", State.LEVELSTART_SCREEN);
+		start.IgnoreStates = new List<State> { State.STORY_SCREEN };
 		start.gameObject.Add<IntroSkipController>(c =>
 		{
 			c.Middleline = Build.Image(start.Panel(), "SkipLine");
