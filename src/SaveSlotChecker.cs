@@ -41,5 +41,7 @@ public class SaveSlotChecker : MonoBehaviour
             PlayerProgress.SetSlot(MySlot, false);
             GameView.Instance.SetGameState(name, GameController.State.MAINMENU_SCREEN);
         }
+        // The journal goes with the slot (Log_<slot>.bin).
+        LogController.loadLog();
     }
 }

@@ -38,7 +38,7 @@ static partial class Scenes
 	static List<TutorialSet> Hints(params string[] keys)
 	{
 		var hints = new List<TutorialSet>();
-		foreach (string key in keys) hints.Add(new TutorialSet { HintText = key, GameObjectName = "", DisplayDuration = 3f });
+		foreach (string key in keys) hints.Add(new TutorialSet { HintText = key, GameObjectName = "" });
 		return hints;
 	}
 
@@ -58,7 +58,7 @@ static partial class Scenes
 		Build.Button(tutorial.Panel(), "NextHintButton", hints.NextHint, "STORY_NEXT");
 
 		// The swipe tutorial: its hand (child 0, hidden until shown) and the point off screen it comes from (child 1).
-		RectTransform swipe = Build.Ui("SwipeTutorial", Build.Canvas("Canvas_SwipeTutorial", State.GAME_SCREEN).Panel());
+		RectTransform swipe = Build.Ui("SwipeTutorial", FadeCanvas("Canvas_SwipeTutorial", State.GAME_SCREEN).Panel());
 		Image hand = Build.Image(swipe, "SwipeHand");
 		Build.Ui("OutOfScreen", swipe).localPosition = new Vector3(960f, -200f, 0f);
 		swipe.gameObject.Add<TouchSwipeTutorial>(t => { t.Label = "Swipe"; t.Hand = hand.rectTransform; t.Touch = Build.Image(hand.transform, "SwipeTouch"); t.MoveEasing = Build.Linear(); });
@@ -66,12 +66,12 @@ static partial class Scenes
 
 		BuildSecretScreen();
 
-		RectTransform announcer = Build.Ui("Announcements", Build.Canvas("Canvas_Announcer", State.GAME_SCREEN).Panel());
+		RectTransform announcer = Build.Ui("Announcements", FadeCanvas("Canvas_Announcer", State.GAME_SCREEN).Panel());
 		announcer.gameObject.Add<GridLayoutGroup>(g => g.cellSize = new Vector2(800f, 80f));
 		// An announcement: its background and text; it goes under the announcer, whose grid gives its size.
 		announcer.gameObject.Add<InGameAnnouncer>(a => { a.Container = announcer; a.AnnouncementPrefab = Prefab("Announcement", e => { e.gameObject.Add<Image>(i => i.sprite = Build.BlankSprite); Build.Text(e, "AnnouncementText", ""); }); });
 
-		UICanvas markers = Build.Canvas("Canvas_HintMarker", State.GAME_SCREEN, State.ABILITY_SCREEN);
+		UICanvas markers = FadeCanvas("Canvas_HintMarker", State.GAME_SCREEN, State.ABILITY_SCREEN);
 		markers.gameObject.Add<HintMarkerCanvas>(h => h.Container = (RectTransform)markers.Panel());
 	}
 
@@ -212,6 +212,7 @@ static partial class Scenes
 			s.SecretText.rectTransform.sizeDelta = new Vector2(1600f, 400f);
 			s.ButtonHolder = holder;
 			s.EmptyTxt = Build.Text(p, "SecretEmptyText", "SECRET_EMPTY", true).gameObject;
+			s.EmptyTxt.SetActive(false);
 			s.ShowFlashBack = true;
 			s.WordPrefab = Prefab("SecretWord", w =>
 			{

@@ -118,7 +118,12 @@ namespace UnityEngine.SceneManagement
 
 		static BuildEntry Requested(int index) { Host.RaiseSceneRequested(index); return Entry(index); }
 
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { pending.Add((Requested(sceneBuildIndex), mode, null)); }
+		/// <summary>A scene not in the build settings is not loaded: Unity logs the error and goes on.</summary>
+		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
+		{
+			try { pending.Add((Requested(sceneBuildIndex), mode, null)); }
+			catch (ArgumentException e) { Debug.LogError(e.Message); }
+		}
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { pending.Add((Entry(sceneName), mode, null)); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return QueueAsync(Requested(sceneBuildIndex), mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return QueueAsync(Entry(sceneName), mode); }
