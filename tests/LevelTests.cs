@@ -55,7 +55,7 @@ public class LevelTests
 		BinaryFileHelper.WriteToFile(Path.Combine(dir, "SaveGameReformatZ_0.sg"), save);
 		string output = StartProgram.FromMenu("click LevelSelectButton; click Level_3; click Level_1; wait 1; texts; click Level_2; wait 1; texts", dir);
 		StartProgram.InOrder(output, "error: no active, interactable button named 'Level_3'", "state: LEVEL_DETAIL_SCREEN", "Level_3Locked: Locked",
-			"DetailLevelName: The Yard", "DetailTime: 1 min 15 sec", "DetailPercentage: 80%", "DetailSecrets: 0 / 0",
+			"DetailLevelName: The Yard", "DetailTime: 1 min 15 sec", "DetailPercentage: 80%", "DetailSecrets: 0 / 1",
 			"Star1: *", "Star2: *", "Star3Outline: -", "Rating_1Progress: 80% complete", "DetailLevelName: The Docks", "DetailPercentage: 0%");
 		Assert.DoesNotContain("Level_2Locked", output);
 		Assert.DoesNotContain("DetailPlayButtonLocked", output);
@@ -74,7 +74,7 @@ public class LevelTests
 			"state: LOADING", "state: LOADED_CONFIRM", "scene loaded: 02_Level (Single)", "state: LEVELSTART_SCREEN", "state: LEVELSTART_SCREEN, scene: 02_Level");
 		var save = (PlayerProgressData)BinaryFileHelper.ReadFromFile(Path.Combine(dir, "SaveGameReformatZ_0.sg"));
 		Assert.Equal(2, save.Level);
-		Assert.Equal(12f, save.LevelInfo[0].NodePercentage);
+		Assert.Equal(3f / 36 * 100f, save.LevelInfo[0].NodePercentage);
 		Assert.Equal(1, save.LevelInfo[0].FoundCheckpoints);
 		Assert.True(save.LevelInfo[0].LevelTime > 7f);
 		Assert.False(File.Exists(Path.Combine(dir, "levelProgress_1_0.sg")));

@@ -4,7 +4,7 @@ namespace Evdarel
 {
 	/// <summary>
 	/// The hook the player shoots (Resources "GrapplingHook"). It flies along its forward axis; on
-	/// reaching a marked GrapplingNode it hands over to the owner's PullToHook, which destroys the
+	/// reaching a GrapplingNode (its marker is already hidden by then) it hands over to the owner's PullToHook, which destroys the
 	/// hook on landing. With no node within MaxDistance it gives swiping back and destroys itself.
 	/// </summary>
 	public class GrapplingHook : MonoBehaviour
@@ -33,7 +33,7 @@ namespace Evdarel
 			foreach (RaycastHit hit in Physics.RaycastAll(transform.position, transform.forward, step))
 			{
 				GrapplingNode node = hit.collider.GetComponent<GrapplingNode>();
-				if (node != null && node.IsMarked)
+				if (node != null)
 				{
 					hooked = true;
 					transform.position = node.MyTransform.position;
