@@ -47,6 +47,15 @@ static partial class Content
 			c.CollectJumpEasing = Build.Linear();
 		});
 
+		AudioClip activate = Sound("Terminal_Activate");
+		GameObject particles = Prefab("TerminalPFX", p => Build.Go("Particles", p.transform).Add<ParticleSystem>());
+		TerminalModel Terminal(TerminalModel.DirectionEnum direction) => Actor<TerminalModel>("TerminalModel_" + direction, t =>
+		{
+			t.Direction = direction;
+			t.CanBeUsed = true;
+			t.TerminalActivateSound = activate;
+			t.ActivationParticleSystem = particles;
+		});
 		TerminalForward = Terminal(TerminalModel.DirectionEnum.FORWARD);
 		TerminalBackwards = Terminal(TerminalModel.DirectionEnum.BACKWARDS);
 		TerminalLoop = Terminal(TerminalModel.DirectionEnum.LOOP);
@@ -133,17 +142,6 @@ static partial class Content
 			m.EffectCanvas = PlayerModel.EffectCanvas;
 			m.SFXFadeDuration = 0.3f;
 			set(m);
-		});
-	}
-
-	static TerminalModel Terminal(TerminalModel.DirectionEnum direction)
-	{
-		return Actor<TerminalModel>("TerminalModel_" + direction, t =>
-		{
-			t.Direction = direction;
-			t.CanBeUsed = true;
-			t.TerminalActivateSound = Sound("Terminal_Activate");
-			t.ActivationParticleSystem = Prefab("TerminalPFX", p => Build.Go("Particles", p.transform).Add<ParticleSystem>());
 		});
 	}
 

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Evdarel;
 using UnityEngine;
+using UnityEngine.UI;
 using Utils.Helpers;
 using Xunit;
 using Type = Evdarel.AbilityModel.AbilityTypeEnum;
@@ -114,5 +117,166 @@ public class AbilityTests
 		StartProgram.InOrder(output, "node: Node_Yard", "node: Node_CrateA", "crate: Crate_A at Node_Push", "state: GAME_SCREEN, scene: 01_Level, node: Node_CrateA",
 			"Crate_A at (16.0, 0.0, 4.0)", "sound: Crate_MoveFail", "node: Node_CrateA", "state: GAME_SCREEN, scene: 01_Level, node: Node_CrateA", "Crate_A at (16.0, 0.0, 4.0)");
 		Assert.DoesNotContain("node: Node_Push", output);
+	}
+
+	// ---- the rules under them, in-process
+
+	[Fact]
+	public void AnAbilityIsOwnedByItsNameInTheSaveAndItsWheelButtonIsLockedUntilThen()
+	{
+		Host.RegisterScene(64, "TestWheel", null);
+		Host.LoadFirstScene(64);
+		PlayerProgress.CurrentProgress = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion);
+		AbilityModel warp = Host.Asset<AbilityModel>("AbilityModel_WARP", a => { a.AbilityName = "ABILITY_WARP"; a.MyAbility = Type.WARP; a.AbilityColor = Color.green; });
+		var probe = new GameObject("Probe");
+		probe.SetActive(false);
+		PlayerView player = probe.AddComponent<PlayerView>();
+		Button button = null;
+		Image icon = null;
+		Host.Build(() =>
+		{
+			button = new GameObject("Ability_WARP").AddComponent<Button>();
+			button.gameObject.AddComponent<Image>();
+			icon = new GameObject("Icon").AddComponent<Image>();
+			icon.transform.SetParent(button.transform);
+			AbilityProgressChecker checker = button.gameObject.AddComponent<AbilityProgressChecker>();
+			checker.AbilityToCheck = warp;
+			checker.MyButton = button;
+		});
+		Func<bool[]> owned = () => new[] { PlayerProgress.HasAbility(warp), player.HasAbility(warp), player.HasAbility(Type.WARP), player.HasAbility("ABILITY_WARP") };
+
+		Assert.Equal(new[] { false, false, false, false }, owned());
+		Assert.False(button.interactable);
+		Assert.Equal((Color.green, 0.2f), (icon.color, button.GetComponent<Image>().color.a));
+		PlayerProgress.SaveAbility(warp);
+		Assert.Equal(new[] { true, true, true, true }, owned());
+		Assert.True(button.interactable);
+		Assert.Equal(1f, button.GetComponent<Image>().color.a);
+		Assert.False(player.HasAbility(Type.KEYCARD));
+		PlayerProgress.RemoveAbility(warp);
+		Assert.False(player.HasAbility(Type.WARP));
+		Assert.False(button.interactable);
+	}
+
+	static readonly NodeModel Nodes = Host.Asset<NodeModel>("NodeModel_Test", m => m.LineMaterial = new Material(Shader.Find("Standard")));
+
+	static NodeView Node(string name, float x, float z)
+	{
+		var go = new GameObject(name) { layer = 9 };
+		go.transform.position = new Vector3(x, 0f, z);
+		go.AddComponent<SphereCollider>().radius = 0.8f;
+		NodeView node = go.AddComponent<NodeView>();
+		node.Model = Nodes;
+		node.myTransform = go.transform;
+		node.ConnectedNodes = new List<NodeView>();
+		return node;
+	}
+
+	/// <summary>A test scene with the nodes and actors that the given code builds, all woken together.</summary>
+	static void Scene(int index, Action build)
+	{
+		Host.RegisterScene(index, "TestActors" + index, null);
+		Host.LoadFirstScene(index);
+		Host.Build(build);
+	}
+
+	/// <summary>An actor model with the timer canvas and the move sound that its view needs.</summary>
+	static T Model<T>(Action<T> set) where T : ActorModel
+	{
+		return Host.Asset<T>(typeof(T).Name, m =>
+		{
+			var canvas = new GameObject("EffectCanvas");
+			new GameObject("Frame").transform.SetParent(canvas.transform);
+			var timer = new GameObject("Timer");
+			timer.transform.SetParent(canvas.transform);
+			new GameObject("Fill").AddComponent<Image>().transform.SetParent(timer.transform);
+			m.EffectCanvas = Host.MakePrefab(canvas);
+			m.FadableSound = new AudioClip { name = "Move", length = 1f };
+			set(m);
+		});
+	}
+
+	static bool Linked(NodeView a, NodeView b) { return a.Connections.Any(c => c.targetNode == (INode)b) && b.Connections.Any(c => c.targetNode == (INode)a); }
+
+	[Fact]
+	public void APlatformLinksItsNodesToTheAllowedNodesNearItsStopAndUnlinksThemWhenItLeaves()
+	{
+		NodeView near = null, far = null, other = null, onPlatform = null;
+		MovableObjectView platform = null;
+		Scene(65, () =>
+		{
+			near = Node("Near", 0f, 0f);
+			far = Node("Far", 12f, 0f);
+			other = Node("NotAllowed", 4f, 4f);
+			var go = new GameObject("Platform");
+			go.transform.position = new Vector3(4f, 0f, 0f);
+			onPlatform = Node("OnPlatform", 4f, 0f);
+			onPlatform.transform.SetParent(go.transform);
+			platform = go.AddComponent<MovableObjectView>();
+			platform.Model = Model<MovableObjectModel>(m => { m.MaxDistanceForDynamicConnection = 4.5f; m.DynamicNodeLayerMask = 1 << 9; });
+			platform.StartNode = Node("Stop", 4f, 0f);
+			platform.Path = new[] { platform.StartNode };
+			platform.DynamicNodesOnMovable = new List<NodeView> { onPlatform };
+			platform.AllowedNodes = new List<NodeView> { near, far };
+		});
+		MethodInfo check = typeof(MovableObjectView).GetMethod("CheckForDynamicConnection", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		check.Invoke(platform, null);
+		Assert.Equal((true, false, false), (Linked(onPlatform, near), Linked(onPlatform, far), Linked(onPlatform, other)));
+		platform.transform.position = new Vector3(8f, 0f, 0f);
+		check.Invoke(platform, null);
+		Assert.Equal((false, true, false), (Linked(onPlatform, near), Linked(onPlatform, far), Linked(onPlatform, other)));
+		Assert.Empty(near.Connections);
+		Assert.Equal(new[] { far }, onPlatform.ConnectedNodes);
+	}
+
+	[Fact]
+	public void ACrateMovesToTheNextNodeInThePushOnlyWhenThereIsOneAndNoActorStandsOnIt()
+	{
+		NodeView a = null, b = null, c = null, e = null;
+		PushableView crate = null, blocker = null;
+		BoxCollider pusher = null;
+		Scene(66, () =>
+		{
+			a = Node("A", 0f, 0f);
+			b = Node("B", 4f, 0f);
+			c = Node("C", 8f, 0f);
+			e = Node("E", 12f, 0f);
+			a.ConnectedNodes.Add(b);
+			b.ConnectedNodes.Add(c);
+			c.ConnectedNodes.Add(e);
+			PushableModel model = Model<PushableModel>(m => m.MoveFail = new AudioClip { name = "MoveFail" });
+			foreach (NodeView on in new[] { b, e })
+			{
+				var go = new GameObject("Crate_" + on.name);
+				go.transform.position = on.transform.position;
+				new GameObject("Body").transform.SetParent(go.transform);
+				PushableView view = go.AddComponent<PushableView>();
+				view.Model = model;
+				view.StartNode = on;
+				if (on == b) crate = view; else blocker = view;
+			}
+		});
+		foreach (NodeView n in new[] { a, b, c, e }) n.SetUpNodes();
+		var actors = new GameObject("ActorManager").AddComponent<ActorManager>();
+		ActorManager.Instance = actors;
+		actors.RegisterActor(crate);
+		actors.RegisterActor(blocker);
+		var probe = new GameObject("Pusher");
+		probe.SetActive(false);
+		probe.AddComponent<GrapplingNode>();
+		pusher = probe.AddComponent<BoxCollider>();
+		Func<float, float, INode> push = (x, z) =>
+		{
+			crate.transform.position = crate.CurrentPosition.MyTransform.position;
+			probe.transform.position = new Vector3(x, 0f, z);
+			crate.OnTriggerEnter(pusher);
+			return crate.CurrentPosition;
+		};
+
+		Assert.Same(c, push(2.9f, 0f));
+		Assert.Same(c, push(6.9f, 0f));
+		Assert.Same(c, push(8f, -1.1f));
+		Assert.Same(b, push(9.1f, 0f));
 	}
 }
