@@ -104,7 +104,7 @@ static partial class Program
 	static void PrintTexts()
 	{
 		foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
-			if (!string.IsNullOrEmpty(t.text)) Console.WriteLine(t.name + ": " + t.text.Replace("\n", "\\n"));
+			if (t.enabled && !string.IsNullOrEmpty(t.text)) Console.WriteLine(t.name + ": " + t.text.Replace("\n", "\\n"));
 	}
 }
 

@@ -55,6 +55,7 @@ static partial class Scenes
 		Build.Go("HardwareBackButton", s).Add<HardwareBackButtonController>();
 		Build.Go("SwipeDetection", s).Add<SwipeDetection>();
 		GameView = Build.Go("GameView", s).Add<GameView>(v => v.Model = Content.GameModel);
+		BuildStartCheats(s);
 
 		GameObject menuCam = Build.Go("VCam_Menu", null, new Vector3(0, 5, -12));
 		menuCam.Add<VirtualCamera>(v => v.IsInitalCamera = true);
