@@ -66,11 +66,11 @@ public class GyroOrbit : MonoBehaviour
     {
         var camTarget = myVirtualCamera.CameraComposerTarget.position;
         var lookAtTarget = camTarget + myVirtualCamera.ComposerSettings.TrackedObjectOffset; 
-        // Euler deltas are wrapped into (-360,360); rounding to whole degrees then removes jitter
+        // Euler deltas are wrapped into (-180,180]; rounding to whole degrees then removes jitter
         // below one degree.
-        newOffset.x = (attitude.x - startReference.x) % 360;
-        newOffset.y = (attitude.y - startReference.y) % 360;
-        newOffset.z = (attitude.z - startReference.z) % 360;
+        newOffset.x = Mathf.DeltaAngle(startReference.x, attitude.x);
+        newOffset.y = Mathf.DeltaAngle(startReference.y, attitude.y);
+        newOffset.z = Mathf.DeltaAngle(startReference.z, attitude.z);
         newOffset.x = Mathf.RoundToInt(newOffset.x) * Strength;
         newOffset.y = Mathf.RoundToInt(newOffset.y) * Strength;
         newOffset.z = Mathf.RoundToInt(newOffset.z) * Strength;
@@ -78,7 +78,7 @@ public class GyroOrbit : MonoBehaviour
 
         // Below one unit on both axes the radius becomes 0, a dead zone; e.g. at Strength 0.1 a
         // tilt under 10 degrees leaves the camera still.
-        radius = newOffset.x < 1 && newOffset.y < 1 ? 0 : initalDistance;
+        radius = Mathf.Abs(newOffset.x) < 1 && Mathf.Abs(newOffset.y) < 1 ? 0 : initalDistance;
         polar = newOffset.x * Mathf.Deg2Rad;
         elevation = newOffset.y * Mathf.Deg2Rad;
         VectorHelper.SphericalToCartesian(radius, polar, elevation, out newPos);

@@ -48,6 +48,7 @@ static partial class Scenes
 		Build.Text(p, "Title", "00_TITLE", true);
 		Button newGame = Build.Button(p, "NewGameButton", () => UI.StartNewGame(1), "00_NEWGAME");
 		Button cont = Build.Button(p, "ContinueButton", UI.ContinueGame, "00_CONTINUE");
+		cont.gameObject.Add<PulsateWhenInteractable>(x => { x.Speed = 4f; x.MinAmplitude = Vector3.one * 0.95f; x.MaxAmplitude = Vector3.one * 1.05f; });
 		Button secrets = Build.Button(p, "SecretsButton", UI.GoToSecretTexts, "00_SECRETS");
 		Build.Button(p, "LevelSelectButton", UI.GoToLevelSelection, "00_LEVELSELECT");
 		Build.Button(p, "OptionsButton", UI.GoToOptions, "00_OPTIONS");

@@ -24,6 +24,6 @@ static partial class Scenes
 		Build.Text(pause, "PauseTitle", "LEVEL_PAUSED", true);
 		Build.Button(pause, "ResumeButton", UI.Resume, "LEVEL_RESUME");
 		Build.Button(pause, "PauseOptionsButton", UI.GoToOptions, "00_OPTIONS");
-		Build.Button(pause, "PauseMainMenuButton", UI.GoToMainMenu, "00_TITLE");
+		Build.Button(pause, "PauseMainMenuButton", UI.GoToMainMenu, "00_TITLE").gameObject.Add<ButtonInteractableController>(b => b.AllowInIntro = true);
 	}
 }

@@ -30,6 +30,7 @@ static partial class Scenes
 		loader.Add<SplashScreenLoader>(l => { l.SceneIndexToLoad = 8; l.LoadingIndication = indication.gameObject; });
 		Build.Go("DownloadObb").Add<DownloadObbExample>();
 		Build.Go("Metrics").Add<Utils.Metrics.Metrics>().gameObject.Add<DontDestroyOnLoad>();
+		BuildSplashEffects();
 		Frames.OnFrame += WatchSplash;
 	}
 

@@ -23,6 +23,7 @@ static partial class Scenes
 		cam.Add<PostProcessLayer>();
 		cam.Add<PostProcessVolume>();
 		cam.Add<CinemachineBrain>();
+		BuildStartEffects(cam);
 
 		Build.Go("Lang", s).Add<Lang>(l => l.Languages = new[] { SystemLanguage.English, SystemLanguage.German });
 		Build.Go("SFXManager", s).Add<SFXManager>(m =>

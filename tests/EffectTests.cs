@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cinemachine;
+using Evdarel;
+using Kino;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class EffectTests
+{
+	static EffectTests() { Environment.SetEnvironmentVariable("GAME_DATA_DIR", StartProgram.NewDataDir()); }
+
+	/// <summary>What each `texts` printed for the named text, in order.</summary>
+	static string[] Values(string output, string name) { return output.Split('\n').Where(l => l.StartsWith(name + ": ")).Select(l => l.Substring(name.Length + 2)).ToArray(); }
+
+	[Fact]
+	public void TheMainMenuShowsTheClockAtTheDeviceTimeAndNewReadoutsEachTimeItOpens()
+	{
+		string output = StartProgram.FromMenu("texts; click OptionsButton; click BackButton; texts");
+		DateTime now = DateTime.Now;
+		string[] hours = Values(output, "ClockHours"), minutes = Values(output, "ClockMinutes"), readouts = Values(output, "DataValue1");
+		Assert.Contains(hours[1] + ":" + minutes[1], new[] { now.AddMinutes(-1).ToString("HH:mm"), now.ToString("HH:mm") });
+		Assert.Equal(2, readouts.Length);
+		Assert.Matches(@"^\d{3}\.\d{2}[A-Z]$", readouts[0]);
+		Assert.NotEqual(readouts[0], readouts[1]);
+		Assert.DoesNotContain("Exception: ", output);
+	}
+
+	[Fact]
+	public void EveryEffectRunsInItsScenesTheNodeVizShowsTheNextNodesUntilTurnedOffAndTheOrbitCameraFollowsTheTilt()
+	{
+		string output = StartProgram.FromMenu("click CreditsButton; wait 3; key Escape; click LevelSelectButton; click Level_1; wait 1; click DetailPlayButton; wait 1; texts; "
+			+ "click LoadContinueButton; wait 5.5; swipe down; wait 1.5; swipe left; wait 1.5; swipe left; wait 1.5; swipe left; wait 1.5; state; tilt -20 0 0; wait 2; state; "
+			+ "tilt 0 0 0; click PauseButton; click PauseOptionsButton; click NodeVizToggle; click BackButton; click ResumeButton; swipe right; wait 1.5; "
+			+ "click PauseButton; click PauseMainMenuButton; click YesButton; wait 3; state");
+		StartProgram.InOrder(output, "FakeFillText: ", "scene loaded: 01_Level", "node viz: Node_EffectGate", "node: Node_EffectGate", "node viz: Node_Effects", "node: Node_Effects",
+			"node viz: Node_Orbit", "node: Node_Orbit", "camera: VCam_Orbit", "node: Node_Orbit, camera: VCam_Orbit at (-12.0, 10.0, -12.0)",
+			"node: Node_Orbit, camera: VCam_Orbit at (-2", "state: OPTIONS_SCREEN", "node: Node_Effects", "state: MAINMENU_SCREEN, scene: 00_START");
+		Assert.DoesNotContain("node viz: Node_", output.Substring(output.IndexOf("state: OPTIONS_SCREEN")));
+		Assert.DoesNotContain("Exception: ", output);
+	}
+
+	/// <summary>A scene of its own with a main camera, the objects that build adds, woken together.</summary>
+	static void TestScene(int index, Action build)
+	{
+		Host.RegisterScene(index, "TestEffects" + index, () =>
+		{
+			var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+			cam.transform.position = new Vector3(0f, 10f, -10f);
+			cam.AddComponent<Camera>();
+			cam.AddComponent<DigitalGlitch>();
+			build?.Invoke();
+		});
+		Host.LoadFirstScene(index);
+		Host.Frame();
+	}
+
+	static T Add<T>(string name, Transform parent = null) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent);
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>The zone whose Etc/GMT offset puts the local hour at the given one.</summary>
+	static void LocalHour(int hour)
+	{
+		int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+		if (offset > 14) offset -= 24;
+		Environment.SetEnvironmentVariable("TZ", offset == 0 ? "Etc/GMT" : "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+		TimeZoneInfo.ClearCachedData();
+	}
+
+	[Fact]
+	public void TheClockShowsTheLocalTimeAndBlinksItsWarningFrom22To6()
+	{
+		DigitalClockController clock = null;
+		TestScene(70, () =>
+		{
+			clock = Add<DigitalClockController>("Clock");
+			clock.Hours = Add<Text>("Hours");
+			clock.Minutes = Add<Text>("Minutes");
+			clock.Warning = Add<Text>("Warning");
+			clock.BlinkIntervall = 0.5f;
+		});
+		string tz = Environment.GetEnvironmentVariable("TZ");
+		try
+		{
+			foreach (var (hour, warns) in new[] { (21, false), (22, true), (5, true), (6, false) })
+			{
+				LocalHour(hour);
+				var shown = new List<bool>();
+				for (int i = 0; i < 66; i++) { Host.Frame(); shown.Add(clock.Warning.enabled); }
+				Assert.Equal(hour.ToString("00") + ":" + DateTime.Now.ToString("mm"), clock.Hours.text + ":" + clock.Minutes.text);
+				// Blinking toggles once each interval: about twice in 1.1 s.
+				int toggles = shown.Zip(shown.Skip(1), (a, b) => a != b).Count(t => t);
+				Assert.True(warns ? toggles >= 2 : !shown.Any(on => on), hour + ": " + toggles + " toggles");
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", tz);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+
+	[Fact]
+	public void TheGyroOrbitKeepsStillInsideItsDeadZoneEitherWayAndBothReadersWrapTheAngle()
+	{
+		Host.SetGyro(Quaternion.identity);
+		GyroOrbit orbit = null;
+		RectTransform layer = null;
+		TestScene(71, () =>
+		{
+			orbit = Add<GyroOrbit>("VCam_Orbit");
+			Add<CinemachineVirtualCamera>("CM VCam_Orbit", orbit.transform).CameraComposerTarget = new GameObject("Target").transform;
+			layer = new GameObject("Layer", typeof(RectTransform)).GetComponent<RectTransform>();
+			layer.gameObject.AddComponent<GyroParallax>();
+		});
+		ICinemachineCamera vcam = orbit.GetComponentInChildren<ICinemachineCamera>();
+		Vector3 Tilt(float x)
+		{
+			Host.SetGyro(Quaternion.Euler(x, 0f, 0f));
+			Host.Run(3f);
+			return vcam.TransposerTrackingOffset;
+		}
+
+		// Strength 0.1: tilts under 10 degrees either way, across 0 too, leave the camera still.
+		Assert.True(Tilt(5f).magnitude < 0.01f);
+		Assert.True(Tilt(-5f).magnitude < 0.01f);
+		Assert.Equal(-10f, layer.anchoredPosition.x, 3);
+		// 20 degrees either way orbits the camera about 14 units (its distance) round, to either side.
+		Vector3 left = Tilt(-20f), right = Tilt(20f);
+		Assert.True(left.magnitude > 12f && right.magnitude > 12f);
+		Assert.True(left.z > 0f && right.z < 0f);
+		Assert.Equal(40f, layer.anchoredPosition.x, 3);
+		Host.SetGyro(Quaternion.identity);
+	}
+
+	[Fact]
+	public void TheBlinkersFollowASineOfTimeAndTheFakeFillRunsFromEmptyToFullOnEachEnable()
+	{
+		Image image = null, fillImage = null;
+		Text text = null;
+		FakeFillAnimation fill = null;
+		TestScene(72, () =>
+		{
+			image = Add<Image>("Dot");
+			image.gameObject.AddComponent<UIImageBlinker>().Speed = Mathf.PI;
+			text = Add<Text>("Label");
+			UITextBlinker textBlinker = text.gameObject.AddComponent<UITextBlinker>();
+			textBlinker.Speed = Mathf.PI;
+			textBlinker.Offset = 0.5f;
+			fillImage = Add<Image>("Fill");
+			fill = fillImage.gameObject.AddComponent<FakeFillAnimation>();
+			fill.FillImage = fillImage;
+			fill.FillText = Add<Text>("FillText");
+			fill.FillDuration = 1f;
+			fill.FillEasing = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		});
+
+		// At speed pi a blink takes 2 s; the text, half a second later in its cycle, is a quarter blink apart, and one
+		// second on both alphas are negated (below zero for half of each blink).
+		float a = image.color.a, t = text.color.a;
+		Assert.Equal(1f, a * a + t * t, 3);
+		Host.Run(0.5f);
+		Assert.Equal(0.5f, fillImage.fillAmount, 1);
+		Assert.Matches(@"^\d+%$", fill.FillText.text);
+		Host.Run(0.5f);
+		Assert.Equal(-a, image.color.a, 2);
+		Assert.Equal(-t, text.color.a, 2);
+		Host.Run(0.1f);
+		Assert.Equal(new object[] { 1f, "100%" }, new object[] { fillImage.fillAmount, fill.FillText.text });
+		fillImage.gameObject.SetActive(false);
+		Assert.Equal(0f, fillImage.fillAmount);
+		fillImage.gameObject.SetActive(true);
+		Assert.Equal("0%", fill.FillText.text);
+	}
+
+	[Fact]
+	public void TheScreenFaderFadesToBlackAndBackOnGameViewsEvents()
+	{
+		ScreenFadeController fade = null;
+		Image fader = null;
+		TestScene(73, () =>
+		{
+			fade = Add<ScreenFadeController>("Canvas_ScreenFade");
+			fader = Add<Image>("Fader", fade.transform);
+			fader.color = new Color(0f, 0f, 0f, 0f);
+			fade.FadeToBlackEasing = fade.FadeToGameEasing = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		});
+		GameView.OnFadeToGame();
+		Host.Run(0.1f);
+		Assert.Equal(0f, fader.color.a);
+		GameView.OnFadeToBlack();
+		Host.Run(0.5f);
+		Assert.Equal(0.5f, fader.color.a, 1);
+		Assert.False(fade.IsBlack);
+		Host.Run(0.6f);
+		Assert.True(fade.IsBlack);
+		Assert.Equal(new Color(0f, 0f, 0f, 1f), fader.color);
+		GameView.OnFadeToGame();
+		Host.Run(0.5f);
+		Assert.Equal(0.5f, fader.color.a, 1);
+		Host.Run(0.6f);
+		Assert.False(fade.IsBlack);
+		Assert.Equal(0f, fader.color.a);
+		UnityEngine.Object.DestroyImmediate(fade.gameObject);
+	}
+
+	[Fact]
+	public void TheFlashbackBlendsItsImagesByGlitchesCrossFadesOnlyWhenNotOverAnotherSceneAndDestroysItself()
+	{
+		Host.RegisterScene(Flashback.BuildIndex, Flashback.Name, Flashback.BuildScene);
+		TestScene(74, null);
+		SceneManager.LoadScene(Flashback.BuildIndex, LoadSceneMode.Additive);
+		Host.Frame();
+		StoryGlitch over = StoryGlitch.Instance;
+		Assert.True(over.Inverted);
+		AnalogGlitch analog = UnityEngine.Object.FindObjectOfType<AnalogGlitch>();
+		DigitalGlitch digital = Camera.main.GetComponent<DigitalGlitch>();
+		bool glitched = false, digitalGlitched = false;
+		for (int i = 0; i < 600; i++) { Host.Frame(); glitched |= analog.enabled; digitalGlitched |= digital.intensity > 0f; }
+		Assert.True(glitched && digitalGlitched);
+		// Over the level it is inverted: it ends on the real-life image, without the logo and the music's cross-fade.
+		Assert.False(analog.enabled || GameObject.Find("GameImage").GetComponent<SpriteRenderer>().enabled);
+		Assert.Null(GameObject.Find("Logo"));
+		Assert.False(over.GetComponents<AudioSource>()[1].isPlaying);
+		Host.Run(9f);
+		Assert.True(over == null);
+		Assert.Equal(0, SceneManager.GetSceneByBuildIndex(Flashback.BuildIndex).rootCount);
+		Assert.Equal(0f, digital.intensity);
+
+		// Loaded as the active scene it ends on the game image with the logo, and cross-fades to its second track.
+		Host.LoadFirstScene(Flashback.BuildIndex);
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().gameObject.AddComponent<DigitalGlitch>();
+		Host.Run(10f);
+		AudioSource[] tracks = StoryGlitch.Instance.GetComponents<AudioSource>();
+		Assert.False(StoryGlitch.Instance.Inverted);
+		Assert.True(GameObject.Find("Logo").activeSelf);
+		Assert.Equal(new[] { 0f, 1f }, tracks.Select(s => s.volume));
+		Assert.True(tracks[1].isPlaying);
+		Host.Run(9f);
+	}
+}
