@@ -291,7 +291,8 @@ public class SecretTextController : MonoListener
             newButton.transform.SetParent(ButtonHolder);
             newButton.transform.localScale = Vector3.one;
 
-            Text t = newButton.GetComponentInChildren<Text>();
+            // The screen may still be hidden here (a secret just collected), so inactive children count.
+            Text t = newButton.GetComponentInChildren<Text>(true);
             t.text = Lang.Instance.GetText(stm.SecretWords[i]);
 
             SecretDragable sd = newButton.GetComponent<SecretDragable>();

@@ -31,16 +31,13 @@ static partial class Content
 		AltStory = Story("Story_Gate_Alt", Face.MENTOR, 3f);
 		StashStory = Story("Story_Stash", Face.PLAYER, 3f);
 
-		// Every level has its secret text (the code takes each level's first); level 1's has three words.
+		// Every level has its secret text (the code takes each level's first): level 1's is the secret pickup's (three
+		// words, texts in Story.csv), the others get one of a word.
 		for (int i = 1; i <= Levels.Count; i++)
 		{
 			string key = "SECRET_" + i;
-			Levels[i - 1].Secrets.Add(Host.Asset<SecretTextModel>("Secret_" + i, s =>
-			{
-				s.SecretTitle = key + "_TITLE";
-				s.SecretText = key + "_TEXT";
-				s.SecretWords = Enumerable.Range(0, i == 1 ? 3 : 1).Select(w => key + "_WORD_" + w).ToArray();
-			}));
+			if (Levels[i - 1].Secrets.Count == 0)
+				Levels[i - 1].Secrets.Add(Host.Asset<SecretTextModel>("Secret_Level_" + i, s => { s.SecretTitle = key + "_TITLE"; s.SecretText = key + "_TEXT"; s.SecretWords = new[] { key + "_WORD_0" }; }));
 		}
 
 		Frames.OnFrame += WatchStory;

@@ -145,6 +145,10 @@ public class StoryTests
 		LevelStats solved = ((PlayerProgressData)BinaryFileHelper.ReadFromFile(Path.Combine(dir, "SaveGameReformatZ_0.sg"))).LevelInfo[0];
 		Assert.True(solved.SolvedSecretsShown);
 		Assert.Equal(new[] { 0, 1, 2 }, solved.SolvedSecretTexts.OrderBy(i => i));
+
+		// Collecting the secret pickup (east of the hub, past the ability) opens the screen with the word found.
+		string collected = StartProgram.FromMenu(LevelTests.IntoLevel(1) + "swipe up; wait 1.5; swipe up; wait 1.5; swipe right; wait 1.5; swipe right; wait 1.5; click PickupContinueButton; wait 1; swipe down; wait 1.5; texts");
+		StartProgram.InOrder(collected, "collected: Collectable_Secret_1", "state: SECRET_SCREEN", "SecretWordLabel: archive", "SecretText: The key to the .......");
 	}
 
 	// ---- the rules under them

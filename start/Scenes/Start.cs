@@ -23,6 +23,7 @@ static partial class Scenes
 		cam.Add<PostProcessLayer>();
 		cam.Add<PostProcessVolume>();
 		cam.Add<CinemachineBrain>();
+		BuildStartEffects(cam);
 
 		Build.Go("Lang", s).Add<Lang>(l => l.Languages = new[] { SystemLanguage.English, SystemLanguage.German });
 		Build.Go("SFXManager", s).Add<SFXManager>(m =>
@@ -55,6 +56,7 @@ static partial class Scenes
 		Build.Go("HardwareBackButton", s).Add<HardwareBackButtonController>();
 		Build.Go("SwipeDetection", s).Add<SwipeDetection>();
 		GameView = Build.Go("GameView", s).Add<GameView>(v => v.Model = Content.GameModel);
+		BuildStartCheats(s);
 
 		GameObject menuCam = Build.Go("VCam_Menu", null, new Vector3(0, 5, -12));
 		menuCam.Add<VirtualCamera>(v => v.IsInitalCamera = true);

@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Evdarel;
+using UnityEngine;
+using UnityEngine.UI;
+using Utils.Helpers;
+using Xunit;
+using Type = Evdarel.AbilityModel.AbilityTypeEnum;
+
+public class AbilityTests
+{
+	static AbilityTests() { Environment.SetEnvironmentVariable("GAME_DATA_DIR", StartProgram.NewDataDir()); }
+
+	/// <summary>Into level 1 and east to Node_Ability, past the terminal access pickup's info screen.</summary>
+	const string ToAbility = "swipe up; wait 1.5; swipe up; wait 1.5; swipe right; wait 1.5; swipe right; wait 1.5; click PickupContinueButton; wait 1; ";
+
+	static string Step(string direction) { return "swipe " + direction + "; wait 1.5; "; }
+
+	static string Use(string ability, string target = null) { return "click AbilityButton; click Ability_" + ability + "; wait 1; " + (target != null ? "touch " + target + "; wait 3; " : ""); }
+
+	/// <summary>A data folder whose save owns the given abilities.</summary>
+	static string Owning(params Type[] abilities)
+	{
+		string dir = StartProgram.NewDataDir();
+		var save = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion) { HasPlayed = true };
+		save.Abilities.AddRange(abilities.Select(a => "ABILITY_" + a));
+		BinaryFileHelper.WriteToFile(Path.Combine(dir, "SaveGameReformatZ_0.sg"), save);
+		return dir;
+	}
+
+	static PlayerProgressData Saved(string dir) { return (PlayerProgressData)BinaryFileHelper.ReadFromFile(Path.Combine(dir, "SaveGameReformatZ_0.sg")); }
+
+	// ---- jobs, through the start program
+
+	[Fact]
+	public void APickedUpAbilityIsSavedShownAndUsableOnTheWheelAfterARestart()
+	{
+		string dir = StartProgram.NewDataDir();
+		string first = StartProgram.FromMenu(LevelTests.IntoLevel(1) + "click AbilityButton; click Ability_TERMINAL_ACCESS; click AbilityCloseButton; "
+			+ "swipe up; wait 1.5; swipe up; wait 1.5; swipe right; wait 1.5; swipe right; wait 1.5; state; texts", dir);
+		StartProgram.InOrder(first, "error: no active, interactable button named 'Ability_TERMINAL_ACCESS'", "state: GAME_SCREEN", "node: Node_PickupGate",
+			"collected: Collectable_TerminalAccess", "state: PICKUPINFO_SCREEN", "PickupTitle: New ability", "PickupDescription: Use a terminal to move platforms.");
+		Assert.Equal(new[] { "ABILITY_TERMINAL_ACCESS" }, Saved(dir).Abilities);
+
+		string second = StartProgram.FromMenu("click ContinueButton; wait 1; click LoadContinueButton; wait 5.5; click AbilityButton; click Ability_TERMINAL_ACCESS; wait 0.5", dir);
+		StartProgram.InOrder(second, "scene loaded: 01_Level", "state: ABILITY_SCREEN", "state: GAME_SCREEN", "ability selected: ABILITY_TERMINAL_ACCESS", "range shown");
+		Assert.DoesNotContain("error:", second);
+	}
+
+	[Fact]
+	public void AFoundSecretCountsInTheLevelStatsAndIsNotPlacedAgainWhenTheLevelLoads()
+	{
+		string dir = StartProgram.NewDataDir();
+		string first = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Step("down") + "click SecretCloseButton; wait 1; " + Step("up") + Step("left") + Step("left") + Step("down") + Step("down")
+			+ Step("down") + "swipe down; wait 4", dir);
+		StartProgram.InOrder(first, "collected: Collectable_Secret_1", "node: Node_Yard", "SAVED GAME!", "node: Node_Finish", "state: LOADED_CONFIRM");
+		Assert.Equal(new[] { 0 }, Saved(dir).LevelInfo[0].FoundSecretTexts);
+
+		string second = StartProgram.FromMenu("click LevelSelectButton; click Level_1; wait 1; texts; click DetailPlayButton; wait 1; click LoadContinueButton; wait 5.5; "
+			+ ToAbility + Step("down") + "state", dir);
+		StartProgram.InOrder(second, "DetailSecrets: 1 / 3", "scene loaded: 01_Level", "node: Node_Ability", "node: Node_Yard", "state: GAME_SCREEN, scene: 01_Level, node: Node_Yard");
+		Assert.DoesNotContain("collected: Collectable_Secret_1", second);
+	}
+
+	[Fact]
+	public void TheWheelPausesAndSelectingMarksTheTargetsInRangeButNotAnAbilityNotOwnedOrOfNoUseHere()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Step("right") + Step("right") + "click AbilityButton; state; swipe left; wait 1; click Ability_RUN; "
+			+ "click Ability_TERMINAL_ACCESS; wait 1; state; click AbilityButton; click Ability_WARP; state; wait 1; state",
+			Owning(Type.TERMINAL_ACCESS, Type.WARP));
+		StartProgram.InOrder(output, "node: Node_GapNear", "state: ABILITY_SCREEN", "state: ABILITY_SCREEN, scene: 01_Level, node: Node_GapNear", "SWIPE NOT ALLOWED",
+			"error: no active, interactable button named 'Ability_RUN'", "state: GAME_SCREEN", "marked: Terminal_Lift", "ability selected: ABILITY_TERMINAL_ACCESS", "range shown",
+			"state: GAME_SCREEN, scene: 01_Level, node: Node_GapNear", "state: ABILITY_SCREEN", "sound: WARP_Fail", "flash: Ability_WARP",
+			"state: ABILITY_SCREEN, scene: 01_Level, node: Node_GapNear", "state: GAME_SCREEN, scene: 01_Level, node: Node_GapNear");
+		Assert.DoesNotContain("marked: Terminal_Archive", output);
+		Assert.DoesNotContain("marked: Terminal_LiftBack", output);
+		Assert.DoesNotContain("player: underground", output);
+	}
+
+	[Fact]
+	public void EachAbilityActsOnThePlayerOrItsTargetAndAFailedUsePlaysItsFailSound()
+	{
+		string dir = Owning(Type.RUN, Type.WARP, Type.CAMOUFLAGE, Type.GRAPPLINGHOOK, Type.TERMINAL_ACCESS, Type.TRUEINFORMATION);
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Use("TERMINAL_ACCESS", "Terminal_Archive") + Use("TERMINAL_ACCESS", "Terminal_Archive")
+			+ Use("CAMOUFLAGE") + "swipe right; wait 0.2; " + Use("RUN") + "wait 2; " + Use("GRAPPLINGHOOK", "GrapplingPoint") + "wait 2; " + Use("WARP") + "wait 5; state", dir);
+		StartProgram.InOrder(output, "node: Node_Ability", "marked: Terminal_Archive", "sound: Terminal_Activate", "unmarked: Terminal_Archive",
+			"ability selected: ABILITY_TERMINAL_ACCESS", "sound: TERMINAL_ACCESS_Fail",
+			"player: camouflaged", "player: no longer camouflaged", "ability selected: ABILITY_RUN", "node: Node_Warp", "player: running", "node: Node_GapNear",
+			"marked: GrapplingPoint", "camera: VCam_Grapple", "hook: flying", "hook: gone", "node: Node_GapFar",
+			"sound: Warp_Enter", "player: underground", "node: Node_Warp", "sound: Warp_Exit", "player: no longer underground", "state: GAME_SCREEN, scene: 01_Level, node: Node_Warp");
+		Assert.DoesNotContain("\nmarked: Terminal_Archive", output.Substring(output.IndexOf("unmarked: Terminal_Archive")));
+		Assert.DoesNotContain("ABILITY_TRUEINFORMATION", Saved(dir).Abilities);
+	}
+
+	[Fact]
+	public void TerminalsDriveThePlatformAndTheBridgeInTheirGroupColourAndTheirNodesLinkWhereTheyStop()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Step("right") + Step("right") + Step("right") + Step("right") + "look Platform_Lift; look Terminal_Lift; "
+			+ Use("TERMINAL_ACCESS", "Terminal_Lift") + Use("TERMINAL_ACCESS", "Terminal_LiftBack") + "state; " + Use("TERMINAL_ACCESS", "Terminal_Lift") + Step("right")
+			+ Step("right") + Use("TERMINAL_ACCESS", "Terminal_Bridge") + Step("up") + "state; look Bridge");
+		StartProgram.InOrder(output, "node: Node_Lift", "Platform_Lift at (20.0, 0.0, 8.0), facing 0, glow: LiftEmissive RGBA(1.000, 0.500, 0.000, 1.000)",
+			"Terminal_Lift at (18.0, 0.0, 10.5), facing 0, glow: Terminal_LiftGroup RGBA(1.000, 0.500, 0.000, 1.000)",
+			"sound: Terminal_Activate", "platform: Platform_Lift at Stop_LiftFar", "sound: Terminal_Activate", "platform: Platform_Lift at Stop_LiftNear",
+			"state: GAME_SCREEN, scene: 01_Level, node: Node_Lift, camera: VCam_Game at (20.0, 12.0, 0.0), player: riding Platform_Lift",
+			"platform: Platform_Lift at Stop_LiftFar", "node: Node_GapFar", "node: Node_Bridge", "bridge: facing 0", "node: Node_BridgeEnd",
+			"state: GAME_SCREEN, scene: 01_Level, node: Node_BridgeEnd", "Bridge at (40.0, 0.0, 8.0), facing 0, glow: BridgeEmissive RGBA(0.000, 0.500, 1.000, 1.000)");
+		Assert.True(output.IndexOf("node: Node_GapFar") > output.IndexOf("platform: Platform_Lift at Stop_LiftFar"));
+	}
+
+	[Fact]
+	public void WalkingAgainstACratePushesItOnWhenTheNextNodeIsFreeElseThePlayerIsSentBack()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Step("down") + "click SecretCloseButton; wait 1; " + Step("right") + "state; look Crate_A; " + Step("right") + "wait 1; state; look Crate_A");
+		StartProgram.InOrder(output, "node: Node_Yard", "node: Node_CrateA", "crate: Crate_A at Node_Push", "state: GAME_SCREEN, scene: 01_Level, node: Node_CrateA",
+			"Crate_A at (16.0, 0.0, 4.0)", "sound: Crate_MoveFail", "node: Node_CrateA", "state: GAME_SCREEN, scene: 01_Level, node: Node_CrateA", "Crate_A at (16.0, 0.0, 4.0)");
+		Assert.DoesNotContain("node: Node_Push", output);
+	}
+
+	// ---- the rules under them, in-process
+
+	[Fact]
+	public void AnAbilityIsOwnedByItsNameInTheSaveAndItsWheelButtonIsLockedUntilThen()
+	{
+		Host.RegisterScene(64, "TestWheel", null);
+		Host.LoadFirstScene(64);
+		PlayerProgress.CurrentProgress = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion);
+		AbilityModel warp = Host.Asset<AbilityModel>("AbilityModel_WARP", a => { a.AbilityName = "ABILITY_WARP"; a.MyAbility = Type.WARP; a.AbilityColor = Color.green; });
+		var probe = new GameObject("Probe");
+		probe.SetActive(false);
+		PlayerView player = probe.AddComponent<PlayerView>();
+		Button button = null;
+		Image icon = null;
+		Host.Build(() =>
+		{
+			button = new GameObject("Ability_WARP").AddComponent<Button>();
+			button.gameObject.AddComponent<Image>();
+			icon = new GameObject("Icon").AddComponent<Image>();
+			icon.transform.SetParent(button.transform);
+			AbilityProgressChecker checker = button.gameObject.AddComponent<AbilityProgressChecker>();
+			checker.AbilityToCheck = warp;
+			checker.MyButton = button;
+		});
+		Func<bool[]> owned = () => new[] { PlayerProgress.HasAbility(warp), player.HasAbility(warp), player.HasAbility(Type.WARP), player.HasAbility("ABILITY_WARP") };
+
+		Assert.Equal(new[] { false, false, false, false }, owned());
+		Assert.False(button.interactable);
+		Assert.Equal((Color.green, 0.2f), (icon.color, button.GetComponent<Image>().color.a));
+		PlayerProgress.SaveAbility(warp);
+		Assert.Equal(new[] { true, true, true, true }, owned());
+		Assert.True(button.interactable);
+		Assert.Equal(1f, button.GetComponent<Image>().color.a);
+		Assert.False(player.HasAbility(Type.KEYCARD));
+		PlayerProgress.RemoveAbility(warp);
+		Assert.False(player.HasAbility(Type.WARP));
+		Assert.False(button.interactable);
+	}
+
+	static readonly NodeModel Nodes = Host.Asset<NodeModel>("NodeModel_Test", m => m.LineMaterial = new Material(Shader.Find("Standard")));
+
+	static NodeView Node(string name, float x, float z)
+	{
+		var go = new GameObject(name) { layer = 9 };
+		go.transform.position = new Vector3(x, 0f, z);
+		go.AddComponent<SphereCollider>().radius = 0.8f;
+		NodeView node = go.AddComponent<NodeView>();
+		node.Model = Nodes;
+		node.myTransform = go.transform;
+		node.ConnectedNodes = new List<NodeView>();
+		return node;
+	}
+
+	/// <summary>A test scene with the nodes and actors that the given code builds, all woken together.</summary>
+	static void Scene(int index, Action build)
+	{
+		Host.RegisterScene(index, "TestActors" + index, null);
+		Host.LoadFirstScene(index);
+		Host.Build(build);
+	}
+
+	/// <summary>An actor model with the timer canvas and the move sound that its view needs.</summary>
+	static T Model<T>(Action<T> set) where T : ActorModel
+	{
+		return Host.Asset<T>(typeof(T).Name, m =>
+		{
+			var canvas = new GameObject("EffectCanvas");
+			new GameObject("Frame").transform.SetParent(canvas.transform);
+			var timer = new GameObject("Timer");
+			timer.transform.SetParent(canvas.transform);
+			new GameObject("Fill").AddComponent<Image>().transform.SetParent(timer.transform);
+			m.EffectCanvas = Host.MakePrefab(canvas);
+			m.FadableSound = new AudioClip { name = "Move", length = 1f };
+			set(m);
+		});
+	}
+
+	static bool Linked(NodeView a, NodeView b) { return a.Connections.Any(c => c.targetNode == (INode)b) && b.Connections.Any(c => c.targetNode == (INode)a); }
+
+	[Fact]
+	public void APlatformLinksItsNodesToTheAllowedNodesNearItsStopAndUnlinksThemWhenItLeaves()
+	{
+		NodeView near = null, far = null, other = null, onPlatform = null;
+		MovableObjectView platform = null;
+		Scene(65, () =>
+		{
+			near = Node("Near", 0f, 0f);
+			far = Node("Far", 12f, 0f);
+			other = Node("NotAllowed", 4f, 4f);
+			var go = new GameObject("Platform");
+			go.transform.position = new Vector3(4f, 0f, 0f);
+			onPlatform = Node("OnPlatform", 4f, 0f);
+			onPlatform.transform.SetParent(go.transform);
+			platform = go.AddComponent<MovableObjectView>();
+			platform.Model = Model<MovableObjectModel>(m => { m.MaxDistanceForDynamicConnection = 4.5f; m.DynamicNodeLayerMask = 1 << 9; });
+			platform.StartNode = Node("Stop", 4f, 0f);
+			platform.Path = new[] { platform.StartNode };
+			platform.DynamicNodesOnMovable = new List<NodeView> { onPlatform };
+			platform.AllowedNodes = new List<NodeView> { near, far };
+		});
+		MethodInfo check = typeof(MovableObjectView).GetMethod("CheckForDynamicConnection", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		check.Invoke(platform, null);
+		Assert.Equal((true, false, false), (Linked(onPlatform, near), Linked(onPlatform, far), Linked(onPlatform, other)));
+		platform.transform.position = new Vector3(8f, 0f, 0f);
+		check.Invoke(platform, null);
+		Assert.Equal((false, true, false), (Linked(onPlatform, near), Linked(onPlatform, far), Linked(onPlatform, other)));
+		Assert.Empty(near.Connections);
+		Assert.Equal(new[] { far }, onPlatform.ConnectedNodes);
+	}
+
+	[Fact]
+	public void ACrateMovesToTheNextNodeInThePushOnlyWhenThereIsOneAndNoActorStandsOnIt()
+	{
+		NodeView a = null, b = null, c = null, e = null;
+		PushableView crate = null, blocker = null;
+		BoxCollider pusher = null;
+		Scene(66, () =>
+		{
+			a = Node("A", 0f, 0f);
+			b = Node("B", 4f, 0f);
+			c = Node("C", 8f, 0f);
+			e = Node("E", 12f, 0f);
+			a.ConnectedNodes.Add(b);
+			b.ConnectedNodes.Add(c);
+			c.ConnectedNodes.Add(e);
+			PushableModel model = Model<PushableModel>(m => m.MoveFail = new AudioClip { name = "MoveFail" });
+			foreach (NodeView on in new[] { b, e })
+			{
+				var go = new GameObject("Crate_" + on.name);
+				go.transform.position = on.transform.position;
+				new GameObject("Body").transform.SetParent(go.transform);
+				PushableView view = go.AddComponent<PushableView>();
+				view.Model = model;
+				view.StartNode = on;
+				if (on == b) crate = view; else blocker = view;
+			}
+		});
+		foreach (NodeView n in new[] { a, b, c, e }) n.SetUpNodes();
+		var actors = new GameObject("ActorManager").AddComponent<ActorManager>();
+		ActorManager.Instance = actors;
+		actors.RegisterActor(crate);
+		actors.RegisterActor(blocker);
+		var probe = new GameObject("Pusher");
+		probe.SetActive(false);
+		probe.AddComponent<GrapplingNode>();
+		pusher = probe.AddComponent<BoxCollider>();
+		Func<float, float, INode> push = (x, z) =>
+		{
+			crate.transform.position = crate.CurrentPosition.MyTransform.position;
+			probe.transform.position = new Vector3(x, 0f, z);
+			crate.OnTriggerEnter(pusher);
+			return crate.CurrentPosition;
+		};
+
+		Assert.Same(c, push(2.9f, 0f));
+		Assert.Same(c, push(6.9f, 0f));
+		Assert.Same(c, push(8f, -1.1f));
+		Assert.Same(b, push(9.1f, 0f));
+	}
+}
