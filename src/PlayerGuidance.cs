@@ -124,6 +124,7 @@ public class PlayerGuidance : MonoBehaviour
                     {
                         currentGameOverCount = 1;
                     }
+                    lastGameOverTime = ownTimer;
                 }
 
                 // The modal is not opened on the death screen itself. It is deferred to the next
@@ -234,8 +235,8 @@ public class PlayerGuidance : MonoBehaviour
     {
         bool isEnterPortal = false;
         // Nodes left from the current position. With 10 nodes, position 8 and distance 3, two
-        // markers show and two are hidden.
-        int numberOfGuidanceElements = currentGuide.Path.Count - currentPosition;
+        // markers show and two are hidden. With no guide left, all are hidden.
+        int numberOfGuidanceElements = currentGuide != null ? currentGuide.Path.Count - currentPosition : 0;
         int markerDistance = GuidanceDistance + 1;
         if (numberOfGuidanceElements < GuidanceDistance + 1)
         {

@@ -74,7 +74,7 @@ public class LevelTests
 			"state: LOADING", "state: LOADED_CONFIRM", "scene loaded: 02_Level (Single)", "state: LEVELSTART_SCREEN", "state: LEVELSTART_SCREEN, scene: 02_Level");
 		var save = (PlayerProgressData)BinaryFileHelper.ReadFromFile(Path.Combine(dir, "SaveGameReformatZ_0.sg"));
 		Assert.Equal(2, save.Level);
-		Assert.Equal(12f, save.LevelInfo[0].NodePercentage);
+		Assert.Equal(7.69f, save.LevelInfo[0].NodePercentage, 2);
 		Assert.Equal(1, save.LevelInfo[0].FoundCheckpoints);
 		Assert.True(save.LevelInfo[0].LevelTime > 7f);
 		Assert.False(File.Exists(Path.Combine(dir, "levelProgress_1_0.sg")));

@@ -45,7 +45,7 @@ public class MoveTests
 
 		string second = StartProgram.FromMenu("click ContinueButton; wait 1; click LoadContinueButton; wait 1; state; texts", dir);
 		StartProgram.InOrder(second, "scene loaded: 01_Level", "state: GAME_SCREEN", "Discovered Node from Lode", "Fading out!",
-			"state: GAME_SCREEN, scene: 01_Level, node: Node_Checkpoint, camera: VCam_Alt", "PathPercent: 24%");
+			"state: GAME_SCREEN, scene: 01_Level, node: Node_Checkpoint, camera: VCam_Alt", "PathPercent: 15%");
 	}
 
 	[Fact]

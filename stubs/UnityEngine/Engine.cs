@@ -342,9 +342,11 @@ namespace UnityEngine
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
+				Time.InFixedStep = true;
 				ForEachLive("FixedUpdate", mb => mb.m_Started);
 				Physics.Step();
 				RunCoroutines(Phase.Fixed);
+				Time.InFixedStep = false;
 			}
 			ForEachLive("Update", mb => mb.m_Started);
 			RunInvokes();

@@ -6,7 +6,10 @@ namespace UnityEngine
 		public const float FrameStep = 1f / 60f;
 		static float s_TimeScale = 1f;
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
+		static float s_DeltaTime;
+		/// <summary>Inside FixedUpdate (and what the physics step runs) it is fixedDeltaTime, as in Unity.</summary>
+		public static float deltaTime { get { return InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
+		internal static bool InFixedStep;
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float smoothDeltaTime { get { return deltaTime; } }
@@ -29,8 +32,8 @@ namespace UnityEngine
 			frameCount++;
 			unscaledDeltaTime = FrameStep;
 			unscaledTime += FrameStep;
-			deltaTime = FrameStep * s_TimeScale;
-			time += deltaTime;
+			s_DeltaTime = FrameStep * s_TimeScale;
+			time += s_DeltaTime;
 		}
 
 		internal static void LevelLoaded() { s_LevelLoadTime = time; }
