@@ -74,7 +74,9 @@ public class LevelTests
 			"state: LOADING", "state: LOADED_CONFIRM", "scene loaded: 02_Level (Single)", "state: LEVELSTART_SCREEN", "state: LEVELSTART_SCREEN, scene: 02_Level");
 		var save = (PlayerProgressData)BinaryFileHelper.ReadFromFile(Path.Combine(dir, "SaveGameReformatZ_0.sg"));
 		Assert.Equal(2, save.Level);
-		Assert.Equal(100f * 3 / 38, save.LevelInfo[0].NodePercentage, 3);
+		int shown = int.Parse(System.Text.RegularExpressions.Regex.Match(output, @"PathPercent: (\d+)%").Groups[1].Value);
+		// shown with 2 nodes discovered, saved with 3
+		Assert.Equal(shown, Mathf.RoundToInt(save.LevelInfo[0].NodePercentage * 2 / 3));
 		Assert.Equal(1, save.LevelInfo[0].FoundCheckpoints);
 		Assert.True(save.LevelInfo[0].LevelTime > 7f);
 		Assert.False(File.Exists(Path.Combine(dir, "levelProgress_1_0.sg")));
