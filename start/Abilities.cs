@@ -14,7 +14,7 @@ using Type = Evdarel.AbilityModel.AbilityTypeEnum;
 
 static partial class Content
 {
-	public static CollectableModel TerminalAccessPickup, SecretPickup;
+	public static CollectableModel TerminalAccessPickup, KeycardPickup, SecretPickup;
 	/// <summary>Level 1's secret text (LevelModel.Secrets[0]); its first word is the secret pickup's.</summary>
 	public static SecretTextModel Level1Secret;
 	public static TerminalModel TerminalForward, TerminalBackwards, TerminalLoop;
@@ -34,12 +34,8 @@ static partial class Content
 			s.SecretWords = new[] { "SECRET_1_WORD_0", "SECRET_1_WORD_1", "SECRET_1_WORD_2" };
 		});
 		Levels[0].Secrets.Add(Level1Secret);
-		TerminalAccessPickup = Host.Asset<CollectableModel>("Collectable_TerminalAccess", c =>
-		{
-			c.CollectableType = CollectableModel.CollectableTypeEnum.ABILITY;
-			c.AbilityToCollect = Abilities[Type.TERMINAL_ACCESS];
-			c.CollectJumpEasing = Build.Linear();
-		});
+		TerminalAccessPickup = AbilityPickup("Collectable_TerminalAccess", Type.TERMINAL_ACCESS);
+		KeycardPickup = AbilityPickup("Collectable_Keycard", Type.KEYCARD);
 		SecretPickup = Host.Asset<CollectableModel>("Collectable_Secret_1", c =>
 		{
 			c.CollectableType = CollectableModel.CollectableTypeEnum.SECRET_INFO;
@@ -104,6 +100,17 @@ static partial class Content
 		Frames.OnFrame += WatchAbilities;
 		Program.Extra["touch"] = Touch;
 		Program.Extra["look"] = Look;
+	}
+
+	/// <summary>A pickup that gives the ability.</summary>
+	static CollectableModel AbilityPickup(string name, Type ability)
+	{
+		return Host.Asset<CollectableModel>(name, c =>
+		{
+			c.CollectableType = CollectableModel.CollectableTypeEnum.ABILITY;
+			c.AbilityToCollect = Abilities[ability];
+			c.CollectJumpEasing = Build.Linear();
+		});
 	}
 
 	static AudioClip Sound(string name, float length = 0.3f)

@@ -51,18 +51,16 @@ public class AbilityTests
 	}
 
 	[Fact]
-	public void AFoundSecretCountsInTheLevelStatsAndIsNotPlacedAgainWhenTheLevelLoads()
+	public void AFoundSecretCountsInTheLevelStatsAndTheJournalAndIsNotPlacedAgainAfterLeavingByThePauseMenu()
 	{
 		string dir = StartProgram.NewDataDir();
-		string first = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Step("down") + "click SecretCloseButton; wait 1; " + Step("up") + Step("left") + Step("left") + Step("down") + Step("down")
-			+ Step("down") + "swipe down; wait 4", dir);
-		StartProgram.InOrder(first, "collected: Collectable_Secret_1", "node: Node_Yard", "SAVED GAME!", "node: Node_Finish", "state: LOADED_CONFIRM");
-		Assert.Equal(new[] { 0 }, Saved(dir).LevelInfo[0].FoundSecretTexts);
-
-		string second = StartProgram.FromMenu("click LevelSelectButton; click Level_1; wait 1; texts; click DetailPlayButton; wait 1; click LoadContinueButton; wait 5.5; "
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToAbility + Step("down") + "click SecretCloseButton; wait 1; click PauseButton; click JournalTab_Secrets; texts; "
+			+ "click PauseMainMenuButton; click YesButton; wait 2; click LevelSelectButton; click Level_1; wait 1; texts; click DetailPlayButton; wait 1; click LoadContinueButton; wait 5.5; "
 			+ ToAbility + Step("down") + "state", dir);
-		StartProgram.InOrder(second, "DetailSecrets: 1 / 3", "scene loaded: 01_Level", "node: Node_Ability", "node: Node_Yard", "state: GAME_SCREEN, scene: 01_Level, node: Node_Yard");
-		Assert.DoesNotContain("collected: Collectable_Secret_1", second);
+		StartProgram.InOrder(output, "collected: Collectable_Secret_1", "node: Node_Yard", "state: PAUSE_SCREEN", "JournalSecretTitle: A note from the yard", "SAVED GAME!",
+			"state: CONFIRM_MAINMENU", "scene loaded: 00_START", "DetailSecrets: 1 / 3", "scene loaded: 01_Level", "node: Node_Yard", "state: GAME_SCREEN, scene: 01_Level, node: Node_Yard");
+		Assert.Equal(output.IndexOf("collected: Collectable_Secret_1"), output.LastIndexOf("collected: Collectable_Secret_1"));
+		Assert.Equal(new[] { 0 }, Saved(dir).LevelInfo[0].FoundSecretTexts);
 	}
 
 	[Fact]
@@ -117,6 +115,50 @@ public class AbilityTests
 		StartProgram.InOrder(output, "node: Node_Yard", "node: Node_CrateA", "crate: Crate_A at Node_Push", "state: GAME_SCREEN, scene: 01_Level, node: Node_CrateA",
 			"Crate_A at (16.0, 0.0, 4.0)", "sound: Crate_MoveFail", "node: Node_CrateA", "state: GAME_SCREEN, scene: 01_Level, node: Node_CrateA", "Crate_A at (16.0, 0.0, 4.0)");
 		Assert.DoesNotContain("node: Node_Push", output);
+	}
+
+	/// <summary>From level 1's start west to Node_CameraHall, and from there north to the door's front.</summary>
+	static readonly string ToCameraHall = Step("up") + Step("up") + Step("left") + Step("left") + Step("left") + Step("left"), ToDoorFront = ToCameraHall + Step("up") + Step("up") + Step("up");
+
+	/// <summary>The enemies command's lines of the enemies hacked, and of the one named.</summary>
+	static string[] Enemies(string output, string which) { return output.Split('\n').Where(l => which == "hacked" ? l.EndsWith(", hacked") : l.StartsWith(which + ": ")).ToArray(); }
+
+	[Fact]
+	public void AHackedSentinelCameraOrDroneStopsWalkingAndSeeingForItsTime()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToDoorFront + Use("HACK") + "touch Sentinel_Patrol; enemies; wait 1; enemies; " + Step("down") + Step("down") + Step("down")
+			+ Use("HACK") + "touch SecurityCamera; enemies; " + Step("down") + "state; " + Step("up") + Step("left") + Use("HACK") + "touch Drone; enemies; wait 1; enemies", Owning(Type.HACK));
+		StartProgram.InOrder(output, "node: Node_DoorFront", "marked: Sentinel_Patrol", "sound: HACK_Success", "node: Node_CameraHall", "marked: SecurityCamera", "sound: HACK_Success",
+			"state: GAME_SCREEN, scene: 01_Level, node: Node_CameraSight", "node: Node_DroneHall", "marked: Drone", "sound: HACK_Success");
+		string[] hacked = Enemies(output, "hacked");
+		Assert.Equal(new[] { "Sentinel_Patrol", "Sentinel_Patrol", "SecurityCamera", "Drone", "Drone" }, hacked.Select(l => l.Substring(0, l.IndexOf(':'))));
+		Assert.Equal((hacked[0], hacked[3]), (hacked[1], hacked[4]));
+		Assert.DoesNotContain("DIE_SCREEN", output);
+	}
+
+	[Fact]
+	public void ADistractedSentinelTurnsToThePointBeyondItStaysForItsTimeAndTurnsBack()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToDoorFront + "enemies; " + Use("DISTRACT") + "touch Sentinel_Courier; wait 1; enemies; wait 2.5; enemies; wait 1.5; enemies", Owning(Type.DISTRACT));
+		StartProgram.InOrder(output, "ability selected: ABILITY_DISTRACT", "marked: Sentinel_Courier", "sound: DISTRACT_Success", "ability unselected");
+		string[] courier = Enemies(output, "Sentinel_Courier");
+		Assert.Equal("Sentinel_Courier: at (-18.0, 0.0, 22.6) facing 180, node Courier_PostSouth", courier[0]);
+		Assert.Equal(courier[1], courier[2]);
+		// Touched at (-18, 21.6) from Node_DoorFront (-16, 20), it looks at (-20, 23.2), 309 degrees from north.
+		Assert.StartsWith("Sentinel_Courier: at (-18.0, 0.0, 21.6) facing 309", courier[1]);
+		Assert.Contains("facing 180", courier[3]);
+		Assert.NotEqual(courier[2].Substring(0, 40), courier[3].Substring(0, 40));
+	}
+
+	[Fact]
+	public void ThePickedUpKeycardShowsOnTheWheelAndOpensTheDoor()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + "click AbilityButton; click Ability_KEYCARD; click AbilityCloseButton; " + Step("up") + Step("up") + Step("left") + Step("left") + Step("down")
+			+ "texts; click PickupContinueButton; wait 1; click AbilityButton; click Ability_KEYCARD; click AbilityCloseButton; " + Step("up") + Step("left") + Step("left") + Step("up") + Step("up") + Step("up") + Step("up") + "state");
+		StartProgram.InOrder(output, "error: no active, interactable button named 'Ability_KEYCARD'", "collected: Collectable_Keycard", "state: PICKUPINFO_SCREEN",
+			"PickupDescription: Opens the doors that ask for it.", "state: ABILITY_SCREEN", "node: Node_DoorFront", "node: Node_DoorBack", "state: GAME_SCREEN, scene: 01_Level, node: Node_DoorBack");
+		Assert.Single(output.Split('\n'), l => l.StartsWith("error:"));
+		Assert.DoesNotContain("DIE_SCREEN", output);
 	}
 
 	// ---- the rules under them, in-process
@@ -278,5 +320,39 @@ public class AbilityTests
 		Assert.Same(c, push(6.9f, 0f));
 		Assert.Same(c, push(8f, -1.1f));
 		Assert.Same(b, push(9.1f, 0f));
+	}
+
+	[Fact]
+	public void OnlyOneActorStaysHackedTheLastOneMarkedAndHacked()
+	{
+		var actors = new PushableView[3];
+		Scene(67, () =>
+		{
+			PushableModel model = Model<PushableModel>(m => { });
+			for (int i = 0; i < actors.Length; i++)
+			{
+				actors[i] = new GameObject("Actor" + i).AddComponent<PushableView>();
+				actors[i].Model = model;
+				actors[i].StartNode = Node("Node" + i, 4f * i, 0f);
+			}
+		});
+		ActorManager.Instance = new GameObject("ActorManager").AddComponent<ActorManager>();
+		Host.RegisterResource("UIWorldMarker", new GameObject("Marker"));
+		foreach (PushableView a in actors) a.Start();
+		actors[0].ShowMarker(Color.green);
+		actors[1].ShowMarker(Color.green);
+		var probe = new GameObject("Player");
+		probe.SetActive(false);
+		PlayerView player = probe.AddComponent<PlayerView>();
+		AbilityModel hack = Host.Asset<AbilityModel>("AbilityModel_HACK", a => a.MyAbility = Type.HACK);
+		Func<int, bool> use = i => player.UseAbility(actors[i], hack, false);
+		Func<bool[]> hacked = () => actors.Select(a => a.IsHacked).ToArray();
+
+		Assert.True(use(0));
+		Assert.Equal(new[] { true, false, false }, hacked());
+		Assert.True(use(1));
+		Assert.Equal(new[] { false, true, false }, hacked());
+		Assert.False(use(2));
+		Assert.Equal(new[] { false, true, false }, hacked());
 	}
 }

@@ -256,6 +256,11 @@ namespace Evdarel
                     }
                     break;
                 }
+                case AbilityModel.AbilityTypeEnum.DISTRACT:
+                {
+                    vizType = RangeDetector.RangeVizTypeEnum.DISTRACT;
+                    break;
+                }
             }
 
             if (Ability.IsPlayerAbility)

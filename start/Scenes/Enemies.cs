@@ -1,10 +1,10 @@
-// Level 1's enemy branch, west of Node_EnemyGate, and the canvases of death and guidance. The player's nodes lie on
-// the grid (x west, z north): the checkpoint Node_EnemyCheckpoint (-8,8), Node_SentinelHall (-12,8) with north of it
-// the hide node Node_SentinelHide (-12,12) (hiding from the step onto it) and Node_SentinelSight (-12,16); west of the
-// hall Node_CameraHall (-16,8) with north of it Node_SentinelSide (-16,12), Node_DoorApproach (-16,16), Node_DoorFront
-// (-16,20) and through the door Node_DoorBack (-16,24), and south Node_CameraSight (-16,4); then Node_DroneHall (-20,8)
-// with Node_DroneScan (-20,4), Node_DockHall (-24,8) with Node_DroneDock (-24,4). The actors walk nodes of their own,
-// out of the player's reach.
+// Level 1's enemy branch, west of Node_EnemyGate, and the canvases of death and guidance. The player's nodes lie on the
+// grid (x west, z north): the checkpoint Node_EnemyCheckpoint (-8,8) with south of it Node_Keycard (-8,4) and its
+// keycard pickup, Node_SentinelHall (-12,8) with north of it the hide node Node_SentinelHide (-12,12) (hiding from the
+// step onto it) and Node_SentinelSight (-12,16); west of the hall Node_CameraHall (-16,8) with north of it
+// Node_SentinelSide (-16,12), Node_DoorApproach (-16,16), Node_DoorFront (-16,20) and through the door Node_DoorBack
+// (-16,24), and south Node_CameraSight (-16,4); then Node_DroneHall (-20,8) with Node_DroneScan (-20,4), Node_DockHall
+// (-24,8) with Node_DroneDock (-24,4). The actors walk nodes of their own, out of the player's reach.
 using System.Collections.Generic;
 using Evdarel;
 using UnityEngine;
@@ -26,6 +26,7 @@ static partial class Scenes
 		NodeView checkpoint = l.Add("Node_EnemyCheckpoint", l.EnemyGate, Level.West);
 		checkpoint.gameObject.Add<CameraChangeNodeEffect>(e => e.NewCamera = l.GameCamera);
 		checkpoint.gameObject.Add<CheckPointNodeEffect>();
+		Pickup(l, "Pickup_Keycard", l.Add("Node_Keycard", checkpoint, Level.South), Content.KeycardPickup);
 		NodeView hall = l.Add("Node_SentinelHall", checkpoint, Level.West);
 		NodeView hide = l.Add("Node_SentinelHide", hall, Level.North);
 		hide.gameObject.Add<HideNodeEffect>(e => e.NeedsArrivalToEnable = false);
@@ -59,11 +60,11 @@ static partial class Scenes
 		});
 	}
 
-	/// <summary>Two nodes of an actor's own (unreachable, unconnected), as its ping-pong path.</summary>
+	/// <summary>Two nodes of an actor's own (unreachable, unconnected, out of the nodes' layer that a tap hits), as its ping-pong path.</summary>
 	static NodeView[] ActorPath(Level l, string first, Vector3 a, string second, Vector3 b)
 	{
 		NodeView[] path = { l.Node(first, a), l.Node(second, b) };
-		foreach (NodeView n in path) n.isUnreachable = true;
+		foreach (NodeView n in path) { n.isUnreachable = true; n.gameObject.layer = 0; }
 		return path;
 	}
 

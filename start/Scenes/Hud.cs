@@ -24,6 +24,9 @@ static partial class Scenes
 		Build.Text(pause, "PauseTitle", "LEVEL_PAUSED", true);
 		Build.Button(pause, "ResumeButton", UI.Resume, "LEVEL_RESUME");
 		Build.Button(pause, "PauseOptionsButton", UI.GoToOptions, "00_OPTIONS");
-		Build.Button(pause, "PauseMainMenuButton", UI.GoToMainMenu, "00_TITLE").gameObject.Add<ButtonInteractableController>(b => b.AllowInIntro = true);
+		// Leaving the level by the main menu button first saves its stats (found secrets, checkpoints, hints).
+		Button mainMenu = Build.Button(pause, "PauseMainMenuButton", UI.SaveLevelStats, "00_TITLE");
+		mainMenu.onClick.AddPersistentListener(UI.GoToMainMenu);
+		mainMenu.gameObject.Add<ButtonInteractableController>(b => b.AllowInIntro = true);
 	}
 }
