@@ -117,8 +117,8 @@ public class AbilityTests
 		Assert.DoesNotContain("node: Node_Push", output);
 	}
 
-	/// <summary>From level 1's start west to Node_CameraHall, and from there north to the door's front.</summary>
-	static readonly string ToCameraHall = Step("up") + Step("up") + Step("left") + Step("left") + Step("left") + Step("left"), ToDoorFront = ToCameraHall + Step("up") + Step("up") + Step("up");
+	/// <summary>From level 1's start west through the enemy branch to Node_CameraHall, then north to Node_DoorFront.</summary>
+	static readonly string ToDoorFront = Step("up") + Step("up") + Step("left") + Step("left") + Step("left") + Step("left") + Step("up") + Step("up") + Step("up");
 
 	/// <summary>The enemies command's lines of the enemies hacked, and of the one named.</summary>
 	static string[] Enemies(string output, string which) { return output.Split('\n').Where(l => which == "hacked" ? l.EndsWith(", hacked") : l.StartsWith(which + ": ")).ToArray(); }
@@ -323,7 +323,7 @@ public class AbilityTests
 	}
 
 	[Fact]
-	public void OnlyOneActorStaysHackedTheLastOneMarkedAndHacked()
+	public void OnlyOneActorStaysHackedAtATimeAndAnUnmarkedOneIsNotHacked()
 	{
 		var actors = new PushableView[3];
 		Scene(67, () =>
