@@ -55,6 +55,9 @@ static partial class Content
 			t.CanBeUsed = true;
 			t.TerminalActivateSound = activate;
 			t.ActivationParticleSystem = particles;
+			t.VizLineMat = Build.Mat("TerminalLine");
+			t.VizLineColor = Color.cyan;
+			t.BuildMoveEasing = Build.Linear();
 		});
 		TerminalForward = Terminal(TerminalModel.DirectionEnum.FORWARD);
 		TerminalBackwards = Terminal(TerminalModel.DirectionEnum.BACKWARDS);
@@ -153,9 +156,10 @@ static partial class Content
 	static AbilityModel shownAbility;
 	static readonly HashSet<string> shownFlags = new HashSet<string>();
 	static bool rangeShown, hookFlying;
+	static readonly HashSet<LineRenderer> lines = new HashSet<LineRenderer>();
 
 	/// <summary>Prints each change of the world markers, the selected ability, the range sphere, the player's ability
-	/// state (running, camouflaged, underground), the grappling hook, the wheel's error flashes and the sounds of
+	/// state (running, camouflaged, underground), the grappling hook, the terminals' lines to what they drive, the wheel's error flashes and the sounds of
 	/// abilities, terminals, warps and crates.</summary>
 	static void WatchAbilities()
 	{
@@ -201,6 +205,9 @@ static partial class Content
 				if (on) shownFlags.Add(flag); else shownFlags.Remove(flag);
 				Console.WriteLine("player: " + (on ? "" : "no longer ") + flag);
 			}
+		foreach (LineRenderer line in UnityEngine.Object.FindObjectsOfType<LineRenderer>().Where(l => l.name == "TerminalLineViz"))
+			if (lines.Add(line)) Console.WriteLine("terminal line: " + line.transform.parent.name);
+		lines.RemoveWhere(l => l == null);
 		bool hook = UnityEngine.Object.FindObjectOfType<GrapplingHook>() != null;
 		if (hook != hookFlying)
 		{

@@ -72,7 +72,7 @@ public class AbilityTests
 			+ "click Ability_TERMINAL_ACCESS; wait 1; state; click AbilityButton; click Ability_WARP; state; wait 1; state",
 			Owning(Type.TERMINAL_ACCESS, Type.WARP));
 		StartProgram.InOrder(output, "node: Node_GapNear", "state: ABILITY_SCREEN", "state: ABILITY_SCREEN, scene: 01_Level, node: Node_GapNear", "SWIPE NOT ALLOWED",
-			"error: no active, interactable button named 'Ability_RUN'", "state: GAME_SCREEN", "marked: Terminal_Lift", "ability selected: ABILITY_TERMINAL_ACCESS", "range shown",
+			"error: no active, interactable button named 'Ability_RUN'", "state: GAME_SCREEN", "marked: Terminal_Lift", "ability selected: ABILITY_TERMINAL_ACCESS", "range shown", "terminal line: Terminal_Lift",
 			"state: GAME_SCREEN, scene: 01_Level, node: Node_GapNear", "state: ABILITY_SCREEN", "sound: WARP_Fail", "flash: Ability_WARP",
 			"state: ABILITY_SCREEN, scene: 01_Level, node: Node_GapNear", "state: GAME_SCREEN, scene: 01_Level, node: Node_GapNear");
 		Assert.DoesNotContain("marked: Terminal_Archive", output);

@@ -177,6 +177,24 @@ namespace Evdarel
             }
 
             base.ShowMarker(col);
+
+            // A line from the terminal to each object it drives, once per marking, torn down again
+            // in HideMarker.
+            if (TerminalViz.Count > 0)
+                return;
+
+            var driven = new List<Component>();
+            driven.AddRange(ControllingMovable);
+            driven.AddRange(ControllingRotatable);
+            foreach (var target in driven)
+            {
+                if (target == null)
+                    continue;
+
+                var viz = gameObject.AddComponent<TerminalVisualizer>();
+                viz.SetUp(transform.position, target.transform.position, runtimeModel.VizLineHeight, this);
+                TerminalViz.Add(viz);
+            }
         }
 
         public override void HideMarker()

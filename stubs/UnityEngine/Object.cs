@@ -202,6 +202,7 @@ namespace UnityEngine
 		static object DefaultFor(Type t, int depth)
 		{
 			if (t == typeof(string)) return "";
+			if (t == typeof(AnimationCurve) || t == typeof(Gradient)) return Activator.CreateInstance(t);
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
 			if (typeof(Events.UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract) return Activator.CreateInstance(t);
