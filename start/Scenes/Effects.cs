@@ -144,7 +144,7 @@ static partial class Scenes
 
 		GameObject hologram = Build.Go("Hologram", Build.Go("HologramAnchor", props).transform);
 		Build.Go("HologramVisual", hologram.transform).SetActive(false);
-		hologram.Add<HologramActivator>();
+		hologram.Add<HologramActivator>(h => h.MyDialogues = new System.Collections.Generic.List<DialogueView> { Content.RadioDialogue });
 
 		GameObject wall = Build.Go("DistanceFadeWall", props, new Vector3(0f, 0f, 5f));
 		Build.Go("WallMesh", wall.transform).Add<MeshRenderer>(r => r.sharedMaterial = new Material(Shader.Find("Custom/DistanceAlpha")) { name = "DistanceWall" });
