@@ -44,7 +44,7 @@ static partial class Content
 		});
 
 		AudioClip activate = Sound("Terminal_Activate");
-		GameObject particles = Prefab("TerminalPFX", p => Build.Go("Particles", p.transform).Add<ParticleSystem>());
+		GameObject particles = Build.Prefab("TerminalPFX", p => Build.Go("Particles", p).Add<ParticleSystem>());
 		TerminalModel Terminal(TerminalModel.DirectionEnum direction) => Actor<TerminalModel>("TerminalModel_" + direction, t =>
 		{
 			t.Direction = direction;
@@ -79,7 +79,7 @@ static partial class Content
 			m.MoveFail = Sound("Crate_MoveFail");
 		});
 
-		PlayerModel.ReplacementHologram = Prefab("Hologram", h => h.Add<MeshRenderer>(r => r.material = Build.Mat("Hologram")));
+		PlayerModel.ReplacementHologram = Build.Prefab("Hologram", h => h.gameObject.Add<MeshRenderer>(r => r.material = Build.Mat("Hologram")));
 		PlayerModel.UndergroundOffset = new Vector3(0f, -2f, 0f);
 		PlayerModel.TransitionToUndergroundDuration = 1f;
 		PlayerModel.EnterQTransport = Sound("Warp_Enter");
@@ -90,15 +90,15 @@ static partial class Content
 		Host.RegisterResource("UIWorldMarker", Marker("UIWorldMarker"));
 		Host.RegisterResource("UIWorldMarkerGrapplingNodes", Marker("UIWorldMarkerGrapplingNodes"));
 		Host.RegisterResource("AbilityEffectCanvas", PlayerModel.EffectCanvas);
-		Host.RegisterResource("GrapplingHook", Prefab("GrapplingHook", h => h.Add<GrapplingHook>()));
-		Host.RegisterResource("AbilityCollectableContainer", Prefab("AbilityCollectableContainer", c =>
+		Host.RegisterResource("GrapplingHook", Build.Prefab("GrapplingHook", h => h.gameObject.Add<GrapplingHook>()));
+		Host.RegisterResource("AbilityCollectableContainer", Build.Prefab("AbilityCollectableContainer", c =>
 		{
-			Build.Go("Base", c.transform).Add<MeshRenderer>(r => r.material = Build.Mat("CollectableBase"));
-			foreach (string icon in new[] { "IconFront", "IconBack" }) Build.Go(icon, c.transform).Add<SpriteRenderer>(s => s.sprite = Build.BlankSprite);
+			Build.Go("Base", c).Add<MeshRenderer>(r => r.material = Build.Mat("CollectableBase"));
+			foreach (string icon in new[] { "IconFront", "IconBack" }) Build.Go(icon, c).Add<SpriteRenderer>(s => s.sprite = Build.BlankSprite);
 		}));
 		var warp = new RuntimeAnimatorController { name = "TransportEntrance" }.AddState("Closed");
 		warp.AddParameter("isOpen", AnimatorControllerParameterType.Bool);
-		Host.RegisterResource("Actor_Transport_Entrance", Prefab("Actor_Transport_Entrance", t => t.Add<Animator>(a => a.runtimeAnimatorController = warp)));
+		Host.RegisterResource("Actor_Transport_Entrance", Build.Prefab("Actor_Transport_Entrance", t => t.gameObject.Add<Animator>(a => a.runtimeAnimatorController = warp)));
 
 		Frames.OnFrame += WatchAbilities;
 		Program.Extra["touch"] = Touch;
@@ -123,21 +123,13 @@ static partial class Content
 		return clip;
 	}
 
-	/// <summary>A prefab made of a root object that the given code fills.</summary>
-	static GameObject Prefab(string name, Action<GameObject> fill)
-	{
-		GameObject go = null;
-		Host.Build(() => { go = Build.Go(name); fill(go); Host.MakePrefab(go); });
-		return go;
-	}
-
 	/// <summary>A world marker: the sprite that ShowMarker tints, and the image that fills as it appears.</summary>
 	static GameObject Marker(string name)
 	{
-		return Prefab(name, m =>
+		return Build.Prefab(name, m =>
 		{
-			Build.Go("MarkerSprite", m.transform).Add<SpriteRenderer>(s => s.sprite = Build.BlankSprite);
-			m.Add<UIWorldMarker>(w => w.MyImage = Build.Image(Build.Ui("MarkerFill", m.transform), "MarkerFillImage"));
+			Build.Go("MarkerSprite", m).Add<SpriteRenderer>(s => s.sprite = Build.BlankSprite);
+			m.gameObject.Add<UIWorldMarker>(w => w.MyImage = Build.Image(Build.Ui("MarkerFill", m), "MarkerFillImage"));
 		});
 	}
 

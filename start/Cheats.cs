@@ -1,7 +1,6 @@
 // The developer tools' inputs and prints: a two-finger pinch, a drag on a free camera stick, and what the cheat pad
 // blinks.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Cinemachine;
@@ -66,7 +65,6 @@ static partial class Content
 		Console.WriteLine("stick " + name + ": camera at " + cam.position + " turned " + cam.eulerAngles);
 	}
 
-	static readonly HashSet<object> lit = new System.Collections.Generic.HashSet<object>();
 
 	/// <summary>Prints each cell of the cheat pad as it lights up and the cheat's name when the pad shows it.</summary>
 	static void WatchPad()
@@ -74,13 +72,7 @@ static partial class Content
 		BlinkController pad = DebugManager.Instance != null ? DebugManager.Instance.CheatVisualController : null;
 		if (pad == null) return;
 		foreach (DisplayMapping cell in pad.mapping)
-			Edge(cell, cell.Visual.color.a >= 1f, "pad: " + cell.mapping);
-		Edge(pad.TextDisplay, pad.TextDisplay.enabled, "pad shows: " + pad.TextDisplay.text);
-	}
-
-	static void Edge(object what, bool on, string line)
-	{
-		if (on && lit.Add(what)) Console.WriteLine(line);
-		else if (!on) lit.Remove(what);
+			Frames.Watch(cell, cell.Visual.color.a >= 1f ? "lit" : null, () => "pad: " + cell.mapping);
+		Frames.Watch(pad.TextDisplay, pad.TextDisplay.enabled ? "shown" : null, () => "pad shows: " + pad.TextDisplay.text);
 	}
 }

@@ -13,12 +13,7 @@ static partial class Content
 
 	static partial void CreateEffects()
 	{
-		Host.Build(() =>
-		{
-			NodeVizPrefab = Build.Go("NodeViz");
-			Scenes.Sprite(NodeVizPrefab.transform, "NodeVizSprite");
-			Host.MakePrefab(NodeVizPrefab);
-		});
+		NodeVizPrefab = Build.Prefab("NodeViz", v => Scenes.Sprite(v, "NodeVizSprite"));
 		Host.RegisterScene(Flashback.BuildIndex, Flashback.Name, Flashback.BuildScene);
 
 		Program.Extra["tilt"] = cmd =>

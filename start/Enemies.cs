@@ -56,15 +56,13 @@ static partial class Content
 		});
 		GameOverStories = Enumerable.Range(1, 3).Select(i => Host.Asset<StoryView>("Story_GameOver_" + i)).ToArray();
 
-		Host.Build(() =>
+		GuidanceStep = Build.Prefab("GuidanceStep", step =>
 		{
-			GuidanceStep = Build.Go("GuidanceStep");
-			Build.Go("StepMarker", GuidanceStep.transform).Add<MeshRenderer>(r => r.material = Build.Mat("GuidanceMarker"));
-			Build.Go("StepLine", GuidanceStep.transform).Add<LineRenderer>(r => r.material = Build.Mat("GuidanceLine"));
-			Transform icons = Build.Go("StepIcons", GuidanceStep.transform).transform;
+			Build.Go("StepMarker", step).Add<MeshRenderer>(r => r.material = Build.Mat("GuidanceMarker"));
+			Build.Go("StepLine", step).Add<LineRenderer>(r => r.material = Build.Mat("GuidanceLine"));
+			Transform icons = Build.Go("StepIcons", step).transform;
 			foreach (string icon in new[] { "Hack", "Camouflage", "Terminal", "Warp", "GrapplingHook", "TrueInformation" })
 				Build.Go(icon + "Icon", icons).SetActive(false);
-			Host.MakePrefab(GuidanceStep);
 		});
 
 		GameController.OnGameStateChanged += s =>

@@ -48,14 +48,12 @@ static partial class Content
 			m.RayCastMask = 1 << Scenes.NodeLayer | 1 << 10;
 			m.EffectCanvas = EffectCanvas();
 		});
-		Host.Build(() =>
+		Host.RegisterResource("RangeViz", Build.Prefab("RangeViz", range =>
 		{
-			GameObject range = Build.Go("RangeViz");
-			range.Add<MeshRenderer>(r => r.material = Build.Mat("RangeViz"));
-			range.Add<SphereCollider>(c => c.isTrigger = true);
-			range.Add<RangeDetector>();
-			Host.RegisterResource("RangeViz", range);
-		});
+			range.gameObject.Add<MeshRenderer>(r => r.material = Build.Mat("RangeViz"));
+			range.gameObject.Add<SphereCollider>(c => c.isTrigger = true);
+			range.gameObject.Add<RangeDetector>();
+		}));
 
 		Mixer.SetFloat("lowPassCutOff", 22000f);
 		Mixer.SetFloat("lowPassResonance", 1f);
@@ -73,15 +71,11 @@ static partial class Content
 	/// <summary>The timer canvas over an actor (ActorView reads the fill image at child 1, child 0).</summary>
 	static GameObject EffectCanvas()
 	{
-		GameObject canvas = null;
-		Host.Build(() =>
+		return Build.Prefab("EffectCanvas", canvas =>
 		{
-			canvas = Build.Go("EffectCanvas");
-			Build.Ui("Frame", canvas.transform);
-			Build.Image(Build.Ui("Timer", canvas.transform), "TimerFill");
-			Host.MakePrefab(canvas);
+			Build.Ui("Frame", canvas);
+			Build.Image(Build.Ui("Timer", canvas), "TimerFill");
 		});
-		return canvas;
 	}
 
 	static float shownProgress = -1f, shownCutoff = -1f;

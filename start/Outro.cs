@@ -16,13 +16,8 @@ static partial class Content
 	static partial void CreateOutro()
 	{
 		EndStory = Host.Asset<StoryView>("Story_End");
-		GameObject particles = null;
-		Host.Build(() =>
-		{
-			particles = Build.Go("TerminalActivation");
-			Build.Go("Sparks", particles.transform).Add<ParticleSystem>(p => { p.settings.playOnAwake = false; p.settings.loop = false; });
-			Host.MakePrefab(particles);
-		});
+		GameObject particles = Build.Prefab("TerminalActivation", t =>
+			Build.Go("Sparks", t).Add<ParticleSystem>(p => { p.settings.playOnAwake = false; p.settings.loop = false; }));
 		EndTerminalModel = Host.Asset<TerminalModel>("TerminalModel_End", m =>
 		{
 			m.CanBeUsed = true;
@@ -42,23 +37,14 @@ static partial class Content
 	public static readonly List<Animator> BillboardAnimators = new List<Animator>();
 	public static DataCenterController DataCenter;
 	public static readonly Color DataCenterGlow = new Color(0.2f, 0.6f, 1f, 1f);
-	static readonly Dictionary<object, string> shown = new Dictionary<object, string>();
 
 	static void WatchOutro()
 	{
-		foreach (GameObject go in EndObjects.Where(g => g != null)) Show(go, go.activeSelf ? "enabled: " + go.name : null);
-		foreach (Animator a in BillboardAnimators.Where(a => a != null)) Show(a, a.CurrentState != null ? "billboard animation: " + a.CurrentState : null);
+		foreach (GameObject go in EndObjects.Where(g => g != null)) Frames.Watch(go, go.activeSelf ? "enabled: " + go.name : null);
+		foreach (Animator a in BillboardAnimators.Where(a => a != null)) Frames.Watch(a, a.CurrentState != null ? "billboard animation: " + a.CurrentState : null);
 		if (DataCenter == null) return;
 		Color c = DataCenter.MainDataCenters[0].materials[0].GetColor("_EmissionColor");
-		Show(DataCenter, c == DataCenter.OffColor ? "data centre lights: off" : c.b > DataCenterGlow.b ? "data centre lights: pulse" : null);
-		Show(DataCenter.StartParticles, DataCenter.StartParticles[0].isPlaying ? "data centre: sparks" : null);
-	}
-
-	/// <summary>Prints a line for a watched thing when it differs from the last one printed for it.</summary>
-	static void Show(object key, string line)
-	{
-		shown.TryGetValue(key, out string last);
-		if (line != null && line != last) Console.WriteLine(line);
-		shown[key] = line;
+		Frames.Watch(DataCenter, c == DataCenter.OffColor ? "data centre lights: off" : c.b > DataCenterGlow.b ? "data centre lights: pulse" : null);
+		Frames.Watch(DataCenter.StartParticles, DataCenter.StartParticles[0].isPlaying ? "data centre: sparks" : null);
 	}
 }

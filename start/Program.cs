@@ -123,6 +123,23 @@ static class Frames
 	}
 
 	public static void Run(float seconds) { Step(Mathf.CeilToInt(seconds / Time.FrameStep - 1e-3f)); }
+
+	static readonly System.Collections.Generic.Dictionary<object, string> watched = new System.Collections.Generic.Dictionary<object, string>();
+
+	/// <summary>Prints the line when what a watched thing shows changes to something (null: nothing to show).</summary>
+	public static void Watch(object key, string value, Func<string> line)
+	{
+		watched.TryGetValue(key, out string old);
+		if (old == value) return;
+		watched[key] = value;
+		if (value != null) Console.WriteLine(line());
+	}
+
+	/// <summary>Prints the line when it differs from the watched thing's last one (null: nothing to show).</summary>
+	public static void Watch(object key, string line) { Watch(key, line, () => line); }
+
+	/// <summary>A watched thing's value as last seen.</summary>
+	public static string Watched(object key) { watched.TryGetValue(key, out string value); return value; }
 }
 
 /// <summary>One-finger touches, frame by frame, as the device reports them.</summary>

@@ -117,33 +117,22 @@ static partial class Content
 		Frames.Step(1);
 	}
 
-	static readonly Dictionary<object, string> watched = new Dictionary<object, string>();
-
-	/// <summary>Prints the line when what a watched thing shows changes to something (null: nothing to show).</summary>
-	static void Watch(object key, string value, Func<string> line)
-	{
-		watched.TryGetValue(key, out string old);
-		if (old == value) return;
-		watched[key] = value;
-		if (value != null) Console.WriteLine(line());
-	}
-
 	static void WatchStory()
 	{
 		foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
-			Watch(a, a.isPlaying && a.clip != null && a.clip.name.StartsWith("Voice_") ? a.clip.name : null, () => "voice: " + a.clip.name + " (" + a.clip.length + " s)");
+			Frames.Watch(a, a.isPlaying && a.clip != null && a.clip.name.StartsWith("Voice_") ? a.clip.name : null, () => "voice: " + a.clip.name + " (" + a.clip.length + " s)");
 		StoryController story = Scenes.Story;
 		if (story == null) return;
-		Watch(story, story.GetComponent<UICanvas>().IsVisible && story.AvatarA.sprite != null ? story.AvatarA.sprite.name : null, () => "story portrait: " + story.AvatarA.sprite.name);
+		Frames.Watch(story, story.GetComponent<UICanvas>().IsVisible && story.AvatarA.sprite != null ? story.AvatarA.sprite.name : null, () => "story portrait: " + story.AvatarA.sprite.name);
 		Image image = Scenes.Dialogue.MainImage;
-		Watch(image, Scenes.Dialogue.GetComponent<UICanvas>().IsVisible ? image.sprite.name : null, () => "dialogue image: " + image.sprite.name);
+		Frames.Watch(image, Scenes.Dialogue.GetComponent<UICanvas>().IsVisible ? image.sprite.name : null, () => "dialogue image: " + image.sprite.name);
 		foreach (TouchSwipeTutorial t in TouchSwipeTutorial.All)
 		{
 			float scale = t.Touch.transform.localScale.x;
-			watched.TryGetValue(t, out string touch);
-			Watch(t, scale >= 2f ? "presses" : scale <= 0f && touch == "presses" ? "lifts" : touch, () => "swipe hand: " + watched[t] + " at " + t.Hand.anchoredPosition);
+			string touch = Frames.Watched(t);
+			Frames.Watch(t, scale >= 2f ? "presses" : scale <= 0f && touch == "presses" ? "lifts" : touch, () => "swipe hand: " + Frames.Watched(t) + " at " + t.Hand.anchoredPosition);
 		}
 		foreach (LogEntity e in UnityEngine.Object.FindObjectsOfType<LogEntity>())
-			Watch(e, e.IsOpen ? "open" : null, () => "journal entry opens: " + e.transform.GetChild(1).GetComponent<Text>().text);
+			Frames.Watch(e, e.IsOpen ? "open" : null, () => "journal entry opens: " + e.transform.GetChild(1).GetComponent<Text>().text);
 	}
 }

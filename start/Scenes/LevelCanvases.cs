@@ -129,8 +129,6 @@ static partial class Scenes
 	/// <summary>The ability icon the detail modal instantiates: its image is child 0.</summary>
 	static GameObject IconPrefab()
 	{
-		RectTransform icon = Build.Ui("AbilityIcon", null);
-		Build.Image(icon, "AbilityIconImage");
-		return Host.MakePrefab(icon.gameObject);
+		return Build.Prefab("AbilityIcon", icon => Build.Image(icon, "AbilityIconImage"), ui: true);
 	}
 }

@@ -69,7 +69,7 @@ static partial class Scenes
 		RectTransform announcer = Build.Ui("Announcements", FadeCanvas("Canvas_Announcer", State.GAME_SCREEN).Panel());
 		announcer.gameObject.Add<GridLayoutGroup>(g => g.cellSize = new Vector2(800f, 80f));
 		// An announcement: its background and text; it goes under the announcer, whose grid gives its size.
-		announcer.gameObject.Add<InGameAnnouncer>(a => { a.Container = announcer; a.AnnouncementPrefab = Prefab("Announcement", e => { e.gameObject.Add<Image>(i => i.sprite = Build.BlankSprite); Build.Text(e, "AnnouncementText", ""); }); });
+		announcer.gameObject.Add<InGameAnnouncer>(a => { a.Container = announcer; a.AnnouncementPrefab = Build.Prefab("Announcement", e => { e.gameObject.Add<Image>(i => i.sprite = Build.BlankSprite); Build.Text(e, "AnnouncementText", ""); }, ui: true); });
 
 		UICanvas markers = FadeCanvas("Canvas_HintMarker", State.GAME_SCREEN, State.ABILITY_SCREEN);
 		markers.gameObject.Add<HintMarkerCanvas>(h => h.Container = (RectTransform)markers.Panel());
@@ -83,19 +83,6 @@ static partial class Scenes
 		canvas.ShowTransition = Build.Fade();
 		canvas.HideTransition = Build.Fade();
 		return canvas;
-	}
-
-	/// <summary>A prefab (out of every scene): a root UI object of that name, its children made by fill.</summary>
-	static GameObject Prefab(string name, System.Action<Transform> fill)
-	{
-		GameObject prefab = null;
-		Host.Build(() =>
-		{
-			prefab = Build.Ui(name, null).gameObject;
-			fill(prefab.transform);
-			Host.MakePrefab(prefab);
-		});
-		return prefab;
 	}
 
 	/// <summary>The story screen (text typed out, portraits, option buttons) and its controls: Next goes on in the
@@ -112,12 +99,12 @@ static partial class Scenes
 			s.AvatarA = Build.Image(p, "StoryPortrait");
 			s.AvatarB = Build.Image(p, "StoryPlayerPortrait");
 			s.ButtonHolder = Build.Ui("StoryOptions", p);
-			s.OptionPrefab = Prefab("StoryOption", o =>
+			s.OptionPrefab = Build.Prefab("StoryOption", o =>
 			{
 				o.gameObject.Add<Image>(i => i.sprite = Build.BlankSprite);
 				o.gameObject.Add<Button>();
 				Build.Text(o, "StoryOptionLabel", "");
-			});
+			}, ui: true);
 			s.Characters = Content.Portraits;
 			s.StoryGUIControls = controls;
 		});
@@ -159,25 +146,25 @@ static partial class Scenes
 			c.HintsInfoPanel = Build.Ui("JournalHintList", content[3]);
 			c.StoryController = Story;
 			// A story or hint: its text, the portrait at child 0/0/0.
-			c.ConversationPrefab = Prefab("JournalEntry", e =>
+			c.ConversationPrefab = Build.Prefab("JournalEntry", e =>
 			{
 				e.gameObject.Add<Text>(t => t.fontSize = 32);
 				Build.Image(Build.Ui("Mask", Build.Ui("Frame", e)), "JournalPortrait");
-			});
+			}, ui: true);
 			// An ability: its icon and name, tapped for its description.
-			c.ItemPrefab = Prefab("JournalItem", e =>
+			c.ItemPrefab = Build.Prefab("JournalItem", e =>
 			{
 				e.gameObject.Add<Button>();
 				Build.Image(e, "JournalItemIcon");
 				Build.Text(e, "JournalItemName", "");
-			});
+			}, ui: true);
 			// A secret: its text with blanks and its title, tapped for the secret screen.
-			c.SecretTextPrefab = Prefab("JournalSecret", e =>
+			c.SecretTextPrefab = Build.Prefab("JournalSecret", e =>
 			{
 				e.gameObject.Add<Text>(t => t.fontSize = 32);
 				e.gameObject.Add<Button>();
 				Build.Text(e, "JournalSecretTitle", "");
-			});
+			}, ui: true);
 		});
 
 		content[4].gameObject.Add<InGameLog>(g =>
@@ -185,7 +172,7 @@ static partial class Scenes
 			g.Container = Build.Ui("JournalLogList", content[4]);
 			g.LogColors = new List<InGameLog.LogColor> { new InGameLog.LogColor { logtype = Log.LogEnum.OTHER, logcolor = Color.white } };
 			// Icon, title and content at children 0-2; tapping the entry folds it open (LogEntity.Toggle).
-			g.LogPrefab = Prefab("LogEntry", e =>
+			g.LogPrefab = Build.Prefab("LogEntry", e =>
 			{
 				Button b = e.gameObject.Add<Button>();
 				e.gameObject.Add<LayoutElement>();
@@ -194,7 +181,7 @@ static partial class Scenes
 				LogEntity entity = e.gameObject.Add<LogEntity>(x => { x.ClosedSize = new Vector2(600f, 60f); x.ToggleEasing = Build.Linear(); x.Arrow = icon; });
 				entity.Content = Build.Text(e, "LogContent", "").rectTransform;
 				b.onClick.AddPersistentListener(entity.Toggle);
-			});
+			}, ui: true);
 		});
 	}
 
@@ -214,19 +201,19 @@ static partial class Scenes
 			s.EmptyTxt = Build.Text(p, "SecretEmptyText", "SECRET_EMPTY", true).gameObject;
 			s.EmptyTxt.SetActive(false);
 			s.ShowFlashBack = true;
-			s.WordPrefab = Prefab("SecretWord", w =>
+			s.WordPrefab = Build.Prefab("SecretWord", w =>
 			{
 				w.gameObject.Add<Image>(i => i.sprite = Build.BlankSprite);
 				w.gameObject.Add<SecretDragable>();
 				Build.Text(w, "SecretWordLabel", "");
-			});
+			}, ui: true);
 			// The blank: its zone at child 0, the word it shows once solved at the zone's child 0.
-			s.DropZone = Prefab("SecretBlank", b =>
+			s.DropZone = Build.Prefab("SecretBlank", b =>
 			{
 				Image zone = Build.Image(b, "SecretBlankZone");
 				zone.gameObject.Add<SecretDropZone>(z => { z.DefaultSprite = Build.BlankSprite; z.HoverSprite = Build.BlankSprite; });
 				Build.Text(zone.transform, "SecretBlankWord", "").gameObject.SetActive(false);
-			});
+			}, ui: true);
 		});
 		Build.Button(p, "SecretCloseButton", UI.Resume, "STORY_CLOSE");
 	}
