@@ -9,7 +9,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
 	public class AnimatorControllerParameter
@@ -36,8 +35,6 @@ namespace UnityEngine
 	{
 		public float length;
 		public bool isLooping;
-		public float frameRate = 60f;
-		public WrapMode wrapMode;
 		public AnimationEvent[] events = new AnimationEvent[0];
 		public void AddEvent(AnimationEvent evt) { events = events.Concat(new[] { evt }).OrderBy(e => e.time).ToArray(); }
 	}
@@ -50,8 +47,6 @@ namespace UnityEngine
 		internal readonly Dictionary<string, State> states = new Dictionary<string, State>();
 		internal readonly List<Transition> transitions = new List<Transition>();
 		internal string defaultState;
-
-		public AnimationClip[] animationClips { get { return states.Values.Where(s => s.clip != null).Select(s => s.clip).ToArray(); } }
 
 		// Not Unity API: the host builds the controller as the editor would.
 		public RuntimeAnimatorController AddParameter(string name, AnimatorControllerParameterType type)
@@ -80,15 +75,12 @@ namespace UnityEngine
 		internal string m_Name;
 		internal float m_Time, m_Length;
 		internal bool m_Loop;
-		public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
 		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + (m_Name ?? "")); } }
 		public int nameHash { get { return fullPathHash; } }
 		public float length { get { return m_Length; } }
 		public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 1f; } }
 		public bool loop { get { return m_Loop; } }
 		public float speed { get { return 1f; } }
-		public bool IsName(string name) { return name == m_Name || name == "Base Layer." + m_Name; }
-		public bool IsTag(string tag) { return false; }
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
@@ -104,8 +96,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
-		public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
-		public AnimatorCullingMode cullingMode;
 		public AnimatorUpdateMode updateMode;
 		string m_State;
 		float m_Time;
@@ -129,9 +119,6 @@ namespace UnityEngine
 		}
 
 		public AnimatorControllerParameter[] parameters { get { return runtimeAnimatorController != null ? runtimeAnimatorController.parameters.ToArray() : new AnimatorControllerParameter[0]; } }
-		public int parameterCount { get { return parameters.Length; } }
-		public bool isInitialized { get { return runtimeAnimatorController != null; } }
-		public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
 		/// <summary>Not Unity API: the state last played, for the host's output.</summary>
 		public string CurrentState { get { return m_State; } }
 
@@ -164,7 +151,6 @@ namespace UnityEngine
 		public void SetTrigger(int id) { SetTrigger(NameOf(id) ?? id.ToString()); }
 		public void ResetTrigger(string name) { m_Values[name] = false; }
 		public void ResetTrigger(int id) { ResetTrigger(NameOf(id) ?? id.ToString()); }
-		public bool IsParameterControlledByCurve(string name) { return false; }
 
 		RuntimeAnimatorController.State StateData(string name)
 		{
@@ -180,18 +166,13 @@ namespace UnityEngine
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(m_State, m_Time); }
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public bool IsInTransition(int layerIndex) { return false; }
-		public bool HasState(int layerIndex, int stateID) { return StateData(NameOf(stateID)) != null; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName.StartsWith("Base Layer.") ? stateName.Substring(11) : stateName, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(NameOf(stateNameHash), normalizedTime); }
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) { Play(stateName, layer, normalizedTimeOffset); }
 		public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) { Play(stateHashName, layer, normalizedTimeOffset); }
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) { Play(stateName, layer); }
 		public void StopPlayback() { }
-		public void StartPlayback() { }
-		public void Rebind() { m_Values.Clear(); m_State = null; m_Entered = false; }
 		public void Update(float deltaTime) { Advance(deltaTime); }
 
 		void Enter(string state, float normalizedTime)
@@ -276,7 +257,6 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		bool m_Playing;
 		public bool isPlaying { get { return m_Playing; } }
 		public bool Play() { m_Playing = true; return true; }

@@ -25,7 +25,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		static void Write(LogType type, object message)
 		{
 			string text = message?.ToString() ?? "Null";
@@ -35,13 +34,10 @@ namespace UnityEngine
 		}
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
@@ -49,7 +45,6 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void Break() { }
 	}
 
 	public static class Application
@@ -76,18 +71,10 @@ namespace UnityEngine
 			}
 		}
 		public static string dataPath { get { return Path.Combine(persistentDataPath, "Data"); } }
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "Cache"); } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static string version { get; set; } = "1.0";
-		public static string identifier { get; set; } = "com.game";
-		public static string productName { get; set; } = "Game";
-		public static string unityVersion { get { return "stand-in"; } }
-		public static int targetFrameRate { get; set; } = 60;
-		public static bool runInBackground { get; set; }
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		internal static bool quitRequested;
 		public static void Quit() { quitRequested = true; }
@@ -97,26 +84,13 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
-		public static float dpi { get; set; } = 326f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get; set; } = "StandIn,1";
-		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
-		public static string deviceName { get { return "stand-in"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return 4096; } }
-		public static string graphicsDeviceName { get { return "none"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static bool supportsGyroscope { get { return true; } }
 	}
 
 	/// <summary>Kept in a text file beside persistentDataPath (as in Unity, not inside it), written on every change.</summary>
@@ -178,7 +152,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) { return Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
 		public static void DeleteAll() { Prefs.Clear(); Save(); }
 	}
 
@@ -188,7 +161,6 @@ namespace UnityEngine
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Text = text ?? ""; }
 		public string text { get { return m_Text; } }
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(m_Text); } }
 		public override string ToString() { return m_Text; }
 	}
 
@@ -213,8 +185,6 @@ namespace UnityEngine
 			return (Object[])typed;
 		}
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])FindObjectsOfTypeAll(typeof(T)); }
-		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	public static class JsonUtility
@@ -247,15 +217,10 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Matrix4x4 matrix { get; set; }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
-		public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
 	}
 
-	public struct Matrix4x4 { }
 }

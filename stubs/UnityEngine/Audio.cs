@@ -14,12 +14,9 @@ namespace UnityEngine.Audio
 		public AudioMixerGroup outputAudioMixerGroup;
 		public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
 		public bool GetFloat(string name, out float value) { return m_Params.TryGetValue(name, out value); }
-		public bool ClearFloat(string name) { return m_Params.Remove(name); }
 		/// <summary>Not Unity API: the host adds the mixer's groups.</summary>
 		public AudioMixerGroup AddGroup(string name) { var g = new AudioMixerGroup { name = name, audioMixer = this }; m_Groups.Add(g); return g; }
 		public AudioMixerGroup[] FindMatchingGroups(string subPath) { return m_Groups.Where(g => g.name.Contains(subPath)).ToArray(); }
-		public AudioMixerSnapshot FindSnapshot(string name) { return new AudioMixerSnapshot { name = name, audioMixer = this }; }
-		public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach) { }
 	}
 
 	public class AudioMixerGroup : Object
@@ -27,25 +24,17 @@ namespace UnityEngine.Audio
 		public AudioMixer audioMixer { get; internal set; }
 	}
 
-	public class AudioMixerSnapshot : Object
-	{
-		public AudioMixer audioMixer { get; internal set; }
-		public void TransitionTo(float timeToReach) { }
-	}
 }
 
 namespace UnityEngine
 {
 	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-	public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
 
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get { return (int)(length * frequency); } }
 		public int frequency { get; set; } = 44100;
 		public int channels { get; set; } = 1;
-		public bool LoadAudioData() { return true; }
 		/// <summary>A silent clip of the given length, as the host's placeholder art.</summary>
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
@@ -57,18 +46,16 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public AudioMixerGroup outputAudioMixerGroup;
-		public float volume = 1f, pitch = 1f, spatialBlend, dopplerLevel = 1f, spread, minDistance = 1f, maxDistance = 500f, panStereo, reverbZoneMix = 1f;
-		public bool loop, mute, playOnAwake = true, bypassEffects, ignoreListenerPause, ignoreListenerVolume;
+		public float volume = 1f, pitch = 1f, spatialBlend, dopplerLevel = 1f, spread, minDistance = 1f, maxDistance = 500f;
+		public bool loop, playOnAwake = true, ignoreListenerPause;
 		public int priority = 128;
 		public AudioRolloffMode rolloffMode;
-		public AudioVelocityUpdateMode velocityUpdateMode;
 		bool m_Playing, m_Paused;
 		float m_Time, m_Delay;
 		readonly List<float> m_OneShots = new List<float>();
 
 		public bool isPlaying { get { return (m_Playing || m_OneShots.Count > 0) && !m_Paused; } }
 		public float time { get { return m_Time; } set { m_Time = Mathf.Max(0f, value); } }
-		public int timeSamples { get { return clip != null ? (int)(m_Time * clip.frequency) : 0; } set { if (clip != null) m_Time = (float)value / clip.frequency; } }
 
 		internal override void EngineEnabled(bool on)
 		{
@@ -83,13 +70,11 @@ namespace UnityEngine
 			m_Playing = clip != null; m_Paused = false; m_Time = 0f; m_Delay = delay / 44100f;
 		}
 		public void PlayDelayed(float delay) { Play(); m_Delay = delay; }
-		public void PlayScheduled(double time) { Play(); }
 		public void PlayOneShot(AudioClip c, float volumeScale = 1f)
 		{
 			if (c == null || !isActiveAndEnabled) return;
 			m_OneShots.Add(c.length);
 		}
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
 		public void Stop() { m_Playing = false; m_Paused = false; m_Time = 0f; m_OneShots.Clear(); }
 		public void Pause() { m_Paused = true; }
 		public void UnPause() { m_Paused = false; }

@@ -4,19 +4,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, depth, orthographicSize = 5f;
 		public bool orthographic;
-		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public RenderTexture targetTexture;
-		public DepthTextureMode depthTextureMode;
-		public bool allowHDR, allowMSAA;
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main
@@ -26,10 +17,7 @@ namespace UnityEngine
 		public static Camera current { get { return main; } }
 		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } set { } }
-		public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
 
 		float HalfHeightAt(float z) { return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 
@@ -52,9 +40,7 @@ namespace UnityEngine
 			Vector3 l = new Vector3((position.x - 0.5f) * 2f * hw, (position.y - 0.5f) * 2f * hh, position.z);
 			return transform.position + transform.rotation * l;
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z)); }
 		public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z); }
 		public Ray ViewportPointToRay(Vector3 position)
 		{
 			if (orthographic)
@@ -63,8 +49,6 @@ namespace UnityEngine
 			return new Ray(transform.position, far - transform.position);
 		}
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-		public void Render() { }
-		public void ResetAspect() { }
 	}
 
 	public class AudioListener : Behaviour
@@ -73,5 +57,4 @@ namespace UnityEngine
 		public static bool pause { get; set; }
 	}
 
-	public class FlareLayer : Behaviour { }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static int suspended;
 		static readonly List<ITicked> ticked = new List<ITicked>();
-		internal static bool InFrame;
 
 		class Invocation { public MonoBehaviour owner; public string method; public float time, repeat; }
 		static readonly List<Invocation> invokes = new List<Invocation>();
@@ -330,7 +329,6 @@ namespace UnityEngine
 
 		internal static void Frame()
 		{
-			InFrame = true;
 			Time.Advance();
 			SceneManager.ProcessPending();
 			foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -360,7 +358,6 @@ namespace UnityEngine
 				pendingDestroy.Remove(d);
 				if (!d.obj.m_Destroyed) DestroyNow(d.obj);
 			}
-			InFrame = false;
 		}
 	}
 }

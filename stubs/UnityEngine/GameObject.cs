@@ -40,7 +40,6 @@ namespace UnityEngine
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); } }
 		/// <summary>True for an object that belongs to a loaded scene (not a prefab asset).</summary>
 		internal bool InScene { get { return transform.root.gameObject.m_Scene != null; } }
-		public bool isStatic { get; set; }
 
 		public string tag
 		{
@@ -176,13 +175,6 @@ namespace UnityEngine
 					if (found != null) return found;
 				}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return SceneManager.AllLoaded().SelectMany(s => s.roots.ToArray()).SelectMany(r => Descendants(r, false)).Where(g => g.CompareTag(tag)).ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)

@@ -44,8 +44,6 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static void SetLayerName(int layer, string name) { LayerMask.names[layer] = name; }
-
 		public static void LoadFirstScene(int buildIndex) { SceneManager.LoadNow(buildIndex); }
 
 		/// <summary>Raised when the game asks to load a scene by build index, before the build settings are checked.</summary>
@@ -104,9 +102,7 @@ namespace UnityEngine
 			Input.s_Mouse[0] = button0;
 		}
 
-		public static void SetAxis(string name, float value) { Input.s_Axes[name] = value; }
 		public static void SetGyro(Quaternion attitude) { Input.gyro.attitude = attitude; }
-		public static void SetAcceleration(Vector3 acceleration) { Input.acceleration = acceleration; }
 
 		/// <summary>Every loaded scene's root objects, the DontDestroyOnLoad scene included.</summary>
 		public static IEnumerable<GameObject> Roots() { return SceneManager.AllLoaded().SelectMany(s => s.roots.ToArray()); }

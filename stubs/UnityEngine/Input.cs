@@ -21,12 +21,10 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
 	}
 
 	public class Gyroscope
@@ -34,9 +32,6 @@ namespace UnityEngine
 		public bool enabled { get; set; }
 		public Quaternion attitude { get; set; } = Quaternion.identity;
 		public Vector3 gravity { get; set; } = new Vector3(0f, -1f, 0f);
-		public Vector3 rotationRate { get; set; }
-		public Vector3 userAcceleration { get; set; }
-		public float updateInterval { get; set; }
 	}
 
 	public static class Input
@@ -48,10 +43,8 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static readonly Gyroscope s_Gyro = new Gyroscope();
 
-		public static bool multiTouchEnabled { get; set; } = true;
 		/// <summary>As on a device: the first touch also acts as mouse button 0 at its position.</summary>
 		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 		public static int touchCount { get { return s_Touches.Length; } }
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
@@ -60,14 +53,10 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return s_MouseDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return s_MouseUp[button]; }
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
 		public static bool GetKey(string name) { return s_Keys.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant()); }
 		public static bool anyKey { get { return s_Keys.Count > 0 || s_Mouse.Any(b => b) || s_Touches.Length > 0; } }
-		public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_MouseDown.Any(b => b); } }
 		public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static Gyroscope gyro { get { return s_Gyro; } }
-		public static Vector3 acceleration { get; internal set; } = new Vector3(0f, 0f, -1f);
 	}
 }

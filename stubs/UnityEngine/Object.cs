@@ -7,9 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int s_NextId;
@@ -17,13 +14,11 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		internal readonly int m_InstanceId = ++s_NextId;
 		string m_Name = "";
-		public HideFlags hideFlags;
 
 		public Object() { s_All.Add(this); }
 
 		internal virtual string NameInternal { get { return m_Name; } set { m_Name = value ?? ""; } }
 		public string name { get { return NameInternal; } set { NameInternal = value; } }
-		public int GetInstanceID() { return m_InstanceId; }
 		public override int GetHashCode() { return m_InstanceId; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
@@ -135,8 +130,6 @@ namespace UnityEngine
 
 		internal static object CloneOf(Type t)
 		{
-			if (typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-				return Activator.CreateInstance(t, true);
 			if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 				return Activator.CreateInstance(t, true);
 			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
@@ -277,6 +270,5 @@ namespace UnityEngine
 			Engine.SendMessage(so, "OnEnable");
 			return so;
 		}
-		public void SetDirty() { }
 	}
 }

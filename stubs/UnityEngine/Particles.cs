@@ -63,12 +63,9 @@ namespace UnityEngine
 		public MainModule main { get { return new MainModule { s = settings }; } }
 		public EmissionModule emission { get { return new EmissionModule { e = emissionSettings }; } }
 		public bool isPlaying { get { AutoPlay(); return m_Playing && !m_Paused; } }
-		public bool isStopped { get { return !m_Playing; } }
 		public bool isPaused { get { return m_Paused; } }
-		public bool isEmitting { get { return isPlaying && emissionSettings.enabled; } }
 		public float time { get { return m_Time; } set { m_Time = value; } }
 		[System.Obsolete] public float duration { get { return settings.duration; } }
-		public int particleCount { get { return isEmitting ? 1 : 0; } }
 
 		void AutoPlay()
 		{
@@ -91,7 +88,6 @@ namespace UnityEngine
 		}
 		public void Pause(bool withChildren = true) { m_Paused = true; }
 		public void Clear(bool withChildren = true) { }
-		public void Emit(int count) { }
 		public void Simulate(float t, bool withChildren = true, bool restart = true) { m_Time = t; }
 
 		void ITicked.Tick()
@@ -103,5 +99,4 @@ namespace UnityEngine
 		}
 	}
 
-	public class ParticleSystemRenderer : Renderer { }
 }

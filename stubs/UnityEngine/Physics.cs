@@ -7,10 +7,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-	public enum ForceMode { Force, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	[Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
 	public abstract class Collider : Component
 	{
@@ -24,7 +20,6 @@ namespace UnityEngine
 		internal abstract float Intersect(Ray ray);
 		internal abstract bool Overlaps(Vector3 point, float radius);
 		internal bool Live { get { return enabled && !m_Destroyed && gameObject.activeInHierarchy && gameObject.InScene; } }
-		public Vector3 ClosestPoint(Vector3 position) { return bounds.Contains(position) ? position : WorldCenter() + Vector3.ClampMagnitude(position - WorldCenter(), WorldExtents().magnitude); }
 	}
 
 	public class BoxCollider : Collider
@@ -84,36 +79,14 @@ namespace UnityEngine
 		internal override bool Overlaps(Vector3 point, float radius) { float r = WorldRadius + radius; return (point - WorldCenter()).sqrMagnitude <= r * r; }
 	}
 
-	public class CapsuleCollider : SphereCollider
-	{
-		public float height = 2f;
-		public int direction = 1;
-	}
-
-	public class MeshCollider : BoxCollider
-	{
-		public Mesh sharedMesh;
-		public bool convex;
-	}
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
-		public bool isKinematic, useGravity = true, detectCollisions = true;
-		public float mass = 1f, drag, angularDrag = 0.05f;
-		public RigidbodyConstraints constraints;
-		public CollisionDetectionMode collisionDetectionMode;
-		public RigidbodyInterpolation interpolation;
-		internal bool m_Sleeping;
+		public bool isKinematic, useGravity = true;
+		public float drag;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!isKinematic) velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime : mode == ForceMode.Impulse ? force / mass : force; }
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-		public void Sleep() { m_Sleeping = true; }
-		public void WakeUp() { m_Sleeping = false; }
-		public bool IsSleeping() { return m_Sleeping; }
 	}
 
 	public struct RaycastHit
@@ -134,7 +107,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_Collider.gameObject; } }
 		public Transform transform { get { return m_Collider.transform; } }
 		public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
-		public Vector3 relativeVelocity { get; internal set; }
 	}
 
 	public static class Physics

@@ -26,17 +26,12 @@ namespace UnityEngine
 			if (!s_Ids.TryGetValue(name, out int id)) { id = s_Names.Count; s_Ids[name] = id; s_Names.Add(name); }
 			return id;
 		}
-		public static void SetGlobalFloat(string name, float value) { Material.s_Globals[name] = value; }
-		public static void SetGlobalVector(string name, Vector4 value) { Material.s_Globals[name] = value; }
-		public static void SetGlobalColor(string name, Color value) { Material.s_Globals[name] = value; }
 	}
 
 	/// <summary>Properties by name; a property exists once set (or when the host declares it).</summary>
 	public class Material : Object
 	{
-		internal static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
 		internal Dictionary<string, object> m_Props = new Dictionary<string, object>();
-		readonly HashSet<string> m_Keywords = new HashSet<string>();
 		public Shader shader;
 		public int renderQueue = -1;
 
@@ -73,43 +68,20 @@ namespace UnityEngine
 		public Texture GetTexture(string n) { return Get<Texture>(n, null); }
 		public void SetTextureOffset(string n, Vector2 offset) { m_Props[n + "_ST.offset"] = offset; }
 		public Vector2 GetTextureOffset(string n) { return Get(n + "_ST.offset", Vector2.zero); }
-		public void SetTextureScale(string n, Vector2 scale) { m_Props[n + "_ST.scale"] = scale; }
-		public Vector2 GetTextureScale(string n) { return Get(n + "_ST.scale", Vector2.one); }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public void EnableKeyword(string k) { m_Keywords.Add(k); }
-		public void DisableKeyword(string k) { m_Keywords.Remove(k); }
-		public bool IsKeywordEnabled(string k) { return m_Keywords.Contains(k); }
-		public void CopyPropertiesFromMaterial(Material m) { m_Props = new Dictionary<string, object>(m.m_Props); }
 	}
 
 	public class Texture : Object
 	{
 		public int width { get; set; } = 1;
 		public int height { get; set; } = 1;
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-		public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
-		public static Texture2D blackTexture { get { return new Texture2D(4, 4); } }
-		public void SetPixel(int x, int y, Color c) { }
-		public Color GetPixel(int x, int y) { return Color.white; }
 		public void Apply() { }
-	}
-
-	public class RenderTexture : Texture
-	{
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	}
 
 	public class Sprite : Object
@@ -131,11 +103,8 @@ namespace UnityEngine
 		public Bounds bounds;
 		public int vertexCount { get { return vertices.Length; } }
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
-		public void SetVertices(List<Vector3> v) { vertices = v.ToArray(); }
 		public void SetTriangles(int[] t, int submesh) { triangles = t; }
 		public void SetTriangles(List<int> t, int submesh) { triangles = t.ToArray(); }
-		public void SetUVs(int channel, List<Vector2> uvs) { uv = uvs.ToArray(); }
-		public void MarkDynamic() { }
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -173,8 +142,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
 		public bool receiveShadows = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public ReflectionProbeUsage reflectionProbeUsage = ReflectionProbeUsage.BlendProbes;
 		public LightProbeUsage lightProbeUsage = LightProbeUsage.BlendProbes;
 		public MotionVectorGenerationMode motionVectorGenerationMode;
@@ -206,40 +173,24 @@ namespace UnityEngine
 			get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
 			set { sharedMaterial = value; m_Instanced = true; }
 		}
-		public void SetPropertyBlock(MaterialPropertyBlock block) { }
-		public void GetPropertyBlock(MaterialPropertyBlock block) { }
-	}
-
-	public class MaterialPropertyBlock
-	{
-		public void SetFloat(string name, float value) { }
-		public void SetColor(string name, Color value) { }
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 		public Vector2 size = Vector2.one;
 	}
-
-	public enum LineAlignment { View, TransformZ }
 
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_Positions = new Vector3[0];
-		public bool useWorldSpace = true;
 		public bool loop;
 		public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
 		public Gradient colorGradient = new Gradient();
-		public AnimationCurve widthCurve = new AnimationCurve();
-		public int numCapVertices, numCornerVertices;
-		public LineAlignment alignment;
 		public int positionCount
 		{
 			get { return m_Positions.Length; }
@@ -247,21 +198,10 @@ namespace UnityEngine
 		}
 		[Obsolete] public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
 		public void SetPositions(Vector3[] positions) { if (positions.Length > m_Positions.Length) positionCount = positions.Length; Array.Copy(positions, m_Positions, positions.Length); }
-		public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
-	}
-
-	public class TrailRenderer : Renderer
-	{
-		public float time = 5f;
-		public bool emitting = true;
-		public void Clear() { }
 	}
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public class Font : Object { }
 
@@ -270,10 +210,7 @@ namespace UnityEngine
 		public string text = "";
 		public Color color = Color.white;
 		public int fontSize;
-		public float characterSize = 1f;
 		public TextAnchor anchor;
-		public TextAlignment alignment;
-		public FontStyle fontStyle;
 		public Font font;
 	}
 
@@ -283,9 +220,7 @@ namespace UnityEngine
 	{
 		public LightType type = LightType.Point;
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f, spotAngle = 30f;
+		public float intensity = 1f, range = 10f;
 	}
 
-	public class LensFlare : Behaviour { public float brightness = 1f; public Color color = Color.white; }
-	public class Projector : Behaviour { public Material material; }
 }

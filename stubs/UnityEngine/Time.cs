@@ -12,14 +12,11 @@ namespace UnityEngine
 		internal static bool InFixedStep;
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
 		public static float fixedTime { get; internal set; }
 		public static int frameCount { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		static float s_LevelLoadTime;
 		public static float timeScale
 		{

@@ -109,7 +109,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static float value { get { return (float)rng.NextDouble(); } }
 		/// <summary>A float in [min, max] inclusive.</summary>
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
@@ -137,11 +136,8 @@ namespace UnityEngine
 				return v;
 			}
 		}
-		public static Vector3 onUnitSphere { get { return insideUnitSphere.normalized; } }
 		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 	}
-
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
 	[Serializable]
 	public struct Keyframe
@@ -156,25 +152,16 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		public Keyframe[] keys;
-		public WrapMode preWrapMode, postWrapMode;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 		public AnimationCurve() : this(new Keyframe[0]) { }
 		public int length { get { return keys.Length; } }
 		public Keyframe this[int i] { get { return keys[i]; } }
-		public int AddKey(float time, float value)
-		{
-			var list = new List<Keyframe>(keys) { new Keyframe(time, value) };
-			list.Sort((a, b) => a.time.CompareTo(b.time));
-			keys = list.ToArray();
-			return list.FindIndex(k => k.time == time);
-		}
 		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
 		{
 			float s = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0f;
 			return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
 		}
 		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) { return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1)); }
-		public static AnimationCurve Constant(float t0, float t1, float v) { return new AnimationCurve(new Keyframe(t0, v), new Keyframe(t1, v)); }
 		public float Evaluate(float time)
 		{
 			if (keys.Length == 0) return 0f;
@@ -243,13 +230,5 @@ namespace UnityEngine
 		public int value { get { return mask; } set { mask = value; } }
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
-		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 }

@@ -29,7 +29,6 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex { get { return m_Data != null ? m_Data.buildIndex : -1; } }
 		public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
 		public int rootCount { get { return m_Data != null ? m_Data.roots.Count : 0; } }
-		public bool IsValid() { return m_Data != null; }
 		public GameObject[] GetRootGameObjects() { return m_Data != null ? m_Data.roots.ToArray() : new GameObject[0]; }
 		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
 		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
@@ -76,17 +75,8 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static int sceneCount { get { return loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return buildSettings.Count == 0 ? 0 : buildSettings.Max(b => b.index) + 1; } }
 		public static Scene GetActiveScene() { return new Scene(active); }
 		public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (scene.Data == null || !scene.Data.isLoaded) return false;
-			Scene old = GetActiveScene();
-			active = scene.Data;
-			activeSceneChanged?.Invoke(old, scene);
-			return true;
-		}
 
 		public static Scene GetSceneByName(string name)
 		{

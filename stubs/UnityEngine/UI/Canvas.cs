@@ -9,28 +9,20 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public RenderMode renderMode;
-		public Camera worldCamera;
-		public float scaleFactor = 1f, planeDistance = 100f, referencePixelsPerUnit = 100f;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public bool overrideSorting, pixelPerfect;
-		public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-		public Canvas rootCanvas { get { Canvas c = this; for (Transform t = transform; t != null; t = t.parent) { var x = t.GetComponent<Canvas>(); if (x != null) c = x; } return c; } }
+		public float scaleFactor = 1f;
 		public static void ForceUpdateCanvases() { }
 	}
 
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+		public bool interactable = true, ignoreParentGroups;
 	}
 
 	public class CanvasRenderer : Component
 	{
 		float m_Alpha = 1f;
 		Color m_Color = Color.white;
-		public bool cull;
-		public float GetAlpha() { return m_Alpha; }
 		public void SetAlpha(float alpha) { m_Alpha = alpha; }
 		public Color GetColor() { return m_Color; }
 		public void SetColor(Color color) { m_Color = color; }
@@ -40,7 +32,6 @@ namespace UnityEngine
 	{
 		public Vector3 position, normal;
 		public Color32 color;
-		public Vector2 uv0;
 	}
 
 	public struct UILineInfo
@@ -63,7 +54,6 @@ namespace UnityEngine
 		public readonly List<UICharInfo> characters = new List<UICharInfo>();
 		public int lineCount { get { return lines.Count; } }
 		public int vertexCount { get { return verts.Count; } }
-		public int characterCount { get { return characters.Count; } }
 
 		internal void Layout(string text, int fontSize, float lineSpacing, Rect rect, bool wrap)
 		{
@@ -101,17 +91,6 @@ namespace UnityEngine
 		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
 		{
 			return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
-		}
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-		{
-			localPoint = rect.InverseTransformPoint(cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 10f)));
-			return true;
-		}
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-		{
-			Vector2 local;
-			ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local);
-			return rect.rect.Contains(local);
 		}
 	}
 }

@@ -17,9 +17,6 @@ namespace UnityEngine.Events
 		internal List<Delegate> m_Persistent = new List<Delegate>();
 		internal List<Delegate> m_Runtime = new List<Delegate>();
 
-		public int GetPersistentEventCount() { return m_Persistent.Count; }
-		public string GetPersistentMethodName(int index) { return m_Persistent[index].Method.Name; }
-		public Object GetPersistentTarget(int index) { return m_Persistent[index].Target as Object; }
 		public void RemoveAllListeners() { m_Runtime.Clear(); }
 
 		internal UnityEventBase CloneWith(Func<Delegate, Delegate> remap)

@@ -25,18 +25,14 @@ namespace UnityEngine.EventSystems
 		public enum InputButton { Left, Right, Middle }
 		public Vector2 position, delta, pressPosition;
 		public InputButton button;
-		public int clickCount = 1, pointerId;
-		public GameObject pointerPress, pointerDrag;
+		public int pointerId;
 	}
 
 	public interface IEventSystemHandler { }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
 
 	public class EventSystem : UIBehaviour
 	{
@@ -59,29 +55,18 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public CanvasRenderer canvasRenderer { get { var r = GetComponent<CanvasRenderer>(); return r != null ? r : gameObject.AddComponent<CanvasRenderer>(); } }
-		public void SetAllDirty() { }
-		public void SetVerticesDirty() { }
-		public void SetMaterialDirty() { }
-		public virtual void SetNativeSize() { }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = targetColor; }
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-		public Sprite sprite, overrideSprite;
+		public Sprite sprite;
 		public Type type;
-		public FillMethod fillMethod = FillMethod.Radial360;
 		public float fillAmount = 1f;
-		public bool fillClockwise = true, preserveAspect, fillCenter = true;
-		public int fillOrigin;
 		public Texture mainTexture { get { return sprite?.texture; } }
 	}
 
@@ -92,20 +77,15 @@ namespace UnityEngine.UI
 	}
 
 	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
 
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] string m_Text = "";
 		public Font font;
 		public int fontSize = 14;
-		public FontStyle fontStyle;
 		public float lineSpacing = 1f;
-		public bool supportRichText = true, resizeTextForBestFit, alignByGeometry;
-		public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
 		public TextAnchor alignment;
 		public HorizontalWrapMode horizontalOverflow;
-		public VerticalWrapMode verticalOverflow;
 		readonly TextGenerator m_Generator = new TextGenerator();
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public TextGenerator cachedTextGenerator
@@ -120,12 +100,6 @@ namespace UnityEngine.UI
 		public float preferredWidth { get { return m_Text.Split('\n').Max(l => l.Length) * fontSize * 0.5f; } }
 		public float preferredHeight { get { return cachedTextGenerator.lineCount * fontSize * lineSpacing; } }
 	}
-
-	public class Outline : Shadow { }
-	public class Shadow : MonoBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); public Vector2 effectDistance = new Vector2(1, -1); }
-	public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-	public class RectMask2D : UIBehaviour { }
-	public class GraphicRaycaster : UIBehaviour { }
 
 	[Serializable]
 	public struct ColorBlock
@@ -185,8 +159,6 @@ namespace UnityEngine.UI
 	{
 		public bool allowSwitchOff;
 		internal readonly List<Toggle> m_Toggles = new List<Toggle>();
-		public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
-		public void SetAllTogglesOff() { foreach (Toggle t in m_Toggles) t.isOn = false; }
 	}
 
 	public class Toggle : Selectable, IPointerClickHandler
@@ -206,7 +178,6 @@ namespace UnityEngine.UI
 			get { return m_IsOn; }
 			set { Set(value, true); }
 		}
-		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 		void Set(bool value, bool notify)
 		{
 			if (m_IsOn == value) return;
@@ -231,10 +202,9 @@ namespace UnityEngine.UI
 		public float minValue, maxValue = 1f;
 		public bool wholeNumbers;
 		public Direction direction;
-		public RectTransform fillRect, handleRect;
+		public RectTransform fillRect;
 		public SliderEvent onValueChanged = new SliderEvent();
 		public float value { get { return m_Value; } set { Set(value, true); } }
-		public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, m_Value); } set { value = Mathf.Lerp(minValue, maxValue, value); } }
 		public void SetValueWithoutNotify(float input) { Set(input, false); }
 		void Set(float input, bool notify)
 		{
@@ -252,9 +222,7 @@ namespace UnityEngine.UI
 		[Serializable] public class ScrollEvent : UnityEvent<float> { }
 		[SerializeField] float m_Value;
 		public float size = 0.2f;
-		public int numberOfSteps;
 		public Direction direction;
-		public RectTransform handleRect;
 		public ScrollEvent onValueChanged = new ScrollEvent();
 		public float value
 		{
@@ -266,69 +234,35 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour
 	{
-		public enum MovementType { Unrestricted, Elastic, Clamped }
-		public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-		public RectTransform content, viewport;
-		public bool horizontal = true, vertical = true, inertia = true;
-		public MovementType movementType = MovementType.Elastic;
-		public float elasticity = 0.1f, decelerationRate = 0.135f, scrollSensitivity = 1f;
+		public RectTransform content;
+		public bool horizontal = true, vertical = true;
 		public Scrollbar horizontalScrollbar, verticalScrollbar;
 		public Vector2 velocity;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		Vector2 m_Normalized;
-		public Vector2 normalizedPosition { get { return m_Normalized; } set { m_Normalized = value; onValueChanged.Invoke(value); } }
-		public float horizontalNormalizedPosition { get { return m_Normalized.x; } set { normalizedPosition = new Vector2(value, m_Normalized.y); } }
-		public float verticalNormalizedPosition { get { return m_Normalized.y; } set { normalizedPosition = new Vector2(m_Normalized.x, value); } }
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 
 	public class CanvasScaler : UIBehaviour
 	{
 		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
 		public ScaleMode uiScaleMode;
-		public ScreenMatchMode screenMatchMode;
 		public Vector2 referenceResolution = new Vector2(800, 600);
-		public float matchWidthOrHeight, scaleFactor = 1f, referencePixelsPerUnit = 100f;
+		public float scaleFactor = 1f;
 	}
 
 	public class LayoutElement : UIBehaviour
 	{
-		public bool ignoreLayout;
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+		public float minHeight = -1, preferredWidth = -1, preferredHeight = -1;
 	}
 
 	public abstract class LayoutGroup : UIBehaviour
 	{
-		public RectOffset padding = new RectOffset();
-		public TextAnchor childAlignment;
 	}
-
-	public class RectOffset { public int left, right, top, bottom; }
 
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public Vector2 cellSize = new Vector2(100, 100), spacing;
 	}
 
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-		public float spacing;
-		public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
-	}
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-	public class ContentSizeFitter : UIBehaviour
-	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		public FitMode horizontalFit, verticalFit;
-	}
-
-	public static class LayoutRebuilder
-	{
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
-	}
 }
