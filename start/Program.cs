@@ -2,7 +2,6 @@
 // Resources, creates the game's assets, loads build index 0 and runs frames, reading one command a line from
 // standard input. It prints each game state change and every Debug.Log line.
 using System;
-using System.IO;
 using System.Linq;
 using Evdarel;
 using UnityEngine;
@@ -10,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static partial class Program
+static class Program
 {
 	public static readonly Vector2 Center = new Vector2(Screen.width / 2f, Screen.height / 2f);
 

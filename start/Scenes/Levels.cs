@@ -90,10 +90,10 @@ static partial class Scenes
 	public static string LevelScene(int index) { return "0" + index + "_Level"; }
 
 	// Level 1's parts from the other areas, and the last level's end.
-	static partial void BuildLevelEnemies(Level level);
-	static partial void BuildLevelPickups(Level level);
-	static partial void BuildLevelStory(Level level);
-	static partial void BuildLevelEffects(Level level);
+	static partial void BuildLevelEnemies(Level l);
+	static partial void BuildLevelPickups(Level l);
+	static partial void BuildLevelStory(Level l);
+	static partial void BuildLevelEffects(Level l);
 	static partial void BuildLastLevel(Level level);
 
 	static void BuildLevel(int index)

@@ -68,7 +68,7 @@ namespace Utils.Helpers
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!f.IsNotSerialized)
+					if (!f.IsDefined(typeof(NonSerializedAttribute), false))
 					{
 						yield return f;
 					}
@@ -138,7 +138,7 @@ namespace Utils.Helpers
 			}
 			else
 			{
-				if (!type.IsSerializable)
+				if (!type.IsDefined(typeof(SerializableAttribute), false))
 				{
 					throw new InvalidOperationException(type.FullName + " is not marked as serializable.");
 				}
