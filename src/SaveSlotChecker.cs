@@ -31,14 +31,13 @@ public class SaveSlotChecker : MonoBehaviour
     {
         if (PlayerProgress.HasSaveGame(MySlot))
         {
-            // The second argument tells SetSlot whether the slot already holds a save. Both
-            // branches then go to the main menu.
+            // Both branches load the slot (fresh data when it holds no save) and go to the main menu.
             PlayerProgress.SetSlot(MySlot, true);
             GameView.Instance.SetGameState(name, GameController.State.MAINMENU_SCREEN);
         }
         else
         {
-            PlayerProgress.SetSlot(MySlot, false);
+            PlayerProgress.SetSlot(MySlot, true);
             GameView.Instance.SetGameState(name, GameController.State.MAINMENU_SCREEN);
         }
         // The journal goes with the slot (Log_<slot>.bin).

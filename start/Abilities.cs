@@ -14,8 +14,10 @@ using Type = Evdarel.AbilityModel.AbilityTypeEnum;
 
 static partial class Content
 {
-	public static CollectableModel TerminalAccessPickup, KeycardPickup, SecretPickup;
-	/// <summary>Level 1's secret text (LevelModel.Secrets[0]); its first word is the secret pickup's.</summary>
+	public static CollectableModel TerminalAccessPickup, KeycardPickup;
+	/// <summary>Level 1's secret pickups, one for each word of its secret text (SecreteTextPosition 0 to 2).</summary>
+	public static CollectableModel[] SecretPickups;
+	/// <summary>Level 1's secret text (LevelModel.Secrets[0]).</summary>
 	public static SecretTextModel Level1Secret;
 	public static TerminalModel TerminalForward, TerminalBackwards, TerminalLoop;
 	public static MovableObjectModel LiftModel;
@@ -36,12 +38,13 @@ static partial class Content
 		Levels[0].Secrets.Add(Level1Secret);
 		TerminalAccessPickup = AbilityPickup("Collectable_TerminalAccess", Type.TERMINAL_ACCESS);
 		KeycardPickup = AbilityPickup("Collectable_Keycard", Type.KEYCARD);
-		SecretPickup = Host.Asset<CollectableModel>("Collectable_Secret_1", c =>
+		SecretPickups = new[] { "Collectable_Secret_1", "Collectable_Secret_1_Word1", "Collectable_Secret_1_Word2" }.Select((name, word) => Host.Asset<CollectableModel>(name, c =>
 		{
 			c.CollectableType = CollectableModel.CollectableTypeEnum.SECRET_INFO;
 			c.SecreteText = Level1Secret;
+			c.SecreteTextPosition = word;
 			c.CollectJumpEasing = Build.Linear();
-		});
+		})).ToArray();
 
 		AudioClip activate = Sound("Terminal_Activate");
 		GameObject particles = Build.Prefab("TerminalPFX", p => Build.Go("Particles", p).Add<ParticleSystem>());
@@ -222,6 +225,7 @@ static partial class Content
 		if (go == null) { Console.WriteLine("error: no active object named '" + cmd[1] + "'"); return; }
 		Collider c = go.GetComponent<Collider>();
 		Vector3 p = Camera.main.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
+		if (p.z <= 0f || Program.OnScreen(p) != (Vector2)p) { Console.WriteLine("error: '" + cmd[1] + "' is off the screen, at " + p); return; }
 		Touches.Tap(new Vector2(p.x, p.y));
 	}
 

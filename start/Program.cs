@@ -13,6 +13,9 @@ static class Program
 {
 	public static readonly Vector2 Center = new Vector2(Screen.width / 2f, Screen.height / 2f);
 
+	/// <summary>The point moved onto the screen, as a finger can only touch there.</summary>
+	public static Vector2 OnScreen(Vector2 p) { return new Vector2(Mathf.Clamp(p.x, 0f, Screen.width), Mathf.Clamp(p.y, 0f, Screen.height)); }
+
 	static int Main()
 	{
 		Console.OutputEncoding = System.Text.Encoding.UTF8;

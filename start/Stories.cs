@@ -101,7 +101,7 @@ static partial class Content
 			Console.WriteLine("error: no word '" + word + "' or no blank " + blank + " on the secret screen");
 			return;
 		}
-		Vector2 from = drag.transform.position, to = zone.transform.position;
+		Vector2 from = Program.OnScreen(drag.transform.position), to = Program.OnScreen(zone.transform.position);
 		Host.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began, tapCount = 1 });
 		drag.IsDraging = true;
 		Frames.Step(1);

@@ -126,9 +126,9 @@ public class AbilityTests
 	[Fact]
 	public void AHackedSentinelCameraOrDroneStopsWalkingAndSeeingForItsTime()
 	{
-		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToDoorFront + Use("HACK") + "touch Sentinel_Patrol; enemies; wait 1; enemies; " + Step("down") + Step("down") + Step("down")
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToDoorFront + Use("HACK") + "touch Sentinel_Patrol; touch SecurityCamera; enemies; wait 1; enemies; " + Step("down") + Step("down") + Step("down")
 			+ Use("HACK") + "touch SecurityCamera; enemies; " + Step("down") + "state; " + Step("up") + Step("left") + Use("HACK") + "touch Drone; enemies; wait 1; enemies", Owning(Type.HACK));
-		StartProgram.InOrder(output, "node: Node_DoorFront", "marked: Sentinel_Patrol", "sound: HACK_Success", "node: Node_CameraHall", "marked: SecurityCamera", "sound: HACK_Success",
+		StartProgram.InOrder(output, "node: Node_DoorFront", "marked: Sentinel_Patrol", "sound: HACK_Success", "error: 'SecurityCamera' is off the screen", "node: Node_CameraHall", "marked: SecurityCamera", "sound: HACK_Success",
 			"state: GAME_SCREEN, scene: 01_Level, node: Node_CameraSight", "node: Node_DroneHall", "marked: Drone", "sound: HACK_Success");
 		string[] hacked = Enemies(output, "hacked");
 		Assert.Equal(new[] { "Sentinel_Patrol", "Sentinel_Patrol", "SecurityCamera", "Drone", "Drone" }, hacked.Select(l => l.Substring(0, l.IndexOf(':'))));

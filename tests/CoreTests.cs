@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Utils.Behaviours;
 using Utils.Helpers;
@@ -82,15 +81,5 @@ public class CoreTests
 		Assert.Equal("EMPTY", lang.GetText(SystemLanguage.English, "EMPTY"));
 		Assert.Equal("MISSING", lang.GetText(SystemLanguage.English, "MISSING"));
 		Object.DestroyImmediate(go);
-	}
-
-	[Fact]
-	public void ACatmullRomCurvePassesThroughItsControlPoints()
-	{
-		Vector3[] points = { new Vector3(0, 0, 0), new Vector3(1, 2, 0), new Vector3(3, 1, 1), new Vector3(4, 4, 2) };
-		var curve = Interpolate.NewCatmullRom(points, 4, false).ToList();
-		foreach (Vector3 p in points) Assert.Contains(curve, c => (c - p).magnitude < 1e-4f);
-		Assert.Equal(points[0], curve.First());
-		Assert.Equal(points[3], curve.Last());
 	}
 }

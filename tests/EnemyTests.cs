@@ -92,8 +92,8 @@ public class EnemyTests
 	{
 		string output = StartProgram.FromMenu(ToHall + "swipe up; wait 1.5; swipe up; wait 8; texts; click CheckpointButton; texts; click CheckpointYesButton; wait 1.3; state; enemies; "
 			+ Die + "click RestartButton; wait 0.5; state; wait 6; state");
-		StartProgram.InOrder(output, "state: DIE_SCREEN", "game-over story: Story_GameOver_", "DieTitle: You were seen.", "RestartButtonLabel: Restart level",
-			"CheckpointButtonLabel: Last checkpoint", "state: CONFIRM_CHECKPOINT", "CheckpointQuestion: Go back to the last checkpoint?",
+		StartProgram.InOrder(output, "state: DIE_SCREEN", "game-over story: Story_GameOver_", "story portrait: Portrait_", "DieTitle: You were seen.", "RestartButtonLabel: Restart level",
+			"CheckpointButtonLabel: Last checkpoint", "StoryText: ", "state: CONFIRM_CHECKPOINT", "CheckpointQuestion: Go back to the last checkpoint?",
 			"screen fade: black", "state: GAME_SCREEN, scene: 01_Level, node: Node_EnemyCheckpoint", "Sentinel_Patrol: at (-12.0, 0.0, 2", "facing 180, node Sentinel_PostSouth",
 			"Sentinel_Courier: at (-18.0, 0.0, 14.", "facing 0, node Courier_PostNorth", "Drone: at (-20.", "node Drone_Low", "screen fade: game", "state: DIE_SCREEN", "game-over story: Story_GameOver_",
 			"state: LEVELSTART_SCREEN", "state: LEVELSTART_SCREEN, scene: 01_Level, node: Node_Start", "state: GAME_SCREEN, scene: 01_Level, node: Node_Start");

@@ -60,11 +60,12 @@ public class MoveTests
 	public void TheNodeEffectsAlongTheCorridorActOnThePlayer()
 	{
 		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + Swipes("right", 6) + "swipe right; wait 1.5; state; swipe right; wait 0.5; state; wait 1; "
-			+ "swipe right; wait 3; swipe right; wait 3; swipe right; wait 1.5; state; swipe right; wait 1.5; state; drag 960 540 1460 540 1; state; "
+			+ "swipe right; wait 3; swipe right; wait 1.5; state; wait 1.5; swipe right; wait 1.5; state; swipe right; wait 1.5; state; drag 960 540 1460 540 1; state; "
 			+ "swipe right; wait 1.5; swipe left; wait 0.3; state");
 		StartProgram.InOrder(output, "Controller updated as INVISIBLE", "node: Node_FadeOut", "Controller updated as VISIBLE", "node: Node_FadeIn",
 			"node: Node_Hide, camera: VCam_Alt at (28.0, 16.0, -12.0), player: hidden", "node: Node_Jump, camera: VCam_Alt", "player: Walking Jump",
 			"node: Node_Jump\n", "node: Node_AutoRun\n", "node: Node_StopPoint\n", "node: Node_Speed\n", "play sound", "node: Node_Sound\n",
+			"node: Node_Sound, camera: VCam_Alt at (48.0, 16.0, -12.0)\n",
 			"node: Node_Platform, camera: VCam_Alt at (52.0, 16.0, -12.0), player: riding Platform",
 			"state: SNEAKPEEK_STATE", "camera: VCam_SneakPeek", "state: SNEAKPEEK_STATE, scene: 01_Level, node: Node_SneakPeek, camera: VCam_SneakPeek at (56.0, 10.0, -8.0)",
 			"node: Node_SneakPeek, camera: VCam_SneakPeek at (61.0, 10.0, -13.0)",

@@ -14,9 +14,13 @@ public class SaveTests
 	public void TheSlotsShowWhichHoldASaveAndChoosingOneLoadsItForTheMenu()
 	{
 		string dir = Saved(1, () => PlayerProgress.SaveLevelReached(2));
-		string output = StartProgram.FromMenu("click SaveSlotsButton; texts; click SaveSlot1; texts", dir);
+		string output = StartProgram.FromMenu("click SaveSlotsButton; texts; click SaveSlot1; texts; click SaveSlotsButton; click SaveSlot2; texts; click LevelSelectButton; texts", dir);
 		StartProgram.InOrder(output, "state: SAVESLOTS", "SaveSlot0Empty", "SaveSlot1Saved", "SaveSlot2Empty", "state: MAINMENU_SCREEN", "ContinueButtonLabel: Continue");
 		Assert.DoesNotContain("SaveSlot1Empty", output);
+		// An empty slot chosen after a saved one shows an empty game.
+		string empty = output.Substring(output.LastIndexOf("state: SAVESLOTS"));
+		StartProgram.InOrder(empty, "NewGameButtonLabel: New Game", "state: LEVEL_SELECT_SCREEN", "Level_2Locked: Locked");
+		Assert.DoesNotContain("ContinueButtonLabel", empty);
 	}
 
 	[Fact]

@@ -49,6 +49,7 @@ public class StoryTests
 			"story portrait: Portrait_COMPANY", "state: STORY_SCREEN_CHOICE, scene: 01_Level", "StoryText: Stop. Who sent you?", "StoryOptionLabel: Listen", "StoryOptionLabel: Ask the guard",
 			"state: STORY_SCREEN", "voice: Voice_Story_Gate_Answer (3 s)", "StoryText: Say no", "state: GAME_SCREEN", "state: GAME_SCREEN, scene: 01_Level, node: Node_Story");
 		Assert.DoesNotContain("StoryOptionLabel: Leave", output);
+		Assert.DoesNotContain("StoryOptionLabel", output.Substring(output.IndexOf("voice: Voice_Story_Gate_Answer")));
 
 		string german = StartProgram.FromMenu(LevelTests.IntoLevel(1) + Up(5) + "wait 2; texts", DirWith(HackSave(), "i\tLangSettings\t1\n"));
 		StartProgram.InOrder(german, "Has Ability. Showing alternate Story.", "node: Node_Story", "voice: Voice_Story_Gate_Alt (3 s)", "StoryText: Jetzt kannst du das Tor hacken.");
@@ -146,9 +147,14 @@ public class StoryTests
 		Assert.True(solved.SolvedSecretsShown);
 		Assert.Equal(new[] { 0, 1, 2 }, solved.SolvedSecretTexts.OrderBy(i => i));
 
-		// Collecting the secret pickup (east of the hub, past the ability) opens the screen with the word found.
-		string collected = StartProgram.FromMenu(LevelTests.IntoLevel(1) + "swipe up; wait 1.5; swipe up; wait 1.5; swipe right; wait 1.5; swipe right; wait 1.5; click PickupContinueButton; wait 1; swipe down; wait 1.5; texts");
-		StartProgram.InOrder(collected, "collected: Collectable_Secret_1", "state: SECRET_SCREEN", "SecretWordLabel: archive", "SecretText: The key to the .......");
+		// Played: the secret pickup south of the ability opens the screen with its word found; the two notes north of the
+		// story branch give the others, and solving all three loads the flashback.
+		string collected = StartProgram.FromMenu(LevelTests.IntoLevel(1) + "swipe up; wait 1.5; swipe up; wait 1.5; swipe right; wait 1.5; swipe right; wait 1.5; click PickupContinueButton; wait 1; swipe down; wait 1.5; texts; "
+			+ "click SecretCloseButton; wait 1; swipe up; wait 1.5; swipe left; wait 1.5; swipe left; wait 1.5; " + Up(3) + ToHint
+			+ "click NextHintButton; wait 0.5; click NextHintButton; wait 1; click StoryCloseButton; " + Up(2) + "click SecretCloseButton; wait 1; " + Up(1)
+			+ "dragto archive 0; dragto bridge 1; dragto tower 2; click SecretCloseButton; wait 1.5");
+		StartProgram.InOrder(collected, "collected: Collectable_Secret_1", "state: SECRET_SCREEN", "SecretWordLabel: archive", "SecretText: The key to the .......",
+			"collected: Collectable_Secret_1_Word1", "node: Node_Note1", "collected: Collectable_Secret_1_Word2", "scene requested: 10", "state: ALLSECRETS");
 	}
 
 	// ---- the rules under them

@@ -890,16 +890,16 @@ namespace Evdarel
                     }
                     bool isDebug = DebugManager.Instance.CheatActivated;
 
-                    // The player's speed is re-applied every frame. With the cheat active the
-                    // speed is infinite, which makes lerper 1 on the next frame so the move
-                    // finishes at once.
+                    // With the cheat active the player's speed is infinite, which makes lerper 1
+                    // on the next frame so the move finishes at once; once it is off, the model's
+                    // speed comes back. A speed set by the game (SetSpeed) is kept.
                     if(this is PlayerView)
                     {
                         if(isDebug)
                         {
                             runtimeModel.NodeMoveSpeed = float.PositiveInfinity;
                         }
-                        else
+                        else if(float.IsPositiveInfinity(runtimeModel.NodeMoveSpeed))
                         {
                             runtimeModel.NodeMoveSpeed = Model.NodeMoveSpeed;
                         }
@@ -1003,7 +1003,7 @@ namespace Evdarel
                             {
                                 runtimeModel.NodeMoveSpeed = float.PositiveInfinity;
                             }
-                            else
+                            else if(float.IsPositiveInfinity(runtimeModel.NodeMoveSpeed))
                             {
                                 runtimeModel.NodeMoveSpeed = Model.NodeMoveSpeed;
                             }

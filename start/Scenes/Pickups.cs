@@ -20,7 +20,7 @@ static partial class Scenes
 	/// Node_GapFar), then a gap that Platform_Lift (its node Node_Lift, stops Stop_LiftNear and Stop_LiftFar) crosses,
 	/// sent over by Terminal_Lift (GoNext) and back by Terminal_LiftBack (GoPrevious); past Node_GapFar the Bridge
 	/// (its node Node_Bridge) turns by Terminal_Bridge (Loop) from Node_GapFar to Node_BridgeEnd. South of Node_Ability:
-	/// Node_Yard (the secret pickup), then Node_CrateA (Crate_A), Node_Push and Node_CrateB (Crate_B).
+	/// Node_Yard (the secret pickup of the first word), then Node_CrateA (Crate_A), Node_Push and Node_CrateB (Crate_B).
 	/// </summary>
 	static partial void BuildLevelPickups(Level l)
 	{
@@ -37,7 +37,8 @@ static partial class Scenes
 		point.layer = ActorLayer;
 		point.Add<BoxCollider>();
 		GrapplingNode hookNode = point.Add<GrapplingNode>(g => g.LandingNode = far);
-		GameObject grappleCam = l.AddCamera("VCam_Grapple", l.Player.transform, new Vector3(0f, 14f, -10f));
+		// The grappling camera looks at the grappling point from behind the gap, the player at the left of the screen.
+		GameObject grappleCam = l.AddCamera("VCam_Grapple", point.transform, new Vector3(-8f, 14f, -30f), false);
 		near.gameObject.Add<GrapplingCameraChangeNodeEffect>(e => { e.GrapplingNodesToHighlight = new List<GrapplingNode> { hookNode }; e.NewCamera = grappleCam; });
 
 		Color liftColor = new Color(1f, 0.5f, 0f);
@@ -72,7 +73,7 @@ static partial class Scenes
 		Terminal(l, "Terminal_Bridge", far, Content.TerminalLoop, new Color(0f, 0.5f, 1f), -1f).ControllingRotatable.Add(bridgeView);
 
 		NodeView yard = l.Add("Node_Yard", ability, Level.South);
-		Pickup(l, "Pickup_Secret", yard, Content.SecretPickup);
+		Pickup(l, "Pickup_Secret", yard, Content.SecretPickups[0]);
 		NodeView crateA = l.Add("Node_CrateA", yard, Level.East);
 		NodeView crateB = l.Add("Node_CrateB", l.Add("Node_Push", crateA, Level.East), Level.East);
 		Crate(l, "Crate_A", crateA);

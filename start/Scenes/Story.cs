@@ -1,4 +1,4 @@
-// Level 1's story branch north of Node_StoryGate, and the story canvases of "CanvasScene": the story screen and its
+// Level 1's story branch north of Node_StoryGate (with two secret pickups), and the story canvases of "CanvasScene": the story screen and its
 // controls, the dialogue screen, the journal (on the pause screen: LogController's tabs and the InGameLog), the hint
 // and swipe tutorials, the secret-text puzzle, the announcer and the hint marker canvas.
 using System.Collections.Generic;
@@ -15,7 +15,8 @@ static partial class Scenes
 	/// <summary>
 	/// North of the gate, in this order: Node_Swipe (the swipe tutorial's hand shows the swipe up, and an
 	/// announcement), Node_Story (the story chain, its alternate once HACK is owned), Node_Dialogue (the radio
-	/// dialogue), Node_Hint (two hints; its story is kept while they show) and Node_HackHint (a hint for HACK owners).
+	/// dialogue), Node_Hint (two hints; its story is kept while they show), Node_HackHint (a hint for HACK owners), and
+	/// Node_Note1 and Node_Note2 with the secret pickups of the second and third words.
 	/// </summary>
 	static partial void BuildLevelStory(Level l)
 	{
@@ -24,6 +25,9 @@ static partial class Scenes
 		NodeView dialogue = l.Add("Node_Dialogue", story, Level.North);
 		NodeView hint = l.Add("Node_Hint", dialogue, Level.North);
 		NodeView hackHint = l.Add("Node_HackHint", hint, Level.North);
+		NodeView note = l.Add("Node_Note1", hackHint, Level.North);
+		Pickup(l, "Pickup_Secret_Word1", note, Content.SecretPickups[1]);
+		Pickup(l, "Pickup_Secret_Word2", l.Add("Node_Note2", note, Level.North), Content.SecretPickups[2]);
 		AbilityModel hack = Content.Abilities[AbilityModel.AbilityTypeEnum.HACK];
 
 		swipe.gameObject.Add<TouchSwipeTutorialNodeEffect>(e => { e.TutorialCanvasLabel = "Swipe"; e.FromNode = swipe; e.ToNode = story; e.Easing = Build.Linear(); e.OnlyTriggerOnce = true; });
@@ -85,20 +89,24 @@ static partial class Scenes
 		return canvas;
 	}
 
-	/// <summary>The story screen (text typed out, portraits, option buttons) and its controls: Next goes on in the
+	/// <summary>The story screen (text typed out, portraits), its option buttons and its controls: Next goes on in the
 	/// chain, Close resumes the game (UIMethods.ResumeFromStory on the controls' canvas, which it hides).</summary>
 	static void BuildStoryScreen()
 	{
 		UICanvas controls = FadeCanvas("Canvas_StoryControls", State.STORY_SCREEN, State.STORY_SCREEN_CHOICE);
 		UIMethods resume = controls.gameObject.Add<UIMethods>(m => { m.RotationEasing = Build.Linear(); m.LevelMoveEasing = Build.Linear(); m.BarFillEasing = Build.Linear(); });
 		UICanvas canvas = FadeCanvas("Canvas_Story", State.STORY_SCREEN, State.STORY_SCREEN_CHOICE);
+		// The game-over story is shown on the death screens (UIMethodsGameOver), which leave the canvas as it is.
+		canvas.IgnoreStates = new List<State> { State.DIE_SCREEN, State.GAMEOVER_SCREEN };
 		Transform p = canvas.Panel();
+		// The options show only while the story waits for a choice.
+		Transform options = FadeCanvas("Canvas_StoryOptions", State.STORY_SCREEN_CHOICE).Panel();
 		Story = canvas.gameObject.Add<StoryController>(s =>
 		{
 			s.TextEl = Build.Text(p, "StoryText", "");
 			s.AvatarA = Build.Image(p, "StoryPortrait");
 			s.AvatarB = Build.Image(p, "StoryPlayerPortrait");
-			s.ButtonHolder = Build.Ui("StoryOptions", p);
+			s.ButtonHolder = Build.Ui("StoryOptions", options);
 			s.OptionPrefab = Build.Prefab("StoryOption", o =>
 			{
 				o.gameObject.Add<Image>(i => i.sprite = Build.BlankSprite);
