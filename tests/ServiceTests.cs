@@ -189,6 +189,9 @@ public class ServiceTests
 		g = Letters(2, 2);
 		g.Add(Letters(2, 1), 1, 1, false);
 		Assert.Equal("ab./cdb", Rows(g));
+		g = Letters(2, 2);
+		g.Add(Letters(4, 4), -1, -1, false);
+		Assert.Equal("abcd/eabh/icdl/mnop", Rows(g));
 	}
 
 	[Fact]

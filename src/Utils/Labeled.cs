@@ -22,8 +22,14 @@ namespace Utils
         /// </summary>
         public List<string> Labels;
 
+        /// <summary>
+        /// The labels registered in Awake, so OnDestroy removes the object from exactly those lists.
+        /// </summary>
+        private List<string> registeredLabels;
+
         private void Awake()
         {
+            registeredLabels = new List<string>(Labels);
             // A label listed twice is harmless: the Contains check below keeps the object in each
             // label's list only once.
             foreach (string label in Labels)
@@ -42,7 +48,7 @@ namespace Utils
 
         private void OnDestroy()
         {
-            foreach (string label in Labels)
+            foreach (string label in registeredLabels)
             {
                 // The key check matters when a label appears twice in Labels. The first pass may
                 // already have emptied and removed that key.

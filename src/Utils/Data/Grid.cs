@@ -164,10 +164,9 @@ namespace Utils.Data
             if (column < 0)
             {
                 startColumn = Mathf.Abs(column);
-                // When the offset is negative the width is only Columns + |column|, so an added
-                // grid wider than this one is cut off at the far edge; e.g. 3 columns, column -1,
-                // added width 5 gives 4 columns.
-                columns = Columns + startColumn;
+                // This grid's content moves right by |column|, so the width must also hold an added
+                // grid that reaches further; e.g. 3 columns, column -1, added width 5 gives 5 columns.
+                columns = Columns + startColumn > grid.Columns ? Columns + startColumn : grid.Columns;
                 column = 0;
             }
             else
@@ -178,7 +177,7 @@ namespace Utils.Data
             if (row < 0)
             {
                 startRow = Mathf.Abs(row);
-                rows = Rows + startRow;
+                rows = Rows + startRow > grid.Rows ? Rows + startRow : grid.Rows;
                 row = 0;
             }
             else
