@@ -38,7 +38,7 @@ public class LogController : MonoBehaviour
 
     public static void DeleteLogData()
     {
-        // Overwrites the file for the current slot with an empty Logs whose Data is not filled
+        // Overwrites the file for the current slot with an empty Logs, whose constructor fills Data
         // with per-level entries, as loadLog does.
         Log = new Logs();
         saveLog(Log);
@@ -145,7 +145,7 @@ public class LogController : MonoBehaviour
         
         HintData hd = new HintData
         {
-            Message = Lang.Instance.GetText(tp.Pack.First().HintText)
+            Message = tp.Pack.First().HintText
         };
 
         // Contains relies on the equality of HintData; without value equality every hint is a new
@@ -155,6 +155,8 @@ public class LogController : MonoBehaviour
             log.Hints.Add(hd);
             AddSingleHint(hd);
         }
+
+        saveLog(Log);
     }
 
     void addConversation(StoryView sv)
@@ -193,9 +195,8 @@ public class LogController : MonoBehaviour
         sd.SecretText = stm.SecretText;
         sd.SecretWords = stm.SecretWords;
 
-        // Takes the level whose first secret is this model; First throws on a level with no
-        // secrets.
-        LevelModel lm = LevelManager.Instance.levels.Find(l => l.Secrets.First().Equals(stm));
+        // Takes the level whose first secret is this model; a level with no secrets is passed over.
+        LevelModel lm = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == stm);
 
         if (!log.SecretTexts.Contains(sd))
         {
@@ -419,7 +420,7 @@ public class LogController : MonoBehaviour
         string title = Lang.Instance.GetText(stm.SecretTitle);
         // The level again comes from its first secret, and its build index selects the
         // solved-state record.
-        int levelIndex = LevelManager.Instance.levels.Find(l => l.Secrets.First().Equals(stm)).UnityScene.BuildIndex;
+        int levelIndex = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == stm).UnityScene.BuildIndex;
 
         for (int i = 0; i < stm.SecretWords.Length; i++)
         {

@@ -58,6 +58,7 @@ public class PickUpVisualizer : MonoBehaviour
     public void Show (AbilityModel am) {
         currentAM = am;
         MyText.text = Lang.Instance.GetText(am.Description);
+        MyTextOverlay.text = MyText.text;
         AbilityIcon.sprite = am.AbilityIcon;
         AbilityIcon.color = am.AbilityColor;
 

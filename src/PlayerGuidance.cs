@@ -195,7 +195,8 @@ public class PlayerGuidance : MonoBehaviour
         LevelGuide newGuide;
         if (hasNodeInGuide(currentPlayerPos))
         {
-            newGuide = Guides.Find(ll => ll.hasNode(currentPlayerPos) && ll.Absolved == false);
+            // A node held only by absolved guides takes the first guide that holds it.
+            newGuide = Guides.Find(ll => ll.hasNode(currentPlayerPos) && ll.Absolved == false) ?? Guides.Find(ll => ll.hasNode(currentPlayerPos));
         }
         else
         {
@@ -283,6 +284,11 @@ public class PlayerGuidance : MonoBehaviour
                 // TERMINAL_ACCESS, WARP, GRAPPLINGHOOK, TRUEINFORMATION.
                 if (currentGuide.Path[currentPosition + i].AbilityIndications.Count > 0)
                 {
+                    // Icons of the node this marker stood on before are hidden first.
+                    foreach (Transform icon in Steps[i].transform.GetChild(2))
+                    {
+                        icon.gameObject.SetActive(false);
+                    }
                     // Icons stack 1.2 units apart by list index, so the third entry sits at y =
                     // 2.4.
                     float heightOffset = 1.2f;
@@ -388,12 +394,13 @@ public class PlayerGuidance : MonoBehaviour
         }
 
 
-        // Reaching the last node completes the guide and moves to the first unabsolved one, which
-        // is null if none remain.
+        // Reaching the last node completes the guide and moves to the first unabsolved one, from
+        // its start; it is null if none remain.
         if ((node as NodeView).Equals(currentGuide.Path.Last().Node))
         {
             currentGuide.Absolved = true;
             currentGuide = Guides.Find(g => g.Absolved == false);
+            currentPosition = 0;
         }
         else if (currentGuide.hasNode(node as NodeView))
         {

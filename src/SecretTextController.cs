@@ -83,8 +83,8 @@ public class SecretTextController : MonoListener
             EmptyTxt.SetActive(false);
         }
 
-        // Looked up by build index without the -1 that the other lookups use.
-        LevelStats ls = PlayerProgress.CurrentProgress.LevelInfo[lm.UnityScene.BuildIndex];        
+        // Progress is stored by build index minus one, as in the other lookups.
+        LevelStats ls = PlayerProgress.CurrentProgress.LevelInfo[lm.UnityScene.BuildIndex - 1];        
     }
 
 
@@ -136,7 +136,7 @@ public class SecretTextController : MonoListener
     {
         if (e == GameController.State.GAME_SCREEN && currentSTM != null)
         {
-            int index = LevelManager.Instance.levels.Find(l => l.Secrets.First().Equals(currentSTM)).UnityScene.BuildIndex;
+            int index = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == currentSTM).UnityScene.BuildIndex;
             // Progress is stored by build index minus one, so scene index 1 maps to entry 0.
             LevelStats ls = PlayerProgress.CurrentProgress.LevelInfo[index-1];
 
@@ -170,7 +170,7 @@ public class SecretTextController : MonoListener
                         // The flag is set before the coroutine runs, so repeated state changes do
                         // not prepare the screen twice.
                         isPrepared = true;
-                        int index = LevelManager.Instance.levels.Find(lm => lm.Secrets.First().Equals(currentSTM)).UnityScene.BuildIndex;
+                        int index = LevelManager.Instance.levels.Find(lm => lm.Secrets.FirstOrDefault() == currentSTM).UnityScene.BuildIndex;
                         PrepareSecretText(currentSTM);
                     }
                 }
@@ -191,7 +191,7 @@ public class SecretTextController : MonoListener
     {
         wordPos = new int[stm.SecretWords.Length];
         wordPosEnd = new int[stm.SecretWords.Length];
-        int index = LevelManager.Instance.levels.Find(lm => lm.Secrets.First().Equals(currentSTM)).UnityScene.BuildIndex;
+        int index = LevelManager.Instance.levels.Find(lm => lm.Secrets.FirstOrDefault() == currentSTM).UnityScene.BuildIndex;
         PrepareSecretText(stm, true);
     }
 
@@ -240,7 +240,7 @@ public class SecretTextController : MonoListener
         {
             Destroy(dropZones[i]);
         }
-        int index = LevelManager.Instance.levels.Find(l => l.Secrets.First().Equals(stm)).UnityScene.BuildIndex;
+        int index = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == stm).UnityScene.BuildIndex;
         LevelStats ls = PlayerProgress.CurrentProgress.LevelInfo[index-1];
 
         for (int i = 0; i < stm.SecretWords.Length; i++)
@@ -276,7 +276,7 @@ public class SecretTextController : MonoListener
         {
             Destroy(wordButtons[i]);
         }
-        int index = LevelManager.Instance.levels.Find(l => l.Secrets.First().Equals(stm)).UnityScene.BuildIndex;
+        int index = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == stm).UnityScene.BuildIndex;
         LevelStats ls = PlayerProgress.CurrentProgress.LevelInfo[index-1];
 
         // FoundSecretTexts holds indices into SecretWords. A found word that is already solved
@@ -388,7 +388,7 @@ public class SecretTextController : MonoListener
         int indexOfTextQuad = (charIndex * vertexCountPerCharacter) + (preceedingLineFeeds * vertexCountPerCharacter) - vertexCountPerCharacter; // Get the index of the first vertex of this character.
         // Get the character's calculated average position.
         Vector3 averageOfQuad = Vector3.zero;
-        if (indexOfTextQuad <= textGenerator.vertexCount)
+        if (indexOfTextQuad + vertexCountPerCharacter <= textGenerator.vertexCount)
         {
             for (int i = 0; i < vertexCountPerCharacter; i++)
             {

@@ -20,6 +20,11 @@ public class TutorialHintController : MonoBehaviour
         TutorialHintNodeEffect.OnHint += onHint;
     }
 
+    void OnDestroy()
+    {
+        TutorialHintNodeEffect.OnHint -= onHint;
+    }
+
     /// <summary>
     /// Only the first hint's key is recorded as seen. An empty Pack throws here before any state
     /// change.

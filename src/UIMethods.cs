@@ -1279,6 +1279,11 @@ public class UIMethods : MonoBehaviour
     {
         Image abilityImage = getIconContainerByModel(ab);
         currentFlash = abilityImage;
+        if (abilityImage == null)
+        {
+            errorFlash = null;
+            yield break;
+        }
 
         // The original colour is read at flash start; this is only correct because any earlier
         // flash was reset first.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Evdarel;
@@ -121,11 +122,62 @@ public class EnemyTests
 		Assert.Equal(7, changes.Length);
 	}
 
+	[Fact]
+	public void GuidanceGoesOnToTheNextGuideFromItsStartShowsEachNodesOwnIconsAndStartsOnANodeOfAnAbsolvedGuide()
+	{
+		Host.RegisterScene(75, "TestGuidance", null);
+		Host.LoadFirstScene(75);
+		var step = new GameObject("GuidanceStep");
+		foreach (string part in new[] { "Marker", "Line", "Icons" }) new GameObject(part).transform.SetParent(step.transform);
+		step.transform.GetChild(1).gameObject.AddComponent<LineRenderer>();
+		foreach (string icon in new[] { "Hack", "Camouflage", "Terminal", "Warp", "Grappling", "True" }) new GameObject(icon).transform.SetParent(step.transform.GetChild(2));
+		var off = new GameObject("Nodes");
+		off.SetActive(false);
+		NodeView[] nodes = Enumerable.Range(0, 5).Select(i =>
+		{
+			var node = new GameObject("N" + i);
+			node.transform.SetParent(off.transform);
+			node.transform.position = new Vector3(4f * i, 0f, 0f);
+			return node.AddComponent<NodeView>();
+		}).ToArray();
+		GuidanceNode At(int i, params AbilityModel.AbilityTypeEnum[] icons) { return new GuidanceNode(nodes[i]) { AbilityIndications = icons.ToList() }; }
+		var first = new LevelGuide { Path = new List<GuidanceNode> { At(0), At(1), At(2) } };
+		var second = new LevelGuide { Path = new List<GuidanceNode> { At(2), At(3, AbilityModel.AbilityTypeEnum.WARP), At(4, AbilityModel.AbilityTypeEnum.HACK) } };
+		var view = new GameObject("GameView");
+		view.SetActive(false);
+		GameView.Instance = view.AddComponent<GameView>();
+		Target player = NewTarget();
+		GameView.Instance.RegisterPlayer(player);
+		PlayerGuidance guidance = view.AddComponent<PlayerGuidance>();
+		guidance.Guides = new List<LevelGuide> { first, second };
+		guidance.SingleStepPrefab = Host.MakePrefab(step);
+		guidance.GuidanceDistance = 1;
+		typeof(PlayerGuidance).GetMethod("Start", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(guidance, null);
+		// Each shown marker: the node it stands on, and its icons.
+		string Shown() { return string.Join(" ", Host.Roots().Where(r => r.name.StartsWith("GuidanceMarker_") && r.activeSelf)
+			.Select(r => Mathf.RoundToInt(r.transform.position.x / 4f) + string.Concat(r.transform.GetChild(2).Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => ":" + t.name)))); }
+
+		player.StandOn(nodes[1]);
+		guidance.SetUpGuidance();
+		player.OnNodeReached(nodes[2]);
+		Assert.Equal("2 3:Warp", Shown());
+		player.OnNodeReached(nodes[3]);
+		Assert.Equal("3:Warp 4:Hack", Shown());
+		guidance.TearDownGuidance();
+		guidance.SetUpGuidance();
+		Assert.True(guidance.Initiated);
+
+		UnityEngine.Object.DestroyImmediate(view);
+		UnityEngine.Object.DestroyImmediate(player.gameObject);
+		GameView.Instance = null;
+	}
+
 	/// <summary>A player as the enemies see it: a controller for its visibility, without the level it would need to wake.</summary>
 	class Target : PlayerView
 	{
 		public override void Awake() { Controller = new PlayerController<PlayerModel>(); }
 		public override void OnDestroy() { }
+		public void StandOn(INode node) { Controller.CurrentPosition = node; }
 	}
 
 	class Courier : SentinelView

@@ -120,26 +120,35 @@ public class StoryTests
 		Assert.DoesNotContain("swipe hand", again);
 	}
 
+	/// <summary>The pause screen's journal entry of the level's secret, opening the secret screen.</summary>
+	const string OpenSecret = "click PauseButton; click JournalTab_Secrets; texts; click JournalSecret(Clone); wait 0.2; texts; ";
+
+	/// <summary>A data folder with the level reached and the words of its secret found, as collecting them leaves the save and the journal.</summary>
+	static string SecretDir(int level, params int[] words)
+	{
+		PlayerProgressData save = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion) { HasPlayed = true, Level = level };
+		save.LevelInfo[level - 1].FoundSecretTexts.AddRange(words);
+		string dir = DirWith(save);
+		var log = new Logs();
+		log.Data[level].SecretTexts.Add(new SecretData { SecretTitle = "SECRET_" + level + "_TITLE", SecretText = "SECRET_" + level + "_TEXT" });
+		BinaryFileHelper.WriteToFile(Path.Combine(dir, "Log_0.bin"), log);
+		return dir;
+	}
+
 	[Fact]
 	public void TheSecretScreenShowsTheTextWithBlanksAndSolvedWordsStayUntilAllSetAllSecrets()
 	{
-		// The three words of level 1's secret found, as collecting them leaves the save and the journal.
-		PlayerProgressData save = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion) { HasPlayed = true };
-		save.LevelInfo[0].FoundSecretTexts.AddRange(new[] { 0, 1, 2 });
-		string dir = DirWith(save);
-		var log = new Logs();
-		log.Data[1].SecretTexts.Add(new SecretData { SecretTitle = "SECRET_1_TITLE", SecretText = "SECRET_1_TEXT" });
-		BinaryFileHelper.WriteToFile(Path.Combine(dir, "Log_0.bin"), log);
-		const string open = "click PauseButton; click JournalTab_Secrets; texts; click JournalSecret(Clone); wait 0.2; texts; ";
+		// The three words of level 1's secret found.
+		string dir = SecretDir(1, 0, 1, 2);
 
 		// Solved, then the level finished (which saves), a word stays solved after a restart.
-		string first = StartProgram.FromMenu(LevelTests.IntoLevel(1) + open + "dragto bridge 0; texts; dragto archive 0; texts; click SecretCloseButton; swipe down; wait 1.5; swipe down; wait 3", dir);
+		string first = StartProgram.FromMenu(LevelTests.IntoLevel(1) + OpenSecret + "dragto bridge 0; texts; dragto archive 0; texts; click SecretCloseButton; swipe down; wait 1.5; swipe down; wait 3", dir);
 		StartProgram.InOrder(first, "JournalSecret(Clone): The key to the <color=cyan>_____________</color> lies under", "JournalSecretTitle: A note from the yard",
 			"state: SECRET_SCREEN", "SecretWordLabel: archive", "SecretWordLabel: bridge", "SecretWordLabel: tower", "SecretText: The key to the ....... lies under the ...... by the ......",
 			"SecretWordLabel: bridge", "SecretBlankWord: archive", "state: GAME_SCREEN", "SAVED GAME!", "node: Node_Finish");
 		Assert.DoesNotContain("SecretBlankWord: bridge", first);
 
-		string second = StartProgram.FromMenu(LevelTests.IntoLevel(1) + open + "dragto bridge 1; dragto tower 2; click SecretCloseButton; wait 1.5; state", dir);
+		string second = StartProgram.FromMenu(LevelTests.IntoLevel(1) + OpenSecret + "dragto bridge 1; dragto tower 2; click SecretCloseButton; wait 1.5; state", dir);
 		StartProgram.InOrder(second, "JournalSecret(Clone): The key to the <color=cyan>archive</color> lies under", "state: SECRET_SCREEN", "SecretWordLabel: bridge",
 			"SecretBlankWord: archive", "state: GAME_SCREEN", "scene requested: 10", "state: ALLSECRETS");
 		Assert.DoesNotContain("SecretWordLabel: archive", second);
@@ -157,6 +166,14 @@ public class StoryTests
 			"collected: Collectable_Secret_1_Word1", "node: Node_Note1", "collected: Collectable_Secret_1_Word2", "scene requested: 10", "state: ALLSECRETS");
 	}
 
+	[Fact]
+	public void TheLastLevelsSecretIsSolvedWithoutAnError()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(6) + OpenSecret + "dragto name 0; click SecretCloseButton; wait 1.5", SecretDir(6, 0));
+		StartProgram.InOrder(output, "JournalSecret(Clone): The core remembers every <color=cyan>_____________</color>.", "SecretWordLabel: name", "state: ALLSECRETS");
+		Assert.DoesNotContain("error:", output);
+	}
+
 	// ---- the rules under them
 
 	[Fact]
@@ -172,11 +189,28 @@ public class StoryTests
 	[Fact]
 	public void AHintSeenInTheSaveIsNotShownAgainAndAnAbilityHintShowsOnceItIsOwned()
 	{
+		string dir = DirWith(HackSave("HINT_SWIPE"));
 		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + Up(5) + "click StoryCloseButton; swipe up; wait 1.2; click DialogueNextButton; swipe up; wait 1.5; state; "
-			+ "click StoryCloseButton; swipe up; wait 1.5; texts; click NextHintButton; wait 0.5; state", DirWith(HackSave("HINT_SWIPE")));
+			+ "click StoryCloseButton; swipe up; wait 1.5; texts; click NextHintButton; wait 0.5; state", dir);
 		StartProgram.InOrder(output, "node: Node_Hint", "state: STORY_SCREEN, scene: 01_Level, node: Node_Hint", "state: TUTORIAL_SCREEN", "node: Node_HackHint",
 			"HintText: Hack a sentinel to pass unseen.", "state: GAME_SCREEN", "state: GAME_SCREEN, scene: 01_Level, node: Node_HackHint");
 		Assert.DoesNotContain("Swipe to move", output);
+
+		// The journal keeps the hint, the last entry made, after a restart and shows it in the language chosen then.
+		File.WriteAllText(Path.TrimEndingDirectorySeparator(dir) + ".prefs", "i\tLangSettings\t1\n");
+		string journal = StartProgram.FromMenu(LevelTests.IntoLevel(1) + "click PauseButton; click JournalTab_Hints; texts", dir);
+		StartProgram.InOrder(journal, "state: PAUSE_SCREEN", "JournalEntry(Clone): Hacke einen Wächter, um ungesehen vorbeizukommen.");
+	}
+
+	[Fact]
+	public void AHintControllerOfAReloadedSceneHearsNoMoreHints()
+	{
+		TutorialHintController live = null;
+		Host.RegisterScene(76, "TestHints", () => live = new GameObject("TutorialCanvas").AddComponent<TutorialHintController>());
+		Host.LoadFirstScene(76);
+		Host.LoadFirstScene(76);
+		Assert.Equal(new[] { live }, TutorialHintNodeEffect.OnHint.GetInvocationList().Select(d => d.Target).OfType<TutorialHintController>());
+		UnityEngine.Object.DestroyImmediate(live.gameObject);
 	}
 
 	[Fact]
@@ -250,14 +284,21 @@ public class StoryTests
 		return text.gameObject.activeSelf ? text.text : "";
 	}
 
+	/// <summary>The level at a build index, with its secrets.</summary>
+	static LevelModel Level(int buildIndex, params SecretTextModel[] secrets)
+	{
+		var level = ScriptableObject.CreateInstance<LevelModel>();
+		level.UnityScene = new SceneField();
+		SetField(level.UnityScene, "m_BuildIndex", buildIndex);
+		level.Secrets = secrets.ToList();
+		return level;
+	}
+
 	[Fact]
 	public void AWordFitsEveryBlankOfTheWordItShowsAMissLeavesTheBlankEmptyAndASolvedBlankTakesNoOther()
 	{
 		var secret = ScriptableObject.CreateInstance<SecretTextModel>();
-		var level = ScriptableObject.CreateInstance<LevelModel>();
-		level.UnityScene = new SceneField();
-		SetField(level.UnityScene, "m_BuildIndex", 1);
-		level.Secrets = new List<SecretTextModel> { secret };
+		LevelModel level = Level(1, secret);
 		PlayerProgress.CurrentProgress = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion);
 		SecretDropZone first = null, second = null;
 		SecretTextController controller = null;
@@ -281,5 +322,46 @@ public class StoryTests
 		Assert.Equal("the", Drop(controller, first, "key"));
 		Assert.Equal(new[] { 2, 0 }, PlayerProgress.CurrentProgress.LevelInfo[0].SolvedSecretTexts);
 		LevelManager.Instance = null; LevelStatisticsManager.Instance = null;
+	}
+
+	[Fact]
+	public void AJournalSecretShowsItsBlanksThoughAnEarlierLevelHasNone()
+	{
+		var secret = ScriptableObject.CreateInstance<SecretTextModel>();
+		secret.SecretTitle = "SECRET_2_TITLE";
+		secret.SecretText = "The key lies under the bridge";
+		secret.SecretWords = new[] { "bridge" };
+		PlayerProgress.CurrentProgress = new PlayerProgressData(PlayerProgress.CurrentSaveGameVersion);
+		var go = new GameObject("Journal");
+		go.SetActive(false);
+		LevelManager.Instance = go.AddComponent<LevelManager>();
+		LevelManager.Instance.levels = new List<LevelModel> { Level(1), Level(2, secret) };
+		LevelStatisticsManager.Instance = go.AddComponent<LevelStatisticsManager>();
+		Lang.Instance = go.AddComponent<Lang>();
+		Lang.Instance.Languages = new[] { SystemLanguage.English, SystemLanguage.German };
+		Lang.Instance.CSV = new TextAsset("Key,Character,English,German\n");
+		Lang.Instance.Initalize();
+		LogController log = go.AddComponent<LogController>();
+		log.SecretTextPrefab = new GameObject("JournalSecret", typeof(Text), typeof(Button));
+		new GameObject("JournalSecretTitle", typeof(Text)).transform.SetParent(log.SecretTextPrefab.transform);
+		Transform holder = new GameObject("Secrets").transform;
+
+		log.AddSingleSecret(secret, holder);
+		Assert.Equal("The key lies under the <color=cyan>_____________</color>", holder.GetChild(0).GetComponent<Text>().text);
+		foreach (GameObject o in new[] { go, log.SecretTextPrefab, holder.gameObject }) UnityEngine.Object.DestroyImmediate(o);
+		LevelManager.Instance = null; LevelStatisticsManager.Instance = null; Lang.Instance = null;
+	}
+
+	[Fact]
+	public void TheScreenPositionOfTheLastCharacterAfterALineBreakReadsNoVertexPastTheText()
+	{
+		var go = new GameObject("SecretScreen");
+		go.SetActive(false);
+		var controller = go.AddComponent<SecretTextController>();
+		SetField(controller, "myCanvas", go.AddComponent<Canvas>());
+		Text text = go.AddComponent<Text>();
+		text.text = "ab\nc";
+		Assert.Equal(Vector2.zero, controller.getScreenPos(3, text));
+		UnityEngine.Object.DestroyImmediate(go);
 	}
 }
