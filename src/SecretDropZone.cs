@@ -74,7 +74,7 @@ public class SecretDropZone : MonoBehaviour
         listenForDrop = false;
         // Same effect as a correct drop, but it does not raise OnSecretUpdate. It is used to
         // restore blanks already solved in saved progress.
-        LevelModel lm = LevelManager.Instance.levels.Find(l => l.Secrets.First().Equals(controller.CurrentSTM));
+        LevelModel lm = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == controller.CurrentSTM);
         LevelStatisticsManager.Instance.AddSolvedSecret(myIndex, lm);
         // With no drag in progress, this destroys nothing.
         Destroy(controller.CurrentlyDragging);
@@ -96,7 +96,7 @@ public class SecretDropZone : MonoBehaviour
             myText.gameObject.SetActive(true);
             myImage.enabled = false;
             listenForDrop = false;
-            LevelModel lm = LevelManager.Instance.levels.Find(l => l.Secrets[0].Equals(controller.CurrentSTM));
+            LevelModel lm = LevelManager.Instance.levels.Find(l => l.Secrets.FirstOrDefault() == controller.CurrentSTM);
             LevelStatisticsManager.Instance.AddSolvedSecret(myIndex, lm);
             Destroy(controller.CurrentlyDragging);
             if (OnSecretUpdate != null)
