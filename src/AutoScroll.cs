@@ -10,12 +10,12 @@ public class AutoScroll : MonoBehaviour {
     private bool initalized = false;
     private bool reachedEnd = false;
     /// <summary>
-    /// Every enable jumps back to the top. reachedEnd is never cleared, though, so after the first
-    /// time the scrollbar reaches 0, later enables do not scroll again.
+    /// Every enable jumps back to the top and scrolls down again.
     /// </summary>
     private void OnEnable()
     {
         VerticalScrollbar.value = 1f;
+        reachedEnd = false;
         initalized = true;
     }
 

@@ -140,9 +140,9 @@ public class IntroSkipController : MonoBehaviour
             {
                 TapToSkip.text = Lang.Instance.GetText("01_SKIPPING");
                 l += Time.deltaTime;
-                // fillAmount is l in seconds and clamps at 1, so with the default 2 s the bar is
-                // full halfway through the hold.
-                Middleline.fillAmount = l;
+                // fillAmount is the share of IntroSkipTime held so far, so the bar is full when the
+                // skip happens.
+                Middleline.fillAmount = l / IntroSkipTime;
             }
         }
         else

@@ -67,15 +67,16 @@ public class ScreenFadeController: MonoBehaviour
 
     void fadeToBlack () {
     // Ignores requests that would not change state; isBlack changes only when a fade completes, so
-    // a second fade to black during an unfinished one restarts it.
-    if (isBlack) return;
+    // a second fade to black during an unfinished one restarts it, and one during a fade to the game
+    // turns it back.
+    if (isBlack && fadeRoutineObj == null) return;
         if (fadeRoutineObj != null)
             StopCoroutine(fadeRoutineObj);
         fadeRoutineObj = fadeRoutine(0,1,FadeToBlackDuration,FadeToBlackEasing);
         StartCoroutine(fadeRoutineObj);
     }
     void fadeToGame () {
-        if (!isBlack) return;
+        if (!isBlack && fadeRoutineObj == null) return;
         if (fadeRoutineObj != null)
             StopCoroutine(fadeRoutineObj);
         fadeRoutineObj = fadeRoutine(1,0,FadeToGameDuration,FadeToGameEasing);

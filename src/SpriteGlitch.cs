@@ -132,14 +132,14 @@ public class SpriteGlitch : MonoBehaviour {
 
         var glitchTime = getGlitchTime();
 
-        Color col = sr.color;
-
         if( positionGlitch ) {
             Shift( sr );
         }
         if( colorGlitch ) {
             ColorShift( sr );
         }
+
+        Color col = sr.color;
 
 
         if( alphaGlitch ) {

@@ -67,6 +67,10 @@ public class StoryGlitch : MonoBehaviour
 		// its current volume.
 		float startSecond =0;
 		float endSecond = 1;
+		// The second track starts with the fade, so its rising volume is heard; one already
+		// playing goes on.
+		if (!second.isPlaying)
+			second.Play();
 		for (float f = 0; f < CrossFadeDuration; f+=Time.deltaTime)
 		{
 			float l = Mathf.InverseLerp(0,CrossFadeDuration,f);
@@ -76,9 +80,6 @@ public class StoryGlitch : MonoBehaviour
 		}
 		first.volume = endFirst;
 		second.volume = endSecond;
-		// The second track is only started once the fade is over, so its rising volume is
-		// inaudible during the fade unless it was already playing.
-		second.Play();
 		CrossFadeRoutineCache = null;
 	}
 
@@ -88,6 +89,8 @@ public class StoryGlitch : MonoBehaviour
 		// instance as Inverted.
 		if (SceneManager.GetActiveScene().buildIndex != scene.buildIndex) {
 			Inverted = true;
+			// Known only now, after Awake, so the listener is removed here as well.
+			Destroy(myCam.GetComponent<AudioListener>());
 		}
 
 	}

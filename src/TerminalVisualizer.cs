@@ -100,10 +100,10 @@ public class TerminalVisualizer : MonoBehaviour
                 for (int j = i; j < points.Length; j++)
                 {
                     points[j] = Vector3.Lerp(from, to, buildTime);
-                    yield return null;
                 }
                 // update
                 r.SetPositions(points);
+                yield return null;
             }
         }
 

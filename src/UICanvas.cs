@@ -531,7 +531,20 @@ public class UICanvas : Evdarel.MonoListener
             case CanvasTransition.TransitionTypeEnum.NONE:
             default:
                 // With no animation, the graphics are re-read after activation so later fades use
-                // the current colours.
+                // the current colours. A transition still running is stopped, as a hide would
+                // deactivate the panel later, and the colours it left part faded are put back first.
+                if (routine != null)
+                {
+                    StopCoroutine(routine);
+                    routine = null;
+                    for (int k = 0; k < maskableGraphics.Length; k++)
+                    {
+                        if (maskableGraphics[k] != null)
+                        {
+                            maskableGraphics[k].color = maskableGraphicsOriginalCol[k];
+                        }
+                    }
+                }
                 usedPanel.SetActive(true);
 
                 refreshMaskableGraphics();
@@ -642,7 +655,9 @@ public class UICanvas : Evdarel.MonoListener
         Color fromCol = Color.white;
         GameObject panel = getPanel();
 
-        if (deactivateWHoleGameObject && enabledisable)
+        // A panel still active is one whose hide was cut short: its colours are part faded, so
+        // the originals read before are kept.
+        if (deactivateWHoleGameObject && enabledisable && !panel.activeSelf)
         {
             panel.SetActive(true);
             refreshMaskableGraphics();

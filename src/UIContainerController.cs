@@ -20,7 +20,8 @@ public class UIContainerController : UICanvas
 
     void Update()
     {
-        // Input-driven showing stays off until the first delayed routine has finished.
+        // Input-driven showing stays off until the first delayed routine has finished or a show
+        // without delay has run.
         if (allowShow)
         {
             // Every frame with any key held calls Show again and restarts the show-time window.
@@ -88,6 +89,8 @@ public class UIContainerController : UICanvas
 
         if (Delay <= 0)
         {
+            // With no delay there is no delayed routine, so input-driven showing is allowed here.
+            allowShow = true;
             base.Show();
         }
         else

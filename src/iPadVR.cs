@@ -32,9 +32,11 @@ public class iPadVR : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-        // Resets the local rotation every frame, so any gyro rotation does not persist from one
-        // frame to the next.
+        // Resets the local rotation every frame, then sets the rotation from the gyro's attitude
+        // and turns it back by the calibration.
         transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
+        ApplyGyroRotation();
+        ApplyCalibration();
     }
 
     float getDeltaX() {

@@ -31,9 +31,9 @@ public class iPhoneXUIAdjuster : MonoBehaviour
     void Awake()
     {
         myRect = GetComponent<RectTransform>();
-        // Searches for the canvas starting two levels up, then one level up, then from this
-        // object; if all fail, the subscription below throws.
-        if(myCanvas == null)
+        // Searches for the canvas starting two levels up (when there is a grandparent), then one
+        // level up, then from this object; if all fail, the subscription below throws.
+        if(myCanvas == null && transform.parent.parent != null)
         {
             myCanvas = transform.parent.parent.gameObject.GetComponentInParent<UICanvas>();
         }

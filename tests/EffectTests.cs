@@ -113,8 +113,10 @@ public class EffectTests
 		Host.SetGyro(Quaternion.identity);
 		GyroOrbit orbit = null;
 		RectTransform layer = null;
+		iPadVR pivot = null;
 		TestScene(71, () =>
 		{
+			pivot = Add<iPadVR>("VRPivot");
 			orbit = Add<GyroOrbit>("VCam_Orbit");
 			Add<CinemachineVirtualCamera>("CM VCam_Orbit", orbit.transform).CameraComposerTarget = new GameObject("Target").transform;
 			layer = new GameObject("Layer", typeof(RectTransform)).GetComponent<RectTransform>();
@@ -133,10 +135,14 @@ public class EffectTests
 		Assert.True(Tilt(-5f).magnitude < 0.01f);
 		Assert.Equal(-10f, layer.anchoredPosition.x, 3);
 		// 20 degrees either way orbits the camera about 14 units (its distance) round, to either side.
-		Vector3 left = Tilt(-20f), right = Tilt(20f);
+		Vector3 left = Tilt(-20f);
+		Quaternion leftPivot = pivot.transform.rotation;
+		Vector3 right = Tilt(20f);
 		Assert.True(left.magnitude > 12f && right.magnitude > 12f);
 		Assert.True(left.z > 0f && right.z < 0f);
 		Assert.Equal(40f, layer.anchoredPosition.x, 3);
+		// The VR pivot turns with the device, as far as it is tilted.
+		Assert.Equal(40f, Quaternion.Angle(leftPivot, pivot.transform.rotation), 1);
 		Host.SetGyro(Quaternion.identity);
 	}
 
@@ -181,6 +187,25 @@ public class EffectTests
 	}
 
 	[Fact]
+	public void TheAutoScrollScrollsDownAgainEachTimeItIsEnabled()
+	{
+		Scrollbar scroll = null;
+		TestScene(76, () =>
+		{
+			scroll = Add<Scrollbar>("Scrollbar");
+			AutoScroll auto = scroll.gameObject.AddComponent<AutoScroll>();
+			auto.VerticalScrollbar = scroll;
+			auto.ScrollSpeed = 1f;
+		});
+		Host.Run(1.1f);
+		Assert.Equal(0f, scroll.value);
+		scroll.gameObject.SetActive(false);
+		scroll.gameObject.SetActive(true);
+		Host.Run(0.5f);
+		Assert.Equal(0.5f, scroll.value, 1);
+	}
+
+	[Fact]
 	public void TheScreenFaderFadesToBlackAndBackOnGameViewsEvents()
 	{
 		ScreenFadeController fade = null;
@@ -208,7 +233,29 @@ public class EffectTests
 		Host.Run(0.6f);
 		Assert.False(fade.IsBlack);
 		Assert.Equal(0f, fader.color.a);
+		// A fade to the game that comes while the fade to black runs turns it back.
+		GameView.OnFadeToBlack();
+		Host.Run(0.5f);
+		GameView.OnFadeToGame();
+		Host.Run(1.1f);
+		Assert.False(fade.IsBlack);
+		Assert.Equal(0f, fader.color.a);
 		UnityEngine.Object.DestroyImmediate(fade.gameObject);
+	}
+
+	[Fact]
+	public void ATerminalsLineBuildsUpItsThreeSegmentsWithinItsBuildUpTime()
+	{
+		TestScene(75, null);
+		var terminal = new GameObject("Terminal");
+		terminal.SetActive(false);
+		TerminalView owner = terminal.AddComponent<TerminalView>();
+		owner.runtimeModel = Host.Asset<TerminalModel>("TestTerminal", m => m.BuildMoveEasing = AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		TerminalVisualizer viz = Add<TerminalVisualizer>("TerminalViz");
+		viz.SetUp(Vector3.zero, new Vector3(4f, 0f, 0f), 2f, owner);
+		// A second's build up gives each segment a quarter of it: the three are drawn within 0.9 s.
+		Host.Run(0.9f);
+		Assert.Equal(new Vector3(4f, 0f, 0f), viz.GetComponentInChildren<LineRenderer>().GetPosition(3));
 	}
 
 	[Fact]
@@ -220,6 +267,7 @@ public class EffectTests
 		Host.Frame();
 		StoryGlitch over = StoryGlitch.Instance;
 		Assert.True(over.Inverted);
+		Assert.True(over.GetComponentInChildren<AudioListener>() == null);
 		AnalogGlitch analog = UnityEngine.Object.FindObjectOfType<AnalogGlitch>();
 		DigitalGlitch digital = Camera.main.GetComponent<DigitalGlitch>();
 		bool glitched = false, digitalGlitched = false;
@@ -237,8 +285,11 @@ public class EffectTests
 		// Loaded as the active scene it ends on the game image with the logo, and cross-fades to its second track.
 		Host.LoadFirstScene(Flashback.BuildIndex);
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().gameObject.AddComponent<DigitalGlitch>();
-		Host.Run(10f);
 		AudioSource[] tracks = StoryGlitch.Instance.GetComponents<AudioSource>();
+		// The second track plays from the cross-fade's start.
+		for (int i = 0; i < 600 && tracks[0].volume == 1f; i++) Host.Frame();
+		Assert.True(tracks[1].isPlaying);
+		Host.Run(10f);
 		Assert.False(StoryGlitch.Instance.Inverted);
 		Assert.True(GameObject.Find("Logo").activeSelf);
 		Assert.Equal(new[] { 0f, 1f }, tracks.Select(s => s.volume));

@@ -206,6 +206,78 @@ public class MenuTests
 
 	static bool Shown(UICanvas c, int panel = 0) { return c.transform.GetChild(panel).gameObject.activeSelf; }
 
+	/// <summary>A scene with a game view and a canvas of the given kind over one panel, woken together.</summary>
+	static T CanvasScene<T>(Action<T> set) where T : UICanvas
+	{
+		T canvas = null;
+		Host.RegisterScene(69, "TestCanvas", () =>
+		{
+			Add<GameView>(new GameObject("GameView"), v => v.Model = Host.Asset<GameModel>("TestModel"));
+			var go = new GameObject(typeof(T).Name);
+			Add<CanvasScaler>(go);
+			new GameObject("Panel", typeof(RectTransform)).transform.SetParent(go.transform);
+			canvas = Add(go, set);
+		});
+		Host.LoadFirstScene(69);
+		Host.Frame();
+		return canvas;
+	}
+
+	[Fact]
+	public void ACanvasShownWhileItFadesOutStaysShownInItsFullColour()
+	{
+		Image image = null;
+		UICanvas canvas = CanvasScene<UICanvas>(c =>
+		{
+			c.ShowTransition = new CanvasTransition { TransitionType = CanvasTransition.TransitionTypeEnum.FADE, Duration = 1f, Easing = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
+			c.HideTransition = new CanvasTransition { TransitionType = CanvasTransition.TransitionTypeEnum.FADE, Duration = 1f, Easing = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
+			image = Add<Image>(c.transform.GetChild(0).gameObject);
+		});
+		Host.Run(1.1f);
+		// A fade in, then a show without transition, each cutting a fade out short.
+		foreach (var type in new[] { CanvasTransition.TransitionTypeEnum.FADE, CanvasTransition.TransitionTypeEnum.NONE })
+		{
+			canvas.ShowTransition.TransitionType = type;
+			canvas.Show();
+			Host.Run(1.1f);
+			canvas.Hide();
+			Host.Run(0.5f);
+			canvas.Show();
+			Host.Run(1.1f);
+			Assert.True(Shown(canvas) && canvas.IsVisible);
+			Assert.Equal(1f, image.color.a, 3);
+		}
+		UnityEngine.Object.DestroyImmediate(canvas.gameObject);
+	}
+
+	[Fact]
+	public void AContainerShownOnEnableWithoutDelayShowsOnInputAndHidesAfterIt()
+	{
+		// No button is left held by an earlier test.
+		Host.SetMouse(Vector3.zero, false);
+		UIContainerController container = CanvasScene<UIContainerController>(c =>
+		{
+			c.ActivateOnEnable = c.ActivateOnInput = c.OnlyDelayInFirstLevel = true;
+			c.Delay = 1f;
+		});
+		Assert.False(container.IsVisible);
+		Host.PressKey(KeyCode.Space);
+		Host.Frame();
+		Assert.True(container.IsVisible);
+		Host.Run(4.1f);
+		Assert.False(container.IsVisible);
+		UnityEngine.Object.DestroyImmediate(container.gameObject);
+	}
+
+	[Fact]
+	public void ASafeAreaRightUnderItsCanvasFindsIt()
+	{
+		iPhoneXUIAdjuster adjuster = null;
+		UICanvas canvas = CanvasScene<UICanvas>(c => adjuster = Add<iPhoneXUIAdjuster>(c.transform.GetChild(0).gameObject));
+		Assert.Same(canvas, adjuster.myCanvas);
+		UnityEngine.Object.DestroyImmediate(canvas.gameObject);
+	}
+
 	[Fact]
 	public void ACanvasShowsInItsStatesStaysInIgnoredOnesHidesInBlockedOnesAndPicksThePanelOfTheInputMode()
 	{

@@ -198,6 +198,7 @@ namespace UnityEngine
 		}
 		[Obsolete] public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
+		public Vector3 GetPosition(int index) { return m_Positions[index]; }
 		public void SetPositions(Vector3[] positions) { if (positions.Length > m_Positions.Length) positionCount = positions.Length; Array.Copy(positions, m_Positions, positions.Length); }
 	}
 
