@@ -202,7 +202,7 @@ public class AbilityTests
 
 	static readonly NodeModel Nodes = Host.Asset<NodeModel>("NodeModel_Test", m => m.LineMaterial = new Material(Shader.Find("Standard")));
 
-	static NodeView Node(string name, float x, float z)
+	internal static NodeView Node(string name, float x, float z)
 	{
 		var go = new GameObject(name) { layer = 9 };
 		go.transform.position = new Vector3(x, 0f, z);
@@ -215,7 +215,7 @@ public class AbilityTests
 	}
 
 	/// <summary>A test scene with the nodes and actors that the given code builds, all woken together.</summary>
-	static void Scene(int index, Action build)
+	internal static void Scene(int index, Action build)
 	{
 		Host.RegisterScene(index, "TestActors" + index, null);
 		Host.LoadFirstScene(index);
@@ -223,7 +223,7 @@ public class AbilityTests
 	}
 
 	/// <summary>An actor model with the timer canvas and the move sound that its view needs.</summary>
-	static T Model<T>(Action<T> set) where T : ActorModel
+	internal static T Model<T>(Action<T> set) where T : ActorModel
 	{
 		return Host.Asset<T>(typeof(T).Name, m =>
 		{
@@ -354,5 +354,19 @@ public class AbilityTests
 		Assert.Equal(new[] { false, true, false }, hacked());
 		Assert.False(use(2));
 		Assert.Equal(new[] { false, true, false }, hacked());
+	}
+
+	[Fact]
+	public void AnAbilityCoolsDownForASecondAfterItsUse()
+	{
+		Host.RegisterScene(40, "TestEmpty", null);
+		Host.LoadFirstScene(40);
+		var probe = new GameObject("Player");
+		probe.SetActive(false);
+		PlayerView player = probe.AddComponent<PlayerView>();
+		player.UseAbility(null, Host.Asset<AbilityModel>("AbilityModel_KEYCARD", a => a.MyAbility = Type.KEYCARD), false);
+		Assert.True(player.CoolingDown);
+		Host.Run(1.1f);
+		Assert.False(player.CoolingDown);
 	}
 }

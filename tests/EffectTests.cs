@@ -181,6 +181,30 @@ public class EffectTests
 	}
 
 	[Fact]
+	public void ARendererAddedToTheSharedDistanceShaderBeforeThereIsAPlayerGetsThePlayersPosition()
+	{
+		SharedDistanceShaderPlayerData wall = null;
+		TestScene(78, () =>
+		{
+			var view = new GameObject("GameView");
+			view.SetActive(false);
+			GameView.Instance = view.AddComponent<GameView>();
+			wall = Add<SharedDistanceShaderPlayerData>("Wall");
+		});
+		MeshRenderer sign = Add<MeshRenderer>("Sign");
+		sign.sharedMaterial = new Material(Shader.Find("Custom/DistanceAlpha"));
+		wall.AddRenderer(sign);
+		var player = new GameObject("Player");
+		player.SetActive(false);
+		player.transform.position = new Vector3(1f, 2f, 3f);
+		GameView.Instance.RegisterPlayer(player.AddComponent<PlayerView>());
+		wall.Ini();
+		Host.Frame();
+		Assert.Equal(new Vector4(1f, 2f, 3f, 0f), sign.sharedMaterial.GetVector("_PlayerPos"));
+		GameView.Instance = null;
+	}
+
+	[Fact]
 	public void TheScreenFaderFadesToBlackAndBackOnGameViewsEvents()
 	{
 		ScreenFadeController fade = null;

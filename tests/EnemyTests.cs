@@ -167,6 +167,53 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void AGuardOnASingleTraversalStaysAtItsLastNodeAndOneThatLoopsOutStartsAgainAtItsFirst()
+	{
+		foreach (var (type, last) in new[] { (SentinelView.PathTypeEnum.SINGLE_TRAVERS, 1), (SentinelView.PathTypeEnum.LOOP_OUT, 0) })
+		{
+			SentinelView guard = null;
+			AbilityTests.Scene(56, () =>
+			{
+				guard = new GameObject("Guard").AddComponent<SentinelView>();
+				guard.Model = AbilityTests.Model<SentinelModel>(m => { });
+				guard.Path = new[] { AbilityTests.Node("First", 0f, 0f), AbilityTests.Node("Last", 0f, 4f) };
+				guard.StartNode = guard.Path[0];
+				guard.PathType = type;
+			});
+			guard.GameStart();
+			Assert.Same(guard.Path[1], guard.CurrentPosition);
+			guard.TriggerNodeReached();
+			Assert.Same(guard.Path[last], guard.CurrentPosition);
+		}
+	}
+
+	[Fact]
+	public void ADroneWithoutAScanOriginScansFromTheCornersOnItsOwnObject()
+	{
+		DroneView drone = null;
+		AbilityTests.Scene(57, () =>
+		{
+			new GameObject("GameView").AddComponent<GameView>().Model = Host.Asset<GameModel>("TestModel");
+			var go = new GameObject("Drone");
+			foreach (Vector3 corner in new[] { new Vector3(0f, 0.1f, 0.1f), new Vector3(0f, 0.1f, -0.1f), new Vector3(0f, -0.1f, -0.1f), new Vector3(0f, -0.1f, 0.1f) })
+			{
+				var c = new GameObject("Corner");
+				c.transform.SetParent(go.transform);
+				c.transform.localPosition = corner;
+			}
+			drone = go.AddComponent<DroneView>();
+			drone.Model = AbilityTests.Model<DroneModel>(m => { m.RayFanCount = 4; m.DetectorDistance = 3f; m.RayCastMask = 1 << 8; });
+			drone.ScanCamera = new GameObject("ScanCamera").transform;
+			drone.IgnoreGameLoop = true;
+		});
+		Target target = NewTarget();
+		target.transform.position = new Vector3(-2f, 0f, 0f);
+		drone.Update();
+		Assert.True(target.Detected);
+		UnityEngine.Object.DestroyImmediate(target.gameObject);
+	}
+
+	[Fact]
 	public void TheDoorOpensOnlyForItsKeycardOnAPlayerOrASentinel()
 	{
 		Host.RegisterScene(49, "TestDoor", null);

@@ -117,6 +117,23 @@ public class MoveTests
 	}
 
 	[Fact]
+	public void AMoveThatOverridesTheRulesNeedsNoCurrentNodeAndANodeNoDecisionMatchesSetsNoParameters()
+	{
+		var actor = new ActorController<PlayerModel>();
+		actor.SetUpTransform(new GameObject("Actor").transform);
+		var vertical = new Evdarel.AnimatorDecision { Condition = new AnimatorCondition { NodeAlignment = NodeView.NodeAlignmentEnum.VERTICAL }, Decision = new AnimatorParameterSet() };
+		actor.SetUpAnimatorDecisions(Host.Asset<AnimatorDecisionModel>("Decisions", m => m.AnimatorDecisionConfiguration = new List<Evdarel.AnimatorDecision> { vertical }));
+		NodeView east = Asleep<NodeView>("East");
+		east.myTransform = east.transform;
+		east.transform.position = new Vector3(4f, 0f, 0f);
+
+		actor.GoTo(east, true);
+		Assert.Same(east, actor.CurrentPosition);
+		Assert.Null(actor.NextSet);
+		Assert.Equal(90f, actor.LookDir.eulerAngles.y, 3);
+	}
+
+	[Fact]
 	public void ANodeEffectActsOnlyForItsActorsOnceIfSoFromItsNodesAndAtItsMoment()
 	{
 		Host.RegisterScene(47, "TestNodeEffects", null);

@@ -116,8 +116,8 @@ namespace Evdarel
                 }
                 else
                 {
-                    // Find returns null when no entry matches, and reading Decision then throws.
-                    set = ADM.AnimatorDecisionConfiguration.Find(ad => (ad.Condition.NodeAlignment == node.NodeAlignment) && (ad.Condition.IsSafeNode == node.IsSafeNode)).Decision;
+                    // When no entry matches, the method returns null.
+                    set = ADM.AnimatorDecisionConfiguration.Find(ad => (ad.Condition.NodeAlignment == node.NodeAlignment) && (ad.Condition.IsSafeNode == node.IsSafeNode))?.Decision;
                 }
             }
 
@@ -140,11 +140,12 @@ namespace Evdarel
             nextSet = GetAnimatorParameterSet(node);
 
             // A move is accepted only along a passable connection to the target, unless
-            // overrideRules is set.
-            if(CurrentPosition.Connections.Find(n => n.targetNode.Equals(node) && n.Passable) != null || overrideRules)
+            // overrideRules is set; without a current node the facing is taken from this actor's
+            // own position.
+            if(overrideRules || CurrentPosition.Connections.Find(n => n.targetNode.Equals(node) && n.Passable) != null)
             {
                 Vector3 goalPosition = node.MyTransform.position;
-                Vector3 currentPosition = CurrentPosition.MyTransform.position;
+                Vector3 currentPosition = CurrentPosition != null ? CurrentPosition.MyTransform.position : myTransform.position;
                 // Heights are flattened so the facing only turns about the vertical axis.
                 goalPosition.y = 0;
                 currentPosition.y = 0;

@@ -1317,6 +1317,10 @@ namespace Evdarel
         */
         public virtual void HackMe(bool byPassMarker = false)
         {
+            if(!byPassMarker && !IsMarked) 
+            {
+                return;
+            }
             EffectCanvas.SetActive(true);
 
             if(MyAnimator != null && MyAnimator.ContainsParam("Walking"))
@@ -1326,10 +1330,6 @@ namespace Evdarel
             if(MyAnimator != null && MyAnimator.ContainsParam("Hack"))
             {
                 MyAnimator.SetTrigger("Hack");
-            }
-            if(!byPassMarker && !IsMarked) 
-            {
-                return;
             }
             isHacked = true;
         }

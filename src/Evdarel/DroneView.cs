@@ -246,9 +246,9 @@ namespace Evdarel
                 float s = Mathf.Sin((randomScanOffset + ownTimer) * runtimeModel.ScanSpeed);
                 ScanCamera.transform.localRotation = rot * Quaternion.Euler(rotationAxis * runtimeModel.ScanRangeInDegrees * s);
 
-                // Requires ScanOrigin and ScanCamera to be set on every scanning drone, otherwise
-                // this throws each frame.
-                Vector3[] points = Controller.VisionMeshHits(ScanOrigin.gameObject, runtimeModel.RayFanCount, false).ToArray();
+                // Requires ScanCamera to be set on every scanning drone, and the origin to hold the
+                // four corners the scan rays start from, otherwise this throws each frame.
+                Vector3[] points = Controller.VisionMeshHits(origin.gameObject, runtimeModel.RayFanCount, false).ToArray();
                 Detector.GenerateSimpleMesh(points);
 
                 lastPos = transform.position;

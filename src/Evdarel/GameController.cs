@@ -137,6 +137,10 @@ namespace Evdarel
 					// which applies the state itself, so ChangeState is skipped here.
 					LevelLoader.Instance.Load(8, newState, -1f);
 				}
+				else
+				{
+					ResumeGame();
+				}
 			}
 			else if (State.ABILITY_SCREEN == newState ||
 				State.OPTIONS_SCREEN == newState ||

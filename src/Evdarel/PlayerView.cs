@@ -47,7 +47,7 @@ namespace Evdarel
 
         private float lastAbilityUsed = 0;
         private bool coolingDown = false;
-        public bool CoolingDown => coolingDown;
+        public bool CoolingDown => coolingDown && Time.time < lastAbilityUsed + coolDownTime;
 
         private Dictionary<AbilityModel, Image> availableAbilities;
         public Dictionary<AbilityModel, Image> AvailableAbilities => availableAbilities;
@@ -747,7 +747,7 @@ namespace Evdarel
             lastAbilityUsed = Time.time;
             coolingDown = true;
 
-            if (selectedAbility != null && selectedAbility.ActivateAbilitySuccesfull != null)
+            if (useSucceeded && selectedAbility != null && selectedAbility.ActivateAbilitySuccesfull != null)
             {
                 Helpers.AudioObject.Play(SFXManager.SFXGroup, selectedAbility.ActivateAbilitySuccesfull);
             }

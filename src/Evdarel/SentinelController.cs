@@ -82,9 +82,9 @@ namespace Evdarel
             for (int i = 0; i < numberOfRays; i++)
             {
                 Vector3 dir = origin.transform.forward;
-                // Integer division centres the fan; with 5 rays and 45° the angles are -18, -9, 0,
-                // 9 and 18 degrees.
-                dir = Quaternion.AngleAxis((runtimeModel.FieldOfView / numberOfRays) * (i - numberOfRays / 2), Vector3.up) * dir;
+                // The fan is centred on forward; with 5 rays and 45° the angles are -18, -9, 0, 9
+                // and 18 degrees, with 4 rays -16.9, -5.6, 5.6 and 16.9.
+                dir = Quaternion.AngleAxis((runtimeModel.FieldOfView / numberOfRays) * (i - (numberOfRays - 1) / 2f), Vector3.up) * dir;
 
                 Ray ray = new Ray(origin.transform.position, dir);
                 Color debugCol = runtimeModel.SwayColor;
@@ -128,9 +128,11 @@ namespace Evdarel
             {
 
                 Vector3 dir = origin.transform.forward;
-                // Flattening without normalizing shortens the ray when the camera is tilted.
+                // Flattened and normalized again, so the ray keeps its length when the camera is
+                // tilted.
                 if(upper)
                 dir.y = 0;
+                dir.Normalize();
                 dir = Quaternion.AngleAxis(i, Vector3.up) * dir;
 
                 Ray ray = new Ray(origin.transform.position, dir);

@@ -384,11 +384,10 @@ namespace Evdarel
                         break;
                     case PathTypeEnum.SINGLE_TRAVERS:
                         StopCoroutine(traversPathRoutine);
-                        // The index stays out of range here, so the Path lookup below throws for
-                        // this type.
-                        break;
+                        // The guard stays at its last node.
+                        return;
                     case PathTypeEnum.LOOP_OUT:
-                        // The index is left out of range here as well.
+                        currentPathPos = 0;
                         break;
                 }
             }

@@ -10,7 +10,7 @@ namespace Evdarel
     /// </summary>
     public class SharedDistanceShaderPlayerData : MonoListener
     {
-        List<Renderer> rends;
+        List<Renderer> rends = new List<Renderer>();
         PlayerView P = null;
 
         bool initalized = false;
@@ -75,9 +75,9 @@ namespace Evdarel
 
             cam = Camera.main;
             isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
-            // The renderer list is captured here. Children added later must be registered through
-            // AddRenderer.
-            rends = gameObject.GetComponentsInChildren<Renderer>().ToList<Renderer>();
+            // The child renderers are captured here and kept with those already registered
+            // through AddRenderer. Children added later must be registered through AddRenderer.
+            rends = rends.Union(gameObject.GetComponentsInChildren<Renderer>()).ToList<Renderer>();
             shaderPropID = Shader.PropertyToID("_PlayerPos");
             initalized = true;
         }

@@ -124,8 +124,8 @@ namespace Evdarel.Interfaces
 			{
 				foreach (var cheatItem in possibleSC)
 				{
-					// A sequence completes when the index reaches its last element; the first
-					// possible sequence is then activated.
+					// A sequence completes when the index reaches its last element; that sequence
+					// is then activated and the entry starts over.
 					if (currentSequenceIndex < cheatItem.ActionSequence.Count - 1)
 					{
 						expectedInput.Add(cheatItem.ActionSequence[currentSequenceIndex]);
@@ -133,12 +133,13 @@ namespace Evdarel.Interfaces
 					else
 					{
 						Debug.Log("Activate!!!");
-						possibleSequences.First().ActivateCheat();
+						cheatItem.ActivateCheat();
 						if (DebugManager.Instance.CheatVisualController != null)
 						{
-							DebugManager.Instance.CheatVisualController.Blink(possibleSequences.First());
+							DebugManager.Instance.CheatVisualController.Blink(cheatItem);
 						}
 						ClearCheatSequence();
+						return new List<SequenceCheat.ControllerActions>();
 					}
 				}
 			}
