@@ -49,6 +49,7 @@ public class AdController : MonoBehaviour
     {
         if (other.GetComponent<PlayerView>() != null)
         {
+            CancelInvoke("disableAnim");
             foreach (Animator anim in Animators)
             {
                 anim.enabled = true;
@@ -65,11 +66,10 @@ public class AdController : MonoBehaviour
             {
                 anim.SetBool("isNear", false);
             }
-        }
 
-        // Runs on any collider that leaves, so the animators stop 1.5 s later even if the player
-        // walks back in.
-        this.Invoke("disableAnim", 1.5f);
+            // The animators stop 1.5 s after the player leaves, unless it walks back in first.
+            this.Invoke("disableAnim", 1.5f);
+        }
     }
 
     private void disableAnim()

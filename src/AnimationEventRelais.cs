@@ -124,13 +124,16 @@ public class AnimationEventRelais : MonoListener
 	void StopAnimator()
 	{
 		// Can run before Start, or after onLevelFinished destroyed the animator, so the component
-		// is fetched again here.
+		// is fetched again here; once destroyed there is none left to stop.
 		if (myAnimator == null)
 		{
 			myAnimator = GetComponent<Animator>();
 		}
-		myAnimator.StopPlayback();
-		myAnimator.enabled = false;
+		if (myAnimator != null)
+		{
+			myAnimator.StopPlayback();
+			myAnimator.enabled = false;
+		}
 	}
 
 	public override void ResetMe(bool hardreset)

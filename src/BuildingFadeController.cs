@@ -24,7 +24,10 @@ public class BuildingFadeController : MonoBehaviour
 
     void Awake()
     {
-        behaviours = new List<MonoBehaviour>();
+        if (behaviours == null)
+        {
+            behaviours = new List<MonoBehaviour>();
+        }
         // Subscribes in Awake so the progress load event is not missed; OnDestroy removes the
         // handler to avoid calls on a destroyed object.
         LevelProgress.OnProgressLoaded += onLevelProgressLoaded;

@@ -45,8 +45,8 @@ public class DataCenterController : MonoBehaviour {
         // Restarts the sequence rather than running two that fight over the same materials.
         if (pulseRoutineObject != null) StopCoroutine(pulseRoutineObject);
         pulseRoutineObject = pulseLinesRoutine();
-        StartCoroutine(pulseRoutineObject);
         source.clip = PulseSound;
+        StartCoroutine(pulseRoutineObject);
     }
 
     public void Explode()

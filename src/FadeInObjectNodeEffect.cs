@@ -108,6 +108,8 @@ public class FadeInObjectNodeEffect : NodeEffect
                 if (Controller.IsVisible)
                 {
                     Controller.IsVisible = false;
+                    // A fade-in still running would fight the fade-out.
+                    Controller.StopAll();
                     foreach (MeshRenderer mr in Controller.FadeMeshes)
                     {
                         if (mr == null)
@@ -195,30 +197,56 @@ public class FadeInObjectNodeEffect : NodeEffect
             Controller.StopAll();
             foreach (MeshRenderer mr in Controller.FadeMeshes)
             {
+                if (mr == null)
+                    continue;
                 // A duration of 0 takes the snap branch, so meshes are hidden in the same frame
-                // with no coroutine. Nodes get 0.1 seconds and sprites the full FadeDuration.
+                // with no coroutine. Nodes get 0.1 seconds, transparent meshes and sprites the full
+                // FadeDuration.
                 FadeOut(0.0f, mr);
+            }
+            foreach (MeshRenderer mr in Controller.TransparentFadeMeshes)
+            {
+                if (mr == null)
+                    continue;
+                FadeOutTransparent(FadeDuration, mr);
             }
             foreach (SpriteRenderer mr in Controller.FadeSprites)
             {
+                if (mr == null)
+                    continue;
                 FadeOutSprite(FadeDuration, mr);
             }
             foreach (Evdarel.NodeView nv in Controller.FadeNodes)
             {
+                if (nv == null)
+                    continue;
                 nv.FadeOut(0.1f);
             }
             foreach (Evdarel.CameraView cam in Controller.FadeCameras)
             {
+                if (cam == null)
+                    continue;
                 cam.FadeOut();
             }
             foreach (Evdarel.SentinelView sv in Controller.FadeSentinels)
             {
+                if (sv == null)
+                    continue;
                 sv.FadeOut();
             }
             foreach (Evdarel.DoorView dv in Controller.FadeDoors)
             {
+                if (dv == null)
+                    continue;
                 dv.FadeOut();
             }
+            foreach (Evdarel.CollectableView cv in Controller.FadeCollectables)
+            {
+                if (cv == null)
+                    continue;
+                cv.gameObject.SetActive(false);
+            }
+            Controller.UpdateLevelProgress();
         }
     }
 
@@ -234,7 +262,8 @@ public class FadeInObjectNodeEffect : NodeEffect
         {
             // A _Cutoff of 0 leaves every pixel of the cutout material drawn, which is the fully
             // shown end state.
-            mr.material.SetFloat("_Cutoff", 0);
+            foreach (Material m in mr.materials)
+                m.SetFloat("_Cutoff", 0);
         }
     }
 
@@ -253,9 +282,8 @@ public class FadeInObjectNodeEffect : NodeEffect
                 m.SetFloat("_Cutoff", Mathf.Lerp(start, 0.0f, tt));
             yield return null;
         }
-        // Only the main material is set to the end value here, while the loop above writes all of
-        // them.
-        mr.material.SetFloat("_Cutoff", 0);
+        foreach (Material m in mr.materials)
+            m.SetFloat("_Cutoff", 0);
     }
 
     private void FadeOut(float duration, MeshRenderer mr)

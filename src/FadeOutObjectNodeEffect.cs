@@ -142,6 +142,9 @@ public class FadeOutObjectNodeEffect : NodeEffect
             {
                 Controller.IsVisible = true;
 
+                // A fade-out still running would fight the fade-in.
+                Controller.StopAll();
+
                 foreach (var item in Controller.FadeMeshes)
                 {
                     if (item == null)
@@ -232,7 +235,7 @@ public class FadeOutObjectNodeEffect : NodeEffect
     /// <summary>
     /// Cutoff meshes are restored with duration 0, so they snap back at once and nodes use a short
     /// 0.1 second fade. Transparent meshes and sprites still take FadeDuration. Collectables are
-    /// not reactivated here.
+    /// reactivated and the progress updated, as on a fade back in.
     /// </summary>
     private void FadeAllIn()
     {
@@ -296,6 +299,16 @@ public class FadeOutObjectNodeEffect : NodeEffect
 
                 item.FadeIn();
             }
+
+            foreach (var item in Controller.FadeCollectables)
+            {
+                if (item == null)
+                    continue;
+
+                item.gameObject.SetActive(true);
+            }
+
+            Controller.UpdateLevelProgress();
         }
     }
 

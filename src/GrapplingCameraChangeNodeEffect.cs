@@ -37,7 +37,7 @@ public class GrapplingCameraChangeNodeEffect : AbilityNodeEffect
             // the actor's so the resulting look rotation stays horizontal.
             Vector3 gn_pos = GrapplingNodesToHighlight[0].transform.position;
             gn_pos.y = actor.MyTransform.position.y;
-            Vector3 actor_to_gn_dir = gn_pos - transform.position;
+            Vector3 actor_to_gn_dir = gn_pos - actor.MyTransform.position;
             Quaternion rotQ = Quaternion.LookRotation(actor_to_gn_dir, Vector3.up);
             actor.SetManualLookDir(rotQ);
             ((PlayerView)actor).Rotate(3f);

@@ -27,6 +27,8 @@ public class HackCameraChangeNodeEffect : AbilityNodeEffect
 
     public override void ReallyDoEffect(IActor actor)
     {
+        // A revert still pending from an earlier undo must not switch back while this is active.
+        StopAllCoroutines();
         CameraManager.Instance.ChangeTo(NewCamera);
     }
 

@@ -30,6 +30,7 @@ public class HighJumpLandingNodeEffect : NodeEffect
     }
 
     IEnumerator routine;
+    Vector3 restPos;
     public override void ReallyDoEffect(IActor actor)
     {
         BounceIt();
@@ -41,14 +42,15 @@ public class HighJumpLandingNodeEffect : NodeEffect
     }
 
     /// <summary>
-    /// Stops any running bounce first so two routines do not move the object at once. The
-    /// interrupted routine's original position is lost, and the new bounce rests at the displaced
-    /// height.
+    /// Stops any running bounce first so two routines do not move the object at once. The new
+    /// bounce keeps the rest position of the one it interrupts.
     /// </summary>
     void BounceIt()
     {
         if (routine != null)
           StopCoroutine(routine);
+        else
+          restPos = ObjectToLetBounce.transform.position;
 
         routine = BounceItRoutine();
         StartCoroutine(routine);
@@ -56,7 +58,7 @@ public class HighJumpLandingNodeEffect : NodeEffect
 
     IEnumerator BounceItRoutine()
     {
-        var originalPos = ObjectToLetBounce.transform.position;
+        var originalPos = restPos;
         var newPos = originalPos;
 
         // The amplitude shrinks from StartBounceAmplitude to 0 along SinusEasing. Example:
@@ -86,6 +88,7 @@ public class HighJumpLandingNodeEffect : NodeEffect
         // The exact original position is restored, because the loop ends before the amplitude
         // reaches zero.
         ObjectToLetBounce.transform.position = originalPos;
+        routine = null;
     }
 
 }

@@ -90,7 +90,8 @@ public class LevelLoader : MonoListener {
     //Load the Scene
     IEnumerator LoadNewScene(int buildIndex, GameController.State newState) {
         async = SceneManager.LoadSceneAsync(buildIndex);
-        var sceneName = SceneManager.GetSceneByBuildIndex(buildIndex).name;
+        // The scene is not loaded yet, so its name comes from its path in the build settings.
+        var sceneName = System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(buildIndex));
 
         // Other scenes stop at 0.9, the point where Unity holds a load while activation is
         // disabled, and wait for confirmation; the start scene activates immediately.

@@ -54,10 +54,11 @@ public static class LevelProgress
     /// </summary>
     public static void Save()
     {
-        // Adds time since this scene loaded to the stored total, so saving twice in one load
-        // counts that span twice.
+        // The file gets the stored total plus the time since this scene loaded; the total in
+        // memory is taken back after, so saving twice in one load counts that span once.
         CurrentProgress.SetLevelTime(Time.timeSinceLevelLoad);
         BinaryFileHelper.WriteToFile(pathToSaveGame(currentSceneIndex), CurrentProgress);
+        CurrentProgress.SetLevelTime(-Time.timeSinceLevelLoad);
 
         if (OnProgressSaved != null)
             OnProgressSaved();

@@ -132,6 +132,10 @@ public class NodeEffect : MonoListener
         if (!this.enabled)
             return;
 
+        // Undoes only what DoEffect did: LastNode is still the node the actor came from.
+        if (OnlyIfCommingFrom.Count > 0 && !OnlyIfCommingFrom.Contains(actor.LastNode as NodeView))
+            return;
+
         if (SoundOnLeave != null)
             AudioObject.Play(SFXManager.SFXUI, SoundOnLeave);
 

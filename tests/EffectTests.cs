@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Cinemachine;
 using Evdarel;
+using Evdarel.CameraManagement;
 using Kino;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -63,6 +65,101 @@ public class EffectTests
 		var go = new GameObject(name);
 		go.transform.SetParent(parent);
 		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void ABuildingFadeRestoresFromTheProgressStopsTheFadeItReversesAndHidesAllAtGameStart()
+	{
+		BuildingFadeController building = null;
+		FadeOutObjectNodeEffect fadeOut = null;
+		FadeInObjectNodeEffect fadeIn = null;
+		MeshRenderer glass = null;
+		CollectableView coin = null;
+		TestScene(75, () =>
+		{
+			// The effects wake before the building's controller, as Unity may order them.
+			fadeOut = Add<FadeOutObjectNodeEffect>("Node_FadeOut");
+			fadeIn = Add<FadeInObjectNodeEffect>("Node_FadeIn");
+			building = Add<BuildingFadeController>("Building");
+			glass = Add<MeshRenderer>("Glass", building.transform);
+			glass.material = new Material().With("_Color", new Color(1f, 1f, 1f, 0.5f));
+			var holder = new GameObject("Holder");
+			holder.SetActive(false);
+			coin = Add<CollectableView>("Coin", holder.transform);
+			building.TransparentFadeMeshes = new List<MeshRenderer> { glass };
+			building.FadeNodes = new List<NodeView> { null };
+			building.FadeCollectables = new List<CollectableView> { coin };
+			fadeOut.Controller = fadeIn.Controller = building;
+			fadeOut.FadeDuration = fadeIn.FadeDuration = 1f;
+			fadeOut.FadeEasing = fadeIn.FadeEasing = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			fadeOut.FadeBackInOnLeave = fadeIn.FadeBackOutOnLeave = true;
+		});
+		var go = new GameObject("GameView");
+		go.SetActive(false);
+		GameView.Instance = go.AddComponent<GameView>();
+		GameView.Instance.RegisterPlayer(go.AddComponent<PlayerView>());
+		PlayerView player = GameView.Instance.Player;
+		// The glass's alpha each frame: a reversed fade only moves one way.
+		float[] Alphas() { return Enumerable.Range(0, 66).Select(i => { Host.Frame(); return glass.material.color.a; }).ToArray(); }
+		bool Hidden() { return LevelProgress.CurrentProgress.InisibleFadeControllers.Contains("Building"); }
+
+		LevelProgress.CurrentProgress = new LevelProgressData(1);
+		LevelProgress.CurrentProgress.UpdateFadeController(building, false);
+		LevelProgress.OnProgressLoaded();
+		Assert.False(building.IsVisible || coin.gameObject.activeSelf);
+		Host.Run(0.1f);
+		fadeOut.ReallyUndoEffect(player);
+		float[] shown = Alphas();
+		Assert.True(shown.Zip(shown.Skip(1), (a, b) => b >= a).All(up => up));
+		Assert.Equal(0.5f, shown.Last());
+
+		fadeIn.ResetOnGameStart = true;
+		fadeIn.GameStart();
+		Assert.Equal(0f, Alphas().Last());
+		Assert.True(Hidden() && !coin.gameObject.activeSelf);
+		fadeIn.ReallyDoEffect(player);
+		Host.Run(0.1f);
+		fadeIn.ReallyUndoEffect(player);
+		float[] hidden = Alphas();
+		Assert.True(hidden.Zip(hidden.Skip(1), (a, b) => b <= a).All(down => down));
+		Assert.Equal(0f, hidden.Last());
+		GameView.Instance = null;
+		UnityEngine.Object.DestroyImmediate(go);
+	}
+
+	[Fact]
+	public void AHackCameraDoneAgainWithinItsUndoDelayIsNotRevertedByTheEarlierUndo()
+	{
+		HackCameraChangeNodeEffect hack = null;
+		GameObject Cam(string name, bool initial)
+		{
+			VirtualCamera vc = Add<VirtualCamera>(name);
+			vc.IsInitalCamera = initial;
+			Add<CinemachineVirtualCamera>("CM " + name, vc.transform);
+			return vc.gameObject;
+		}
+		CameraManager.Instance = null;
+		TestScene(76, () =>
+		{
+			GameObject.Find("Main Camera").AddComponent<PostProcessLayer>().gameObject.AddComponent<PostProcessVolume>();
+			new GameObject("AUTOGEN_CinemachineRuntime");
+			Add<CameraManager>("CameraManager");
+			Cam("VCam_Game", true);
+			hack = Add<HackCameraChangeNodeEffect>("Node_Hack");
+			hack.NewCamera = Cam("VCam_Hack", false);
+			hack.NewCamera.SetActive(false);
+			hack.UndoDelay = 1f;
+		});
+		Host.Run(0.1f);
+		hack.ReallyDoEffect(null);
+		Host.Run(0.1f);
+		hack.ReallyUndoEffect(null);
+		Host.Run(0.5f);
+		hack.ReallyDoEffect(null);
+		Host.Run(1f);
+		Assert.Same(hack.NewCamera, CameraManager.Instance.CurrentCamera);
+		Assert.True(hack.NewCamera.activeSelf);
+		CameraManager.Instance = null;
 	}
 
 	/// <summary>The zone whose Etc/GMT offset puts the local hour at the given one.</summary>

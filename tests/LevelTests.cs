@@ -46,6 +46,21 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AnIntroWhoseAnimatorWentWithTheFinishedLevelStillTakesAHardReset()
+	{
+		Host.RegisterScene(45, "TestIntro", null);
+		Host.LoadFirstScene(45);
+		var intro = new GameObject("Intro");
+		intro.AddComponent<Animator>();
+		AnimationEventRelais relay = intro.AddComponent<AnimationEventRelais>();
+		Host.Frame();
+		LevelFinishedNodeEffect.OnLevelFinished();
+		Host.Frame();
+		relay.ResetMe(true);
+		UnityEngine.Object.DestroyImmediate(intro);
+	}
+
+	[Fact]
 	public void TheLevelSelectLocksLevelsNotReachedUnlessInDevModeAndFillsTheDetail()
 	{
 		string dir = StartProgram.NewDataDir();

@@ -92,8 +92,9 @@ public class MoveTests
 
 	class CountingEffect : NodeEffect
 	{
-		public int Done;
+		public int Done, Undone;
 		public override void ReallyDoEffect(IActor actor) { Done++; }
+		public override void ReallyUndoEffect(IActor actor) { Undone++; }
 	}
 
 	static T Asleep<T>(string name) where T : Component
@@ -161,9 +162,11 @@ public class MoveTests
 		immediate.OnlyIfCommingFrom = new List<NodeView> { from };
 		player.CameFrom(other);
 		immediate.DoEffect(player);
+		immediate.UndoEffect(player);
 		player.CameFrom(from);
 		immediate.DoEffect(player);
-		Assert.Equal(2, immediate.Done);
+		immediate.UndoEffect(player);
+		Assert.Equal((2, 1), (immediate.Done, immediate.Undone));
 		UnityEngine.Object.DestroyImmediate(go);
 	}
 

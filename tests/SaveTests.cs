@@ -178,11 +178,15 @@ public class SaveTests
 		{
 			PlayerProgress.SetSlot(1, false);
 			LevelProgress.Load(5).SetLastCheckPoint("Node7");
+			Host.Run(1f);
+			LevelProgress.Save();
 			LevelProgress.Save();
 			PlayerProgress.SetSlot(2, false);
 			Assert.Equal("", LevelProgress.Load(5).LastCheckPoint);
 			PlayerProgress.SetSlot(1, false);
 			Assert.Equal("Node7", LevelProgress.Load(5).LastCheckPoint);
+			// Saved twice in one load, the time since it counts once.
+			Assert.Equal(Time.timeSinceLevelLoad, LevelProgress.CurrentProgress.LevelTime, 3);
 		});
 		Assert.True(File.Exists(Path.Combine(dir, "levelProgress_5_1.sg")));
 	}

@@ -37,6 +37,16 @@ namespace UnityEngine.SceneManagement
 		public override int GetHashCode() { return handle; }
 	}
 
+	public static class SceneUtility
+	{
+		/// <summary>The path of the build settings' scene at that index, or an empty string.</summary>
+		public static string GetScenePathByBuildIndex(int buildIndex)
+		{
+			SceneManager.BuildEntry e = SceneManager.buildSettings.FirstOrDefault(b => b.index == buildIndex);
+			return e == null ? "" : "Assets/Scenes/" + e.name + ".unity";
+		}
+	}
+
 	public static class SceneManager
 	{
 		internal sealed class BuildEntry { public int index; public string name; public Action build; }
@@ -83,13 +93,10 @@ namespace UnityEngine.SceneManagement
 			return new Scene(loaded.FirstOrDefault(s => s.name == name));
 		}
 
-		/// <summary>A loaded scene of that index, else the build settings' entry (not loaded).</summary>
+		/// <summary>A loaded scene of that index; a scene not loaded (or still loading) gives an invalid scene, as in Unity.</summary>
 		public static Scene GetSceneByBuildIndex(int buildIndex)
 		{
-			SceneData s = loaded.FirstOrDefault(x => x.buildIndex == buildIndex);
-			if (s != null) return new Scene(s);
-			BuildEntry e = buildSettings.FirstOrDefault(b => b.index == buildIndex);
-			return e == null ? new Scene() : new Scene(new SceneData { name = e.name, path = "Assets/Scenes/" + e.name + ".unity", buildIndex = e.index });
+			return new Scene(loaded.FirstOrDefault(x => x.buildIndex == buildIndex));
 		}
 
 		static BuildEntry Entry(int index)
