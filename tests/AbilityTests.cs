@@ -118,7 +118,7 @@ public class AbilityTests
 	}
 
 	/// <summary>From level 1's start west through the enemy branch to Node_CameraHall, then north to Node_DoorFront.</summary>
-	static readonly string ToDoorFront = Step("up") + Step("up") + Step("left") + Step("left") + Step("left") + Step("left") + Step("up") + Step("up") + Step("up");
+	static readonly string ToCameraHall = Step("up") + Step("up") + Step("left") + Step("left") + Step("left") + Step("left"), ToDoorFront = ToCameraHall + Step("up") + Step("up") + Step("up");
 
 	/// <summary>The enemies command's lines of the enemies hacked, and of the one named.</summary>
 	static string[] Enemies(string output, string which) { return output.Split('\n').Where(l => which == "hacked" ? l.EndsWith(", hacked") : l.StartsWith(which + ": ")).ToArray(); }
@@ -133,6 +133,14 @@ public class AbilityTests
 		string[] hacked = Enemies(output, "hacked");
 		Assert.Equal(new[] { "Sentinel_Patrol", "Sentinel_Patrol", "SecurityCamera", "Drone", "Drone" }, hacked.Select(l => l.Substring(0, l.IndexOf(':'))));
 		Assert.Equal((hacked[0], hacked[3]), (hacked[1], hacked[4]));
+		Assert.DoesNotContain("DIE_SCREEN", output);
+	}
+
+	[Fact]
+	public void ACameraHackedAgainWhileItsSightComesBackSeesNothing()
+	{
+		string output = StartProgram.FromMenu(LevelTests.IntoLevel(1) + ToCameraHall + Use("HACK", "SecurityCamera") + "wait 1.1; click AbilityButton; click Ability_HACK; touch SecurityCamera; " + Step("down") + "state", Owning(Type.HACK));
+		StartProgram.InOrder(output, "node: Node_CameraHall", "sound: HACK_Success", "sound: HACK_End", "sound: HACK_Success", "state: GAME_SCREEN, scene: 01_Level, node: Node_CameraSight");
 		Assert.DoesNotContain("DIE_SCREEN", output);
 	}
 
@@ -273,6 +281,146 @@ public class AbilityTests
 	}
 
 	[Fact]
+	public void ANodeClearingItsConnectionsUnlinksItsNeighboursTooThroughABackConnection()
+	{
+		NodeView a = null, b = null;
+		Scene(71, () => { a = Node("A", 0f, 0f); b = Node("B", 4f, 0f); a.ConnectedNodes.Add(b); });
+		a.SetUpNodes();
+		b.ClearAllConnections();
+		Assert.Equal(0, a.Connections.Count + b.Connections.Count + b.ConnectedNodes.Count);
+	}
+
+	/// <summary>A GameView that only answers the game's state, so actors run without the scenes that a real one loads; with the
+	/// managers that actors ask.</summary>
+	internal class Playing : GameView
+	{
+		internal static Playing Begin()
+		{
+			var go = new GameObject("Playing");
+			go.SetActive(false);
+			var game = go.AddComponent<Playing>();
+			game.Controller = new GameController();
+			game.Enter(GameController.State.GAME_SCREEN);
+			Instance = game;
+			DebugManager.Instance = go.AddComponent<DebugManager>();
+			ActorManager.Instance = new GameObject("ActorManager").AddComponent<ActorManager>();
+			return game;
+		}
+
+		internal void Enter(GameController.State state) { Controller.CurrentState = state; }
+	}
+
+	static readonly AnimationCurve Linear = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+
+	static MovableObjectView Platform(string name, MovableObjectModel model, params NodeView[] path)
+	{
+		var go = new GameObject(name);
+		go.transform.position = path[0].transform.position;
+		MovableObjectView platform = go.AddComponent<MovableObjectView>();
+		platform.Model = model;
+		platform.StartNode = path[0];
+		platform.Path = path;
+		platform.PathType = MovableObjectView.PathTypeEnum.PINGPONG;
+		platform.DynamicNodesOnMovable = platform.AllowedNodes = new List<NodeView>();
+		platform.SyncedElevators = new List<MovableObjectView>();
+		return platform;
+	}
+
+	[Fact]
+	public void AnAutoMovingPingPongPlatformWaitsAtEachEndAndStopsAtEveryNodeInTurnAndOneOfASingleNodeStaysPut()
+	{
+		NodeView[] stops = null;
+		MovableObjectView platform = null, single = null, switched = null;
+		Scene(68, () =>
+		{
+			stops = new[] { Node("A", 0f, 0f), Node("B", 4f, 0f), Node("C", 8f, 0f) };
+			platform = Platform("Platform", Model<MovableObjectModel>(m => { m.AutoMove = true; m.NodeWaitDuration = 1f; m.NodeMoveSpeed = 8f; m.NodeMoveEasing = Linear; }), stops);
+			MovableObjectModel driven = Model<MovableObjectModel>(m => { m.NodeMoveSpeed = 8f; m.NodeMoveEasing = Linear; });
+			single = Platform("Single", driven, Node("D", 0f, 8f));
+			switched = Platform("Switched", driven, Node("E", 0f, 12f), Node("F", 4f, 12f));
+		});
+		Playing.Begin();
+		var reached = new List<(string, float)>();
+		platform.OnNodeReached += n => reached.Add((n.MyTransform.name, Time.time));
+		Host.Frame();
+		platform.GameStart();
+		Host.Run(9f);
+		Assert.Equal(new[] { "B", "C", "B", "A", "B", "C" }, reached.Take(6).Select(r => r.Item1));
+		// Each leg of 4 units takes half a second; one leaving an end starts after the second's wait there.
+		Assert.Equal(new[] { false, true, false, true, false }, reached.Skip(1).Take(5).Select((r, i) => r.Item2 - reached[i].Item2 > 1f));
+
+		single.GoPingPong();
+		switched.SwitchIt();
+		Host.Run(1f);
+		Assert.Equal((new Vector3(0f, 0f, 8f), new Vector3(4f, 0f, 12f)), (single.transform.position, switched.transform.position));
+	}
+
+	static RotatableObjectView Turner(RotatableObjectModel model, params Vector3[] looks)
+	{
+		RotatableObjectView turner = new GameObject("Turner").AddComponent<RotatableObjectView>();
+		turner.Model = model;
+		turner.RotationLookAt = looks.Select(at => new GameObject("LookAt") { transform = { position = at } }.transform).ToArray();
+		turner.DynamicNodesOnMovable = turner.AllowedNodes = new List<NodeView>();
+		turner.OnNodeReached = new UnityEngine.Events.UnityEvent();
+		return turner;
+	}
+
+	static readonly Vector3[] NorthEastSouth = { new Vector3(0f, 0f, 4f), new Vector3(4f, 0f, 0f), new Vector3(0f, 0f, -4f) };
+
+	static int Facing(Component c) { return Mathf.RoundToInt(c.transform.eulerAngles.y) % 360; }
+
+	[Fact]
+	public void AnAutoTurningObjectTurnsFirstToItsSecondTargetThenOnlyToTheLatestAndAResetStopsIt()
+	{
+		RotatableObjectView turner = null;
+		Scene(69, () => turner = Turner(Model<RotatableObjectModel>(m => { m.AutoMove = true; m.NodeWaitDuration = 1f; m.NodeMoveSpeed = 2f; m.NodeMoveEasing = Linear; }), NorthEastSouth));
+		Playing game = Playing.Begin();
+		int reached = 0;
+		turner.OnNodeReached.AddListener(() => reached++);
+		Host.Frame();
+		turner.GameStart();
+		Host.Run(0.7f);
+		Assert.Equal((90, 1), (Facing(turner), reached));
+		// Half a second later it turns south; sent back east on the way, it arrives once.
+		Host.Run(1f);
+		turner.GoPrevious();
+		Host.Run(0.8f);
+		Assert.Equal((90, 2), (Facing(turner), reached));
+		// Reset on its way south again, it stays as it is until the game starts again.
+		Host.Run(1f);
+		game.Enter(GameController.State.LEVELSTART_SCREEN);
+		turner.ResetMe(true);
+		int stopped = Facing(turner);
+		Host.Run(2f);
+		Assert.Equal((stopped, 2), (Facing(turner), reached));
+		game.Enter(GameController.State.GAME_SCREEN);
+		turner.GameStart();
+		Host.Run(0.7f);
+		Assert.Equal((90, 3), (Facing(turner), reached));
+	}
+
+	[Fact]
+	public void PingPongTurnsAnObjectOnAndASwitchTurnsItBetweenItsFirstTwoTargets()
+	{
+		RotatableObjectView turner = null, single = null;
+		Scene(70, () =>
+		{
+			RotatableObjectModel model = Model<RotatableObjectModel>(m => { m.NodeMoveSpeed = 2f; m.NodeMoveEasing = Linear; });
+			turner = Turner(model, NorthEastSouth);
+			single = Turner(model, NorthEastSouth[1]);
+		});
+		Playing.Begin();
+		Host.Frame();
+		single.GoPingPong();
+		turner.GoPingPong();
+		Host.Run(0.7f);
+		Assert.Equal((90, RotatableObjectView.PathTypeEnum.PINGPONG), (Facing(turner), turner.PathType));
+		turner.SwitchIt();
+		Host.Run(0.7f);
+		Assert.Equal(0, Facing(turner));
+	}
+
+	[Fact]
 	public void ACrateMovesToTheNextNodeInThePushOnlyWhenThereIsOneAndNoActorStandsOnIt()
 	{
 		NodeView a = null, b = null, c = null, e = null;
@@ -354,5 +502,25 @@ public class AbilityTests
 		Assert.Equal(new[] { false, true, false }, hacked());
 		Assert.False(use(2));
 		Assert.Equal(new[] { false, true, false }, hacked());
+	}
+
+	[Fact]
+	public void ACameraUnhackedWhileItsSightFadesGetsItAllBack()
+	{
+		CameraView camera = null;
+		Scene(72, () =>
+		{
+			Playing.Begin();
+			var go = new GameObject("Camera");
+			camera = go.AddComponent<CameraView>();
+			camera.Model = Model<CameraModel>(m => { m.WatchDistance = 3.5f; m.SwayTransitionEasing = Linear; });
+			camera.VisualRotation = new GameObject("Head").transform;
+			camera.VisualRotation.SetParent(go.transform);
+		});
+		camera.HackMe(true);
+		Host.Run(0.2f);
+		camera.UnhackMe();
+		Host.Run(1f);
+		Assert.Equal(3.5f, camera.runtimeModel.WatchDistance);
 	}
 }

@@ -54,13 +54,14 @@ public class CheatTests
 	}
 
 	[Fact]
-	public void WithPinchToZoomOnTwoFingersChangeTheLiveCamerasFieldOfViewWithinItsLimitsAndShowTheZoom()
+	public void WithPinchToZoomOnTwoFingersChangeTheLiveCamerasFieldOfViewWithinItsLimitsAndShowTheZoomUntilTheCameraChanges()
 	{
 		string output = StartProgram.FromMenu("pinch out; click OptionsButton; click PinchZoomToggle; click BackButton; " + LevelTests.IntoLevel(1)
-			+ "pinch out; pinch out; pinch in 1; pinch in");
+			+ "pinch out; pinch out; pinch in 1; pinch in; pinch out; " + string.Concat(Enumerable.Repeat("swipe right; wait 1.5; ", 4)) + "pinch in");
 		StartProgram.InOrder(output, "pinch: field of view 40.0, zoom indication hidden", "camera: VCam_Game",
 			"pinch: field of view 20.0, zoom indication shown at 0.67", "pinch: field of view 10.0, zoom indication shown at 1.00",
-			"pinch: field of view 30.0, zoom indication shown at 0.33", "pinch: field of view 40.0, zoom indication hidden");
+			"pinch: field of view 30.0, zoom indication shown at 0.33", "pinch: field of view 40.0, zoom indication hidden",
+			"pinch: field of view 20.0, zoom indication shown at 0.67", "camera: VCam_Top", "camera: VCam_Game", "pinch: field of view 40.0, zoom indication hidden");
 	}
 
 	// ---- rules, in-process

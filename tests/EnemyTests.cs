@@ -167,7 +167,7 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void TheDoorOpensOnlyForItsKeycardOnAPlayerOrASentinel()
+	public void TheDoorOpensOnlyForItsKeycardOnAPlayerOrASentinelAndTurnsBackWhenToldSoMidway()
 	{
 		Host.RegisterScene(49, "TestDoor", null);
 		Host.LoadFirstScene(49);
@@ -211,6 +211,16 @@ public class EnemyTests
 			Assert.Equal(opens, door.IsDoorOpen);
 			Assert.Equal(!opens, door.DoorVisual.GetComponent<Collider>().enabled);
 		}
-		foreach (Component c in new Component[] { player, courier, door }) UnityEngine.Object.DestroyImmediate(c.gameObject);
+		foreach (Component c in new Component[] { player, courier }) UnityEngine.Object.DestroyImmediate(c.gameObject);
+
+		// The panel's depth: 1 shut, 0 open; it turns back from where it stands.
+		AbilityTests.Playing.Begin();
+		foreach (var (open, seconds, depth) in new[] { (true, 0.1f, 0.5f), (false, 0.5f, 1f), (true, 0.5f, 0f), (false, 0.1f, 0.5f), (true, 0.5f, 0f) })
+		{
+			if (open) door.OpenDoor(true); else door.CloseDoor();
+			Host.Run(seconds);
+			Assert.Equal(depth, door.DoorVisual.transform.localScale.z, 2);
+		}
+		UnityEngine.Object.DestroyImmediate(door.gameObject);
 	}
 }

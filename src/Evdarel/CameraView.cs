@@ -13,6 +13,7 @@ namespace Evdarel
         private float linearSwayRange;
         private Vector3 newSwayRot;
         private bool swayHidden;
+        private Coroutine swayRoutine;
         private SwayDir CurrentSwayDir;
 
         public System.Action OnActorDetected;
@@ -329,15 +330,21 @@ namespace Evdarel
         public override void HideSway()
         {
             if (swayHidden) return;
-            StartCoroutine(HideDetectorRoutine());
+            // The flag turns at once and the other transition stops, so an unhack or a new hack
+            // within SwayHideDuration reverses the one still running.
+            swayHidden = true;
+            if (swayRoutine != null) StopCoroutine(swayRoutine);
+            swayRoutine = StartCoroutine(HideDetectorRoutine());
         }
 
         public override void ShowSway()
         {
             if (!swayHidden) return;
+            swayHidden = false;
             Debug.Log("hiding cnacle");
 
-            StartCoroutine(ShowDetectorRoutine());
+            if (swayRoutine != null) StopCoroutine(swayRoutine);
+            swayRoutine = StartCoroutine(ShowDetectorRoutine());
         }
 
         /// <summary>
@@ -358,14 +365,13 @@ namespace Evdarel
                 time += Time.deltaTime;
             }
 
-            swayHidden = true;
             runtimeModel.WatchDistance = endScale;
         }
 
         private IEnumerator ShowDetectorRoutine()
         {
-            float startScale = 0;
-            // Restores from the asset's Model value, since runtimeModel was reduced to zero.
+            float startScale = runtimeModel.WatchDistance;
+            // Restores from the asset's Model value, since runtimeModel was reduced toward zero.
             float endScale = Model.WatchDistance;
             var time = 0f;
             while (time < runtimeModel.SwayHideDuration)
@@ -377,7 +383,6 @@ namespace Evdarel
                 time += Time.deltaTime;
             }
 
-            swayHidden = false;
             runtimeModel.WatchDistance = endScale;
         }
 

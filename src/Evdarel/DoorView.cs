@@ -132,10 +132,11 @@ namespace Evdarel
         {
             base.Update();
             // lerpVal runs 0..1 at OpenSpeed per second; the panel's z scale is 1 - lerpVal, so 1
-            // is fully open.
+            // is fully open. A door told to close while opening, or to open while closing, turns
+            // back from where its panel stands.
             if (IsDoorOpen)
             {
-                if (!doorOpen)
+                if (!doorOpen || lerpVal != 1)
                 {
                     if (lerpVal < 1)
                     {
@@ -150,7 +151,7 @@ namespace Evdarel
             }
             else
             {
-                if (doorOpen)
+                if (doorOpen || lerpVal != 0)
                 {
                     if (lerpVal > 0)
                     {

@@ -337,13 +337,16 @@ namespace Evdarel
 
         void ActorWait(float duration)
         {
-            StartCoroutine(ActorWaitRoutine(duration));
+            // Kept as the path routine, so a reset or a new move cancels a pending wait.
+            traversPathRoutine = ActorWaitRoutine(duration);
+            StartCoroutine(traversPathRoutine);
         }
 
         /// <summary>
-        /// After the wait, the index is clamped back onto the path and the direction is turned
-        /// toward the path's interior. For example, with 4 nodes and an index of 4, the direction
-        /// becomes -1 and the index becomes 2.
+        /// After the wait at an end of the path, the platform moves on to the node that PathMove
+        /// turned the index to. An index off the path is first clamped back onto it, with the
+        /// direction turned toward the path's interior: with 4 nodes and an index of 4, the
+        /// direction becomes -1 and the index becomes 2.
         /// </summary>
         IEnumerator ActorWaitRoutine(float duration)
         {
@@ -353,13 +356,16 @@ namespace Evdarel
                 traversDir = -1;
                 currentPathPos = Path.Length - 2;
             }
-            else if (currentPathPos <= 0)
+            else if (currentPathPos < 0)
             {
                 traversDir = 1;
                 currentPathPos = 1;
             }
 
-            PathMove();
+            if (currentPathPos >= 0 && currentPathPos <= Path.Length - 1)
+            {
+                Controller.GoTo(Path[currentPathPos], false);
+            }
         }
 
         /// <summary>
@@ -496,7 +502,7 @@ namespace Evdarel
         }
 
         /// <summary>
-        /// Only toggles the index between 0 and 1. Nothing moves until the next move call.
+        /// Toggles the index between 0 and 1 and moves to that node.
         /// </summary>
         public void DoSwitchIt()
         {
@@ -504,6 +510,7 @@ namespace Evdarel
                 currentPathPos = 1;
             else
                 currentPathPos = 0;
+            Controller.GoTo(Path[currentPathPos], false);
         }
 
         public void GoPrevious()
@@ -633,7 +640,8 @@ namespace Evdarel
                 case PathTypeEnum.PINGPONG:
                     // At the last node the index turns back one step; with 4 nodes it goes from 3
                     // to 2. A path with a single node gives -1, and the bounds check below then
-                    // skips the move.
+                    // skips the move. With AutoMove the platform waits at either end, and the
+                    // wait moves it on.
                     if (currentPathPos >= Path.Length - 1)
                     {
                         currentPathPos = Path.Length - 2;
@@ -641,6 +649,7 @@ namespace Evdarel
                         if (runtimeModel.AutoMove)
                         {
                             ActorWait(runtimeModel.NodeWaitDuration);
+                            return;
                         }
                     }
                     else if (currentPathPos == 0)
@@ -653,6 +662,7 @@ namespace Evdarel
                         if (runtimeModel.AutoMove)
                         {
                             ActorWait(runtimeModel.NodeWaitDuration);
+                            return;
                         }
                     }
                     else
@@ -666,9 +676,9 @@ namespace Evdarel
             traversPathRoutine = PathMoveRoutine();
 
 
-            // This only guards against an index past the end. SINGLE_TRAVERS changes no index here
+            // This guards against an index off either end. SINGLE_TRAVERS changes no index here
             // and simply re-targets the current node.
-            if (currentPathPos <= Path.Length - 1)
+            if (currentPathPos >= 0 && currentPathPos <= Path.Length - 1)
             {
                 Controller.GoTo(Path[currentPathPos], false);
             }

@@ -450,6 +450,8 @@ namespace Evdarel
             foreach (NodeConnection nc in Connections)
             {
                 nc.targetNode.RemoveConnectedNode(this);
+                // A back connection has no line renderer.
+                if (nc.MyLineRenderer == null) continue;
                 Destroy(nc.MyLineRenderer);
                 // The renderer component is destroyed first and then its GameObject. Both are
                 // queued for the end of the frame, so the reference is still usable on the second

@@ -24,6 +24,7 @@ namespace Evdarel
         public PathTypeEnum PathType;
         int currentPathPos;
         IEnumerator traversPathRoutine;
+        IEnumerator rotateRoutine;
         public bool CheckConnectionContinuously;
           public List<NodeView> AllowedNodes;
           List<NodeView> myNodesOnObject;
@@ -227,7 +228,11 @@ namespace Evdarel
         #region RotationMeths
         public void RotateTo(Transform target,float rotSpeed)
         {
-            StartCoroutine(RotateToRoutine(target, rotSpeed));
+            // A new target stops the rotation still running, so only one reaches its target.
+            if (rotateRoutine != null)
+                StopCoroutine(rotateRoutine);
+            rotateRoutine = RotateToRoutine(target, rotSpeed);
+            StartCoroutine(rotateRoutine);
         }
         IEnumerator RotateToRoutine(Transform target, float rotSpeed)
         {
@@ -253,6 +258,7 @@ namespace Evdarel
             }
             // Snap to the exact end rotation because the loop stops before t reaches 1.
             MyTransform.rotation= endRot;
+            rotateRoutine = null;
             onNodeReached();
         }
 
@@ -271,7 +277,9 @@ namespace Evdarel
 
         void ActorWait(float duration)
         {
-            StartCoroutine(ActorWaitRoutine(duration));
+            // Kept as the path routine, so a reset or a new move cancels a pending wait.
+            traversPathRoutine = ActorWaitRoutine(duration);
+            StartCoroutine(traversPathRoutine);
         }
 
         IEnumerator ActorWaitRoutine(float duration)
@@ -289,6 +297,12 @@ namespace Evdarel
                 StopCoroutine(traversPathRoutine);
                 traversPathRoutine = null;
             }
+            // A rotation cut short here is started again toward its target once the game runs.
+            if (rotateRoutine != null)
+            {
+                StopCoroutine(rotateRoutine);
+                VisualLookAtPos = null;
+            }
             currentPathPos = 0;
             traversDir = 1;
             base.ResetMe(hardReset);
@@ -302,9 +316,8 @@ namespace Evdarel
         {
             if (runtimeModel.AutoMove)
             {
-                // Moves one step before PathMove, which steps again, so auto movement starts two
-                // entries ahead of the reset position.
-                currentPathPos += traversDir;
+                // PathMove steps on from the reset position, so auto movement starts one entry
+                // ahead of it.
                 PathMove();
             }
         }
@@ -385,7 +398,7 @@ namespace Evdarel
         IEnumerator GoPingPongRoutine()
         {
             yield return new WaitForSeconds(ActivateDelay);
-            DoGoPrevious();
+            DoGoPingPong();
         }
         IEnumerator SwitchItRoutine()
         {
@@ -420,7 +433,7 @@ namespace Evdarel
         public void DoSwitchIt()
         {
 
-            // Toggles between the first two entries only and does not rotate the object.
+            // Toggles between the first two entries only and rotates the object to that one.
             if (currentPathPos == 0)
             {
                 
@@ -431,6 +444,7 @@ namespace Evdarel
 
                 currentPathPos = 0;
             }
+            Controller.RotateTo(RotationLookAt[currentPathPos]);
         }
         #endregion
 
@@ -464,9 +478,7 @@ namespace Evdarel
             }
             else
             {
-                // Despite its name this steps back one entry instead of switching to ping-pong
-                // mode.
-                DoGoPrevious();
+                DoGoPingPong();
             }
         }
 
@@ -498,7 +510,7 @@ namespace Evdarel
                     break;
                 case PathTypeEnum.PINGPONG:
                     // At the last entry the direction turns back; with one target this gives index
-                    // -1 and an out-of-range access.
+                    // -1, and the check below then skips the rotation.
                     if (currentPathPos >= RotationLookAt.Length - 1)
                     {
                         currentPathPos = RotationLookAt.Length - 2;
@@ -523,7 +535,8 @@ namespace Evdarel
                     // SINGLE_TRAVERS keeps the current index and rotates to the same target again.
                     break;
             }
-            Controller.RotateTo(RotationLookAt[currentPathPos]);
+            if (currentPathPos >= 0)
+                Controller.RotateTo(RotationLookAt[currentPathPos]);
         }
 
         void Visualize(LineRenderer lr,int dir = 1)

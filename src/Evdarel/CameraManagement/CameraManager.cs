@@ -101,12 +101,12 @@ namespace Evdarel.CameraManagement {
                     // With MinFOV 10 and max 40, a field of view of 25 gives 0.5.
                     zoomL = 1 - Mathf.InverseLerp(MinFOV, currentMaxFOV, currentVCam.Lens_FieldOfView);
 
-                    // The indicator child is shown only while zoomed in and hidden again once zoom
-                    // is back at zero; this assumes zoomIndication was found in Start.
-                    if (!zoomIndication.transform.GetChild(0).gameObject.activeInHierarchy && zoomL > 0) {
+                    // The indicator child, when Start found one, is shown only while zoomed in and
+                    // hidden again once zoom is back at zero.
+                    if (zoomIndication != null && !zoomIndication.transform.GetChild(0).gameObject.activeInHierarchy && zoomL > 0) {
                         zoomIndication.transform.GetChild(0).gameObject.SetActive(true);
                     }
-                    else if (zoomIndication.transform.GetChild(0).gameObject.activeInHierarchy && zoomL == 0) {
+                    else if (zoomIndication != null && zoomIndication.transform.GetChild(0).gameObject.activeInHierarchy && zoomL == 0) {
                         zoomIndication.transform.GetChild(0).gameObject.SetActive(false);
                     }
 
@@ -221,6 +221,8 @@ namespace Evdarel.CameraManagement {
         }
 
         public System.Collections.IEnumerator changeTo(GameObject newCamera, bool instantly = false) {
+            // Pinch zoom ends with the switch: the camera left gets its own field of view back.
+            if (currentVCam != null) currentVCam.Lens_FieldOfView = currentMaxFOV;
             if (newCamera != null) {
                 if (currentCamera != null) {
                     cameraBefore = currentCamera;
