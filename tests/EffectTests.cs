@@ -321,7 +321,7 @@ public class EffectTests
 		player.transform.position = new Vector3(1f, 2f, 3f);
 		GameView.Instance.RegisterPlayer(player.AddComponent<PlayerView>());
 		wall.Ini();
-		Host.Frame();
+		Host.Run(0.1f);
 		Assert.Equal(new Vector4(1f, 2f, 3f, 0f), sign.sharedMaterial.GetVector("_PlayerPos"));
 		GameView.Instance = null;
 	}

@@ -253,8 +253,6 @@ public class MenuTests
 	[Fact]
 	public void AContainerShownOnEnableWithoutDelayShowsOnInputAndHidesAfterIt()
 	{
-		// No button is left held by an earlier test.
-		Host.SetMouse(Vector3.zero, false);
 		UIContainerController container = CanvasScene<UIContainerController>(c =>
 		{
 			c.ActivateOnEnable = c.ActivateOnInput = c.OnlyDelayInFirstLevel = true;

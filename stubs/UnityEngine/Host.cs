@@ -92,6 +92,8 @@ namespace UnityEngine
 			Input.s_Touches = touches;
 			if (Input.simulateMouseWithTouches && touches.Length > 0)
 				SetMouse(touches[0].position, touches[0].phase != TouchPhase.Ended && touches[0].phase != TouchPhase.Canceled);
+			else if (Input.simulateMouseWithTouches)
+				SetMouse(Input.s_MousePosition, false);
 		}
 
 		public static void SetMouse(Vector3 position, bool button0)
