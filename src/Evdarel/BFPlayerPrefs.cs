@@ -47,9 +47,7 @@ namespace Evdarel
         /// <param name="defaultVal">Default value.</param>
         public static int GetInt(string pref, int defaultVal = 0)
         {
-            int retVal = 0;
-            retVal = PlayerPrefs.GetInt(pref, defaultVal);
-            return retVal;
+            return PlayerPrefs.GetInt(pref, defaultVal);
         }
 
         /// <summary>
@@ -60,9 +58,7 @@ namespace Evdarel
         /// <param name="defaultVal">Default value.</param>
         public static float GetFloat(string pref, float defaultVal = 0.0f)
         {
-            float retVal = 0;
-            retVal = PlayerPrefs.GetFloat(pref, defaultVal);
-            return retVal;
+            return PlayerPrefs.GetFloat(pref, defaultVal);
         }
 
         /// <summary>
@@ -73,9 +69,7 @@ namespace Evdarel
         /// <param name="defaultVal">Default value.</param>
         public static string GetString(string pref, string defaultVal = "")
         {
-            string retVal = string.Empty;
-            retVal = PlayerPrefs.GetString(pref, defaultVal);
-            return retVal;
+            return PlayerPrefs.GetString(pref, defaultVal);
         }
 
         /// <summary>
