@@ -264,7 +264,7 @@ namespace Evdarel
 			yield return new WaitForSeconds(delay);
 
 			// collect all views
-			MonoListener[] AllViews = UnityEngine.GameObject.FindObjectsOfType<MonoListener>() as MonoListener[];
+			MonoListener[] AllViews = UnityEngine.GameObject.FindObjectsOfType<MonoListener>();
 			List<MonoListener> all = System.Linq.Enumerable.ToList(AllViews);
 
 			// remove yourself from list
@@ -321,7 +321,7 @@ namespace Evdarel
 		{
 			yield return new WaitForSeconds(delay);
 			// collect all views
-			MonoListener[] AllViews = UnityEngine.GameObject.FindObjectsOfType<MonoListener>() as MonoListener[];
+			MonoListener[] AllViews = UnityEngine.GameObject.FindObjectsOfType<MonoListener>();
 			List<MonoListener> all = System.Linq.Enumerable.ToList(AllViews);
 
 			// remove yourself from list
