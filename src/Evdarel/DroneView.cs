@@ -313,7 +313,7 @@ namespace Evdarel
             // units f is 0.5.
             float f = 1f - Mathf.InverseLerp(4f, 50f, distance);
 
-            int res = (int)Mathf.RoundToInt(Mathf.Lerp(minResolution, maxResoultion, f));
+            int res = Mathf.RoundToInt(Mathf.Lerp(minResolution, maxResoultion, f));
 
             // Rounds odd counts up to an even number, e.g. 7 becomes 8.
             if (res % 2 == 1)
