@@ -596,11 +596,9 @@ namespace Evdarel
 
         private RaycastHit[] getHits()
         {
-            RaycastHit[] hits;
             Vector3 mpos = Input.mousePosition;
             Ray ray = Camera.main.ScreenPointToRay(mpos);
-            hits = Physics.RaycastAll(ray.origin, ray.direction, runtimeModel.RayCastLength, runtimeModel.RayCastMask);
-            return hits;
+            return Physics.RaycastAll(ray.origin, ray.direction, runtimeModel.RayCastLength, runtimeModel.RayCastMask);
         }
 
 
