@@ -147,7 +147,7 @@ namespace Evdarel
         /**
         * Calculate distance to PlayerView without calling .MOVE over the player
         */
-        protected float getLazyDistancecToPlayer()
+        protected float getLazyDistanceToPlayer()
         {
             // Returns a squared distance. The large constant stands in for an infinitely far
             // player when none exists.

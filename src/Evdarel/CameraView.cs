@@ -225,7 +225,7 @@ namespace Evdarel
         {
             var min = runtimeModel.RayFanCount;
             var max = runtimeModel.MaxRayFanCount;
-            var dist = getLazyDistancecToPlayer();
+            var dist = getLazyDistanceToPlayer();
             // Closer players get more rays: 4 units or less gives MaxRayFanCount, 50 or more gives
             // RayFanCount.
             var inv = 1f - Mathf.InverseLerp(4, 50, dist);

@@ -308,7 +308,7 @@ namespace Evdarel
             int minResolution = runtimeModel.RayFanCount;
             int maxResoultion = runtimeModel.MaxRayFanCount;
 
-            float distance = getLazyDistancecToPlayer();
+            float distance = getLazyDistanceToPlayer();
             // Full resolution at 4 units or closer, minimum at 50 units or beyond; e.g. at 27
             // units f is 0.5.
             float f = 1f - Mathf.InverseLerp(4f, 50f, distance);

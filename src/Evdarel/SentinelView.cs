@@ -130,7 +130,7 @@ namespace Evdarel
             int minRayCount = runtimeModel.RayFanCount;
             int maxRayCount = runtimeModel.MaxRayFanCount;
 
-            float dist = getLazyDistancecToPlayer();
+            float dist = getLazyDistanceToPlayer();
 
             // Check dist to player
 
