@@ -199,7 +199,7 @@ public class EnemyTests
 		Host.RegisterScene(48, "TestRayFan", null);
 		Host.LoadFirstScene(48);
 		var model = Host.Asset<SentinelModel>("Fan", m => { m.FieldOfView = 40f; m.RayCastMask = 1 << 8; });
-		var fan = new SentinelController<SentinelModel> { CurrentWatchDistace = 10f, IsInGame = true };
+		var fan = new SentinelController<SentinelModel> { CurrentWatchDistance = 10f, IsInGame = true };
 		fan.Setup(model, model);
 		int detections = 0;
 		fan.OnDetectActor += () => detections++;

@@ -37,7 +37,7 @@ namespace Evdarel
     {
         bool isWatching = true;
         public bool IsWatching { get { return isWatching; } }
-        public float CurrentWatchDistace;
+        public float CurrentWatchDistance;
 
         public bool IsInGame;
 
@@ -89,11 +89,11 @@ namespace Evdarel
                 Ray ray = new Ray(origin.transform.position, dir);
                 Color debugCol = runtimeModel.SwayColor;
                 debugCol.a = 1;
-                Debug.DrawRay(origin.transform.position, dir * CurrentWatchDistace, debugCol);
+                Debug.DrawRay(origin.transform.position, dir * CurrentWatchDistance, debugCol);
                 RaycastHit hit;
                 // Each ray stops at the first collider in RayCastMask, so walls hide actors behind
                 // them.
-                Physics.Raycast(ray.origin, ray.direction, out hit, CurrentWatchDistace, runtimeModel.RayCastMask);
+                Physics.Raycast(ray.origin, ray.direction, out hit, CurrentWatchDistance, runtimeModel.RayCastMask);
                 if (IsInGame && hit.collider != null)
                 {
                     IActor actor = hit.collider.GetComponent<IActor>();
@@ -138,9 +138,9 @@ namespace Evdarel
                 Ray ray = new Ray(origin.transform.position, dir);
                 Color debugCol = runtimeModel.SwayColor;
                 debugCol.a = 1;
-                Debug.DrawRay(origin.transform.position, dir*CurrentWatchDistace, Color.white);
+                Debug.DrawRay(origin.transform.position, dir*CurrentWatchDistance, Color.white);
                 RaycastHit hit;
-                Physics.Raycast(ray.origin, ray.direction, out hit,CurrentWatchDistace, runtimeModel.RayCastMask);
+                Physics.Raycast(ray.origin, ray.direction, out hit,CurrentWatchDistance, runtimeModel.RayCastMask);
                 if (hit.collider != null)
                 {
                     // Actors do not block the vision shape; rays hitting them are drawn to full
@@ -149,12 +149,12 @@ namespace Evdarel
                     hits.Add(hit.point);
                     else
                     {
-                        hits.Add( origin.transform.position + dir * (CurrentWatchDistace));
+                        hits.Add( origin.transform.position + dir * (CurrentWatchDistance));
                     }
                 }
                 else
                 {
-                    hits.Add(origin.transform.position + dir * (CurrentWatchDistace));
+                    hits.Add(origin.transform.position + dir * (CurrentWatchDistance));
                 }
                 
             }

@@ -41,8 +41,8 @@ namespace Evdarel
 
         private float currentWatchDistance
         {
-            get => Controller.CurrentWatchDistace;
-            set => Controller.CurrentWatchDistace = value;
+            get => Controller.CurrentWatchDistance;
+            set => Controller.CurrentWatchDistance = value;
         }
 
 
