@@ -31,7 +31,7 @@ public class AutoRunNodeEffect : NodeEffect
         // The actor is kept so onReached can unsubscribe and unpause later.
         act = actor;
 
-        (act as PlayerView).SetSwipPause(false);
+        (act as PlayerView).SetSwipePause(false);
         actor.GoTo(TargetNode);
         (actor as PlayerView).OnNodeReached += onReached;
 
@@ -53,7 +53,7 @@ public class AutoRunNodeEffect : NodeEffect
             (act as PlayerView).OnNodeReached -= onReached;
         }
 
-        (act as PlayerView).SetSwipPause(true);
+        (act as PlayerView).SetSwipePause(true);
     }
 
 }

@@ -103,7 +103,7 @@ public class LevelFinishedNodeEffect : NodeEffect
 
     IEnumerator reallyDoEffectRoutine(IActor actor, float delay)
     {
-        GameView.Instance.Player.SetSwipPause(false);
+        GameView.Instance.Player.SetSwipePause(false);
 
         if (RunOutNode != null)
         {

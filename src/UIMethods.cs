@@ -159,7 +159,7 @@ public class UIMethods : MonoBehaviour
 
     public void TempToggleSwipe(bool allow)
     {
-        GameView.Instance.Player.SetSwipPause(allow);
+        GameView.Instance.Player.SetSwipePause(allow);
     }
 
 

@@ -45,7 +45,7 @@ namespace Evdarel
 			transform.position += transform.forward * step;
 			if (Vector3.Distance(startPosition, transform.position) > MaxDistance)
 			{
-				owner.SetSwipPause(true);
+				owner.SetSwipePause(true);
 				Destroy(gameObject);
 			}
 		}

@@ -383,7 +383,7 @@ namespace Evdarel
 
         private Vector2 storedSwipeDir;
 
-        public void SetSwipPause(bool allow)
+        public void SetSwipePause(bool allow)
         {
 	        tempSwipePause = !allow;
         }
@@ -590,7 +590,7 @@ namespace Evdarel
             hookNode.LandingNode.DoAllEffects(this);
             // Swiping is paused while the hook is in flight (set in UseAbility) and re-enabled
             // only once the player lands.
-            SetSwipPause(true);
+            SetSwipePause(true);
             Destroy(hook.gameObject);
         }
 
@@ -678,7 +678,7 @@ namespace Evdarel
                     {
                         ShootHookAt(targetActor);
                         HookShot = true;
-						SetSwipPause(false);
+						SetSwipePause(false);
                     }
                     else
                     {
@@ -1015,7 +1015,7 @@ namespace Evdarel
             base.GameStart();
 	        
             SetDetected(false);
-            SetSwipPause(true);
+            SetSwipePause(true);
             if (lastVirtualCam == null)
             {
                 SetLastCamera(CameraManager.Instance.InitalCamera);
