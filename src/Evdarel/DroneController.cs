@@ -113,7 +113,7 @@ namespace Evdarel
             this.CurrentPosition = node;
         }
 
-        public void SetUpLineRinderer(int count)
+        public void SetUpLineRenderer(int count)
         {
             this.lrs = new LineRenderer[count];
 
@@ -246,7 +246,7 @@ namespace Evdarel
                 }
                 detectedEnds.Add(endPoint);
 
-                // lrs[i] is indexed by ray, so SetUpLineRinderer needs at least 4 * numberOfRays
+                // lrs[i] is indexed by ray, so SetUpLineRenderer needs at least 4 * numberOfRays
                 // renderers. A shorter array throws an index error here.
                 if (this.lrs != null && this.lrs[i] != null)
                 {
