@@ -140,10 +140,10 @@ namespace Evdarel
 			// Unsubscribed in OnDestroy, so handlers are not left pointing at a destroyed view.
 			UnityEngine.SceneManagement.SceneManager.sceneLoaded += onSceneLoaded;
 			LevelProgress.OnProgressLoaded += onProgressLoaded;
-			InitalizeFBSDK();
+			InitializeFBSDK();
 		}
 
-		private void InitalizeFBSDK()
+		private void InitializeFBSDK()
 		{
 			if (!Facebook.Unity.FB.IsInitialized)
 			{
