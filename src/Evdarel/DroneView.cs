@@ -303,17 +303,17 @@ namespace Evdarel
         }
 
         // NOT IN USE
-        private int getApropriateRayFanCount()
+        private int getAppropriateRayFanCount()
         {
             int minResolution = runtimeModel.RayFanCount;
-            int maxResoultion = runtimeModel.MaxRayFanCount;
+            int maxResolution = runtimeModel.MaxRayFanCount;
 
             float distance = getLazyDistanceToPlayer();
             // Full resolution at 4 units or closer, minimum at 50 units or beyond; e.g. at 27
             // units f is 0.5.
             float f = 1f - Mathf.InverseLerp(4f, 50f, distance);
 
-            int res = Mathf.RoundToInt(Mathf.Lerp(minResolution, maxResoultion, f));
+            int res = Mathf.RoundToInt(Mathf.Lerp(minResolution, maxResolution, f));
 
             // Rounds odd counts up to an even number, e.g. 7 becomes 8.
             if (res % 2 == 1)

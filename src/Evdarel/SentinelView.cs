@@ -124,7 +124,7 @@ namespace Evdarel
         /// 50 or more RayFanCount. With min 10, max 40 and distance 27 the blend is 0.5, giving 25,
         /// rounded up to 26.
         /// </summary>
-        int getApropriateRayFanCount()
+        int getAppropriateRayFanCount()
         {
             // MIN RAY COUNT -> MAX RAY COUNT
             int minRayCount = runtimeModel.RayFanCount;
@@ -156,7 +156,7 @@ namespace Evdarel
 
             // The cone mesh is refreshed even outside play, so it stays visible on menus and death
             // screens.
-            int rayAmount = getApropriateRayFanCount();
+            int rayAmount = getAppropriateRayFanCount();
 
 
             Vector3[] hits = Controller.VisionMeshHits(MyTransform.gameObject, rayAmount).ToArray();
