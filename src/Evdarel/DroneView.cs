@@ -338,8 +338,8 @@ namespace Evdarel
             // Tilt reaches the full 80 degrees once the scaled per-frame movement equals
             // NodeMoveSpeed; e.g. strength 10 means local movement equal to NodeMoveSpeed gives
             // full tilt.
-            float y = Mathf.InverseLerp(0f, runtimeModel.NodeMoveSpeed, Mathf.Abs(actorSpeed.z * runtimeModel.SwayStrengthXAxis / 10f));
-            angle.x = Mathf.Lerp(0f, 80f, y) * Mathf.Sign(actorSpeed.z);
+            float xStrength = Mathf.InverseLerp(0f, runtimeModel.NodeMoveSpeed, Mathf.Abs(actorSpeed.z * runtimeModel.SwayStrengthXAxis / 10f));
+            angle.x = Mathf.Lerp(0f, 80f, xStrength) * Mathf.Sign(actorSpeed.z);
             angle.z = Mathf.Lerp(0f, 80f, zStrength) * Mathf.Sign(actorSpeed.x);
 
             angle.y = 0f;
@@ -666,8 +666,8 @@ namespace Evdarel
         // FADE DRONE OUT
         private IEnumerator FadeOutRoutine(float duration)
         {
-            float tmpa = 1f;
-            MRC.SetAlpha(tmpa);
+            float alpha = 1f;
+            MRC.SetAlpha(alpha);
             // Sets full alpha for one frame before fading, so a fade always starts from fully
             // visible.
             yield return null;
@@ -675,9 +675,9 @@ namespace Evdarel
             float timer = 0;
             while (timer < duration)
             {
-                tmpa = 1f - Mathf.InverseLerp(0, duration, timer);
+                alpha = 1f - Mathf.InverseLerp(0, duration, timer);
 
-                MRC.SetAlpha(tmpa);
+                MRC.SetAlpha(alpha);
 
                 yield return null;
                 timer += Time.deltaTime;
@@ -701,17 +701,17 @@ namespace Evdarel
         // FADE DRONE IN
         private IEnumerator FadeInRoutine(float duration)
         {
-            float tmpa = 0f;
-            MRC.SetAlpha(tmpa);
+            float alpha = 0f;
+            MRC.SetAlpha(alpha);
             // Starts from fully transparent for one frame, whatever the alpha was.
             yield return null;
 
             float timer = 0;
             while (timer < duration)
             {
-                tmpa = Mathf.InverseLerp(0, duration, timer);
+                alpha = Mathf.InverseLerp(0, duration, timer);
 
-                MRC.SetAlpha(tmpa);
+                MRC.SetAlpha(alpha);
 
                 yield return null;
                 timer += Time.deltaTime;
