@@ -225,10 +225,10 @@ namespace Evdarel
 
             // Pitch and roll are cleared so the guard only turns about the vertical axis.
             Vector3 dir = target - transform.position;
-            Vector3 nwewRot = Quaternion.LookRotation(dir).eulerAngles;
-            nwewRot.x = 0f;
-            nwewRot.z = 0f;
-            Quaternion nRot = Quaternion.Euler(nwewRot);
+            Vector3 newRot = Quaternion.LookRotation(dir).eulerAngles;
+            newRot.x = 0f;
+            newRot.z = 0f;
+            Quaternion nRot = Quaternion.Euler(newRot);
             Quaternion startRot = transform.rotation;
             // If duration is zero or less the loop is skipped and the rotation snaps to the
             // target.
