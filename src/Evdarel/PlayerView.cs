@@ -209,12 +209,12 @@ namespace Evdarel
                     // The grappling hook only works from nodes that carry
                     // GrapplingCameraChangeNodeEffect; elsewhere it plays the fail sound and
                     // reports unused.
-                    var cacNEffect = Controller.CurrentPosition.MyTransform.gameObject.GetComponent<GrapplingCameraChangeNodeEffect>();
-                    if (cacNEffect != null)
+                    var grapplingEffect = Controller.CurrentPosition.MyTransform.gameObject.GetComponent<GrapplingCameraChangeNodeEffect>();
+                    if (grapplingEffect != null)
                     {
-                        foreach (var vGrapplingNode in cacNEffect.GrapplingNodesToHighlight)
+                        foreach (var grapplingNode in grapplingEffect.GrapplingNodesToHighlight)
                         {
-                            vGrapplingNode.ShowMarker(Ability.AbilityColor);
+                            grapplingNode.ShowMarker(Ability.AbilityColor);
                         }
                     }
                     else
@@ -561,12 +561,12 @@ namespace Evdarel
                       Quaternion.Euler(90, 0, 0);
             transform.rotation = rot;
             var fullDist = (hookNode.MyTransform.position - transform.position).sqrMagnitude;
-            float tmpCounter = 0;
+            float flyTime = 0;
             while (distance > .2f)
             {
                 // Easing input runs from 0 to 1 over AverageFlyTime seconds and then clamps at 1,
                 // so the speed holds at the curve's end value for longer pulls.
-                var delta = Mathf.InverseLerp(0, runtimeModel.AverageFlyTime, tmpCounter);
+                var delta = Mathf.InverseLerp(0, runtimeModel.AverageFlyTime, flyTime);
                 var eval = runtimeModel.GrapplingHookPullToEasing.Evaluate(delta);
                 bool harpoonactive = MyAnimator.GetBool("GrapplingPulling");
                 // MovePosition is paired with WaitForFixedUpdate so each step runs in the physics
@@ -582,7 +582,7 @@ namespace Evdarel
                     }
                 }
 
-                tmpCounter = tmpCounter + Time.deltaTime;
+                flyTime = flyTime + Time.deltaTime;
                 yield return new WaitForFixedUpdate();
             }
 
