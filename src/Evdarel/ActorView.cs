@@ -1102,9 +1102,9 @@ namespace Evdarel
             Controller.GoTo(node, true);
         }
 
-        public void GoToOverride(INode node, bool overridebool)
+        public void GoToOverride(INode node, bool overrideRules)
         {
-             Controller.GoTo(node, overridebool);
+             Controller.GoTo(node, overrideRules);
         }
 
         /**
