@@ -125,10 +125,10 @@ namespace Evdarel
 			base.Awake();
 			Load();
 
-			var cScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Contains("Canvas") ? true : false;
+			var isCanvasScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Contains("Canvas") ? true : false;
 
 			//Load Canvasscene
-			if (!canvasLoaded && !cScene)
+			if (!canvasLoaded && !isCanvasScene)
 			{
 				// The canvas scene is loaded additively only once per app run; the static flag
 				// outlives scene changes.
