@@ -35,7 +35,7 @@ static partial class Content
 		Frames.Step(1);
 		GameObject live = CameraManager.Instance.CurrentCamera;
 		GameObject indication = GameObject.Find("Canvas_ZoomIndication");
-		Console.WriteLine("pinch: field of view " + live.GetComponentInChildren<CinemachineVirtualCamera>().Lens_FieldOfView.ToString("0.0", CultureInfo.InvariantCulture)
+		Console.WriteLine("pinch: field of view " + live.GetComponentInChildren<CinemachineVirtualCamera>().m_Lens.FieldOfView.ToString("0.0", CultureInfo.InvariantCulture)
 			+ ", zoom indication " + (indication.transform.GetChild(0).gameObject.activeSelf ? "shown at " + indication.GetComponentInChildren<UnityEngine.UI.Slider>(true).value.ToString("0.00", CultureInfo.InvariantCulture) : "hidden"));
 	}
 

@@ -10,6 +10,12 @@ namespace Cinemachine
 		public Vector3 TrackedObjectOffset;
 	}
 
+	/// <summary>The lens settings of a virtual camera.</summary>
+	public struct LensSettings
+	{
+		public float FieldOfView;
+	}
+
 	public interface ICinemachineCamera
 	{
 		/// <summary>The body (transposer) places the camera at its target plus this offset.</summary>
@@ -23,7 +29,7 @@ namespace Cinemachine
 	/// A virtual camera: it does not render, it describes where the real camera should be. Its
 	/// state: position = TransposerTarget (or, without one, its own transform) + TransposerTrackingOffset;
 	/// rotation looks at CameraComposerTarget + ComposerSettings.TrackedObjectOffset (or, without a
-	/// target, its own rotation); field of view = Lens_FieldOfView.
+	/// target, its own rotation); field of view = m_Lens.FieldOfView.
 	/// </summary>
 	public class CinemachineVirtualCamera : MonoBehaviour, ICinemachineCamera
 	{
@@ -31,7 +37,7 @@ namespace Cinemachine
 		internal static readonly List<CinemachineVirtualCamera> s_Enabled = new List<CinemachineVirtualCamera>();
 
 		public int Priority = 10;
-		public float Lens_FieldOfView = 40f;
+		public LensSettings m_Lens = new LensSettings { FieldOfView = 40f };
 		/// <summary>The object the body follows (set as in the inspector).</summary>
 		public Transform TransposerTarget;
 		public Vector3 TransposerTrackingOffset { get; set; }
@@ -104,7 +110,7 @@ namespace Cinemachine
 			transform.position = live.StatePosition;
 			transform.rotation = live.StateRotation;
 			Camera cam = GetComponent<Camera>();
-			if (cam != null) cam.fieldOfView = live.Lens_FieldOfView;
+			if (cam != null) cam.fieldOfView = live.m_Lens.FieldOfView;
 		}
 	}
 }

@@ -92,14 +92,14 @@ namespace Evdarel.CameraManagement {
 
                     // Fingers moving apart give a negative difference and narrow the view. At
                     // speed 0.1, a 50 pixel spread lowers a 40 field of view to 35.
-                    float current = currentVCam.Lens_FieldOfView + deltaMagnitudeDiff * perspectiveZoomSpeed;
+                    float current = currentVCam.m_Lens.FieldOfView + deltaMagnitudeDiff * perspectiveZoomSpeed;
 
                     current = Mathf.Clamp(current, MinFOV, currentMaxFOV);
-                    currentVCam.Lens_FieldOfView = current;
+                    currentVCam.m_Lens.FieldOfView = current;
 
                     // Zoom level from 0 (no zoom, at the max field of view) to 1 (fully zoomed).
                     // With MinFOV 10 and max 40, a field of view of 25 gives 0.5.
-                    zoomL = 1 - Mathf.InverseLerp(MinFOV, currentMaxFOV, currentVCam.Lens_FieldOfView);
+                    zoomL = 1 - Mathf.InverseLerp(MinFOV, currentMaxFOV, currentVCam.m_Lens.FieldOfView);
 
                     // The indicator child, when Start found one, is shown only while zoomed in and
                     // hidden again once zoom is back at zero.
@@ -222,7 +222,7 @@ namespace Evdarel.CameraManagement {
 
         public System.Collections.IEnumerator changeTo(GameObject newCamera, bool instantly = false) {
             // Pinch zoom ends with the switch: the camera left gets its own field of view back.
-            if (currentVCam != null) currentVCam.Lens_FieldOfView = currentMaxFOV;
+            if (currentVCam != null) currentVCam.m_Lens.FieldOfView = currentMaxFOV;
             if (newCamera != null) {
                 if (currentCamera != null) {
                     cameraBefore = currentCamera;
@@ -252,7 +252,7 @@ namespace Evdarel.CameraManagement {
             }
             // Runs even when newCamera is null, reusing the previous virtual camera; on a first
             // call with null, currentVCam is still null.
-            currentMaxFOV = currentVCam.Lens_FieldOfView;
+            currentMaxFOV = currentVCam.m_Lens.FieldOfView;
             changeCamRoutine = null;
         }
 
