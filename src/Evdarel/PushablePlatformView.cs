@@ -72,10 +72,10 @@ namespace Evdarel
                 // platform is pushed away from whoever touched it.
                 Vector3 dir = -1 * (other.transform.position - MyTransform.position);
                 var paths = CurrentPosition.GetPlanarNodeDirections();
-                var tree_D_conns = getNearest3DConnection(paths, dir);
+                var targetNode = getNearest3DConnection(paths, dir);
                 // With no planar connection in the push direction the push is refused and the
                 // player is sent back to the node it came from.
-                if (tree_D_conns == null ) 
+                if (targetNode == null ) 
                 {
                     //ist kein Node in Richtung in den Metadaten verzeichnet
                     if (other.GetComponent<PlayerView>() != null)
@@ -87,7 +87,7 @@ namespace Evdarel
                 }
                 // A node already holding an actor blocks the push the same way as a missing
                 // connection.
-                if (ActorManager.Instance.HasActorOnNode(tree_D_conns))
+                if (ActorManager.Instance.HasActorOnNode(targetNode))
                 {
                     if (other.GetComponent<PlayerView>() != null)
                     {
@@ -97,7 +97,7 @@ namespace Evdarel
                     //schon ein actor auf dem Path unterwegs
                     return;
                 }
-                GoTo(tree_D_conns);
+                GoTo(targetNode);
                 fadeSFXIn();
             }
 
