@@ -104,14 +104,14 @@ namespace Evdarel
         void ColorizeMovablesAndRotatables()
         {
             // Terminal Self
-            var inne = transform.GetChild(0).gameObject.GetComponent<MeshRenderer>();
+            var terminalMesh = transform.GetChild(0).gameObject.GetComponent<MeshRenderer>();
             // The first child's renderer needs at least six materials. Renderer.materials returns
             // per-renderer copies, so the tint stays on this terminal.
-            var rend = inne.materials[5];
-            rend.color = GroupColor;
+            var groupMaterial = terminalMesh.materials[5];
+            groupMaterial.color = GroupColor;
             // The emission colour is set as well, so the tint also shows in the glow when the
             // shader uses _EmissionColor.
-            rend.SetColor("_EmissionColor", GroupColor);
+            groupMaterial.SetColor("_EmissionColor", GroupColor);
 
             foreach (var mov in ControllingMovable)
             {
