@@ -59,14 +59,14 @@ namespace Evdarel
 
         private void SetNodeEffectsToChildren()
         {
-            NodeView[] childeNodeViews = GetComponentsInChildren<NodeView>();
-            foreach (var item in childeNodeViews)
+            NodeView[] childNodeViews = GetComponentsInChildren<NodeView>();
+            foreach (var item in childNodeViews)
             {
                 item.AlwaysUpdateLineRenderer = true;
                 // Each child node gets re-rooted to this object and keeps its line renderer
                 // updating as the object turns.
-                ParentToObjectNodeEffect pton = item.gameObject.AddComponent<ParentToObjectNodeEffect>();
-                pton.NewRootObject = MyTransform;
+                ParentToObjectNodeEffect parentEffect = item.gameObject.AddComponent<ParentToObjectNodeEffect>();
+                parentEffect.NewRootObject = MyTransform;
                 item.UpdateNodeEffects();
             }
 
