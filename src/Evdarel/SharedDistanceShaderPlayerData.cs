@@ -11,7 +11,7 @@ namespace Evdarel
     public class SharedDistanceShaderPlayerData : MonoListener
     {
         List<Renderer> rends = new List<Renderer>();
-        PlayerView P = null;
+        PlayerView player = null;
 
         bool initalized = false;
 
@@ -37,23 +37,23 @@ namespace Evdarel
             isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
         }
 
-        public void AddRenderer(Renderer mat)
+        public void AddRenderer(Renderer rend)
         {
-            if (!rends.Contains(mat))
+            if (!rends.Contains(rend))
             {
                 // Only renderers using the distance shader are tracked. Others are ignored, so
                 // adding them has no effect.
-                if (mat.sharedMaterial.shader.name.Contains("DistanceAlpha"))
+                if (rend.sharedMaterial.shader.name.Contains("DistanceAlpha"))
                 {
-                    rends.Add(mat);
+                    rends.Add(rend);
                 }
             }
         }
 
-        public void RemoveRenderer(Renderer mat)
+        public void RemoveRenderer(Renderer rend)
         {
-            if (rends.Contains(mat))
-                rends.Remove(mat);
+            if (rends.Contains(rend))
+                rends.Remove(rend);
         }
 
         /// <summary>
@@ -68,9 +68,9 @@ namespace Evdarel
                     return;
             }
 
-            P = GameView.Instance.Player;
+            player = GameView.Instance.Player;
 
-            if (P == null)
+            if (player == null)
                 return;
 
             cam = Camera.main;
@@ -99,7 +99,7 @@ namespace Evdarel
 
                 // This writes to the shared material, so every object using that material sees the
                 // same player position.
-                item.sharedMaterial.SetVector(shaderPropID, P.transform.position);
+                item.sharedMaterial.SetVector(shaderPropID, player.transform.position);
             }
         }
 
