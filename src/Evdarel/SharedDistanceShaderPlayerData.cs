@@ -13,7 +13,7 @@ namespace Evdarel
         List<Renderer> rends = new List<Renderer>();
         PlayerView player = null;
 
-        bool initalized = false;
+        bool initialized = false;
 
         Camera cam = null;
         bool isDevMode = false;
@@ -58,13 +58,13 @@ namespace Evdarel
 
         /// <summary>
         /// Without reIni, a second call does nothing. If there is no player yet, it returns before
-        /// setting initalized, so a later call can try again.
+        /// setting initialized, so a later call can try again.
         /// </summary>
         public void Ini(bool reIni = false)
         {
             if (!reIni)
             {
-                if (initalized)
+                if (initialized)
                     return;
             }
 
@@ -79,12 +79,12 @@ namespace Evdarel
             // through AddRenderer. Children added later must be registered through AddRenderer.
             rends = rends.Union(gameObject.GetComponentsInChildren<Renderer>()).ToList<Renderer>();
             shaderPropID = Shader.PropertyToID("_PlayerPos");
-            initalized = true;
+            initialized = true;
         }
 
         private void FixedUpdate()
         {
-            if (!initalized)
+            if (!initialized)
                 return;
 
             adjustPlayerPos();
