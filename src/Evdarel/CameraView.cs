@@ -205,7 +205,7 @@ namespace Evdarel
         public void OnDetectActor()
         {
             // A positive devmode pref disables losing to cameras.
-            var devmode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            var devmode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
             if (devmode) return;
             OnActorDetected?.Invoke();
             // Detection ends the run by switching to the death screen state.

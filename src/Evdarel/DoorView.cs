@@ -114,7 +114,7 @@ namespace Evdarel
         }
         private void OnDetectActor()
         {
-            var devmode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            var devmode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
             if (devmode) return;
             GameView.Instance.SetGameState(gameObject.name, GameController.State.DIE_SCREEN);
         }

@@ -34,7 +34,7 @@ namespace Evdarel
         private void onSettingsChanged()
         {
             // Any stored value above zero counts as dev mode.
-            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
         }
 
         public void AddRenderer(Renderer rend)
@@ -74,7 +74,7 @@ namespace Evdarel
                 return;
 
             cam = Camera.main;
-            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
             // The child renderers are captured here and kept with those already registered
             // through AddRenderer. Children added later must be registered through AddRenderer.
             rends = rends.Union(gameObject.GetComponentsInChildren<Renderer>()).ToList<Renderer>();
