@@ -353,37 +353,37 @@ namespace Evdarel
         /// </summary>
         private IEnumerator HideDetectorRoutine()
         {
-            float startScale = runtimeModel.WatchDistance;
-            float endScale = 0;
+            float startDistance = runtimeModel.WatchDistance;
+            float endDistance = 0;
             var time = 0f;
             while (time < runtimeModel.SwayHideDuration)
             {
                 var norm = Mathf.InverseLerp(0, runtimeModel.SwayHideDuration, time);
                 var easing = runtimeModel.SwayTransitionEasing.Evaluate(norm);
-                runtimeModel.WatchDistance = Mathf.Lerp(startScale, endScale, easing);
+                runtimeModel.WatchDistance = Mathf.Lerp(startDistance, endDistance, easing);
                 yield return null;
                 time += Time.deltaTime;
             }
 
-            runtimeModel.WatchDistance = endScale;
+            runtimeModel.WatchDistance = endDistance;
         }
 
         private IEnumerator ShowDetectorRoutine()
         {
-            float startScale = runtimeModel.WatchDistance;
+            float startDistance = runtimeModel.WatchDistance;
             // Restores from the asset's Model value, since runtimeModel was reduced toward zero.
-            float endScale = Model.WatchDistance;
+            float endDistance = Model.WatchDistance;
             var time = 0f;
             while (time < runtimeModel.SwayHideDuration)
             {
                 var norm = Mathf.InverseLerp(0, runtimeModel.SwayHideDuration, time);
                 var easing = runtimeModel.SwayTransitionEasing.Evaluate(norm);
-                runtimeModel.WatchDistance = Mathf.Lerp(startScale, endScale, easing);
+                runtimeModel.WatchDistance = Mathf.Lerp(startDistance, endDistance, easing);
                 yield return null;
                 time += Time.deltaTime;
             }
 
-            runtimeModel.WatchDistance = endScale;
+            runtimeModel.WatchDistance = endDistance;
         }
 
         #region Hacking
