@@ -55,8 +55,6 @@ namespace Evdarel
                     origin.transform.position + Vector3.up * RaycastHeight,
                     l_dir
                 );
-                var meshColor = runtimeModel.SwayColor;
-                meshColor.a = 1f;
 
                 RaycastHit hit;
 
@@ -130,8 +128,6 @@ namespace Evdarel
                     origin.transform.position + Vector3.up * RaycastHeight,
                     l_dir
                 );
-                var meshColor = runtimeModel.SwayColor;
-                meshColor.a = 1f;
 
                 RaycastHit hit;
 
