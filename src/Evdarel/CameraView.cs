@@ -242,7 +242,7 @@ namespace Evdarel
             Controller.IsInGame = isInGameState();
             // The vision mesh updates every frame, even when paused by state, hack or stopped
             // sway.
-            var hits = Controller.VisionMeshHits(VisualRotation.gameObject, getApropriateRayFanCount()).ToArray();
+            var hits = Controller.VisionMeshHits(VisualRotation.gameObject, getApropriateRayFanCount());
             Detector.UpdateHitPoints(hits, false);
             if (!isInGameState()) return;
             if (IsHacked) return;
