@@ -594,7 +594,7 @@ namespace Evdarel
         public void SetUpNodeIDVisualisation()
         {
             GameObject toSpawn = Resources.Load("NodeIDCanvas", typeof(GameObject)) as GameObject;
-            nodeIDCanvas = Instantiate(toSpawn, myTransform.position, myTransform.rotation) as GameObject;
+            nodeIDCanvas = Instantiate(toSpawn, myTransform.position, myTransform.rotation);
             nodeIDCanvas.GetComponentInChildren<Text>().text = "#" + nodeIdentity.ToString();
             nodeIDCanvas.transform.SetParent(myTransform);
             UpdateNodeIDVisualisation();
@@ -640,7 +640,7 @@ namespace Evdarel
 
                 if (runtimeModel.NodeBase != null)
                 {
-                    GameObject g1 = Instantiate(runtimeModel.NodeBase, this.transform.position, Quaternion.identity) as GameObject;
+                    GameObject g1 = Instantiate(runtimeModel.NodeBase, this.transform.position, Quaternion.identity);
                     g1.transform.SetParent(myTransform);
                     g1.transform.localScale = Vector3.one;
                     g1.transform.localPosition = placement;
@@ -650,7 +650,7 @@ namespace Evdarel
 
                 if (GetComponent<CheckPointNodeEffect>() != null && runtimeModel.CheckpointAddition != null)
                 {
-                    GameObject g1CP = Instantiate(runtimeModel.CheckpointAddition, this.transform.position, Quaternion.identity) as GameObject;
+                    GameObject g1CP = Instantiate(runtimeModel.CheckpointAddition, this.transform.position, Quaternion.identity);
                     g1CP.transform.SetParent(myTransform);
                     g1CP.transform.localScale = Vector3.one;
                     g1CP.transform.localPosition = placement;
@@ -661,7 +661,7 @@ namespace Evdarel
 
                 if (GetComponent<HideNodeEffect>() != null && runtimeModel.HideAddition != null)
                 {
-                    GameObject g2 = Instantiate(runtimeModel.HideAddition, this.transform.position, Quaternion.identity) as GameObject;
+                    GameObject g2 = Instantiate(runtimeModel.HideAddition, this.transform.position, Quaternion.identity);
                     g2.transform.SetParent(myTransform);
                     g2.transform.localScale = Vector3.one;
                     g2.transform.localPosition = placement;
@@ -673,7 +673,7 @@ namespace Evdarel
                 // for an auto-run effect. In both cases the AutoRunAddition prefab must be set.
                 if (GetComponent<ChangeSpeedNodeEffect>()!=null  && GetComponent<ChangeSpeedNodeEffect>().AutoProceed && runtimeModel.AutoRunAddition != null || GetComponent<AutoRunNodeEffect>() != null && runtimeModel.AutoRunAddition != null)
                 {
-                    GameObject g3 = Instantiate(runtimeModel.AutoRunAddition, this.transform.position, Quaternion.identity) as GameObject;
+                    GameObject g3 = Instantiate(runtimeModel.AutoRunAddition, this.transform.position, Quaternion.identity);
                     g3.transform.SetParent(myTransform);
                     g3.transform.localScale = Vector3.one;
                     g3.transform.localPosition = placement;
@@ -682,7 +682,7 @@ namespace Evdarel
                 }
                 if (WarpNode != null && runtimeModel.WarpAddition != null)
                 {
-                    GameObject warpElement = Instantiate(runtimeModel.WarpAddition, this.transform.position, Quaternion.identity) as GameObject;
+                    GameObject warpElement = Instantiate(runtimeModel.WarpAddition, this.transform.position, Quaternion.identity);
                     warpElement.transform.SetParent(myTransform);
                     warpElement.transform.localScale = Vector3.one;
                     warpElement.transform.localPosition = placement;
@@ -721,7 +721,7 @@ namespace Evdarel
             }
 
             GameObject g = Resources.Load("ElevatorWrapper", typeof(GameObject)) as GameObject;
-            GameObject elevInst = Instantiate(g, transform.position, Quaternion.identity) as GameObject;
+            GameObject elevInst = Instantiate(g, transform.position, Quaternion.identity);
             elevInst.transform.SetParent(transform.parent, true);
             MovableObjectView mov = elevInst.GetComponentInChildren<MovableObjectView>();
             mov.AllowedNodes.Add(this);
@@ -751,7 +751,7 @@ namespace Evdarel
             }
 
             GameObject g = Resources.Load("ElevatorWrapper", typeof(GameObject)) as GameObject;
-            GameObject elevInst = Instantiate(g, transform.position, Quaternion.identity) as GameObject;
+            GameObject elevInst = Instantiate(g, transform.position, Quaternion.identity);
             elevInst.transform.SetParent(transform.parent, true);
             MovableObjectView mov = elevInst.GetComponentInChildren<MovableObjectView>();
             mov.AllowedNodes.Add(this);
@@ -842,7 +842,7 @@ namespace Evdarel
         {
             LevelProgress.OnProgressLoaded += onLevelProgressLoaded;
 
-            DSPD = gameObject.AddComponent(typeof(DistanceShaderPlayerData)) as DistanceShaderPlayerData;
+            DSPD = gameObject.AddComponent<DistanceShaderPlayerData>();
 
             // The warp link is made mutual, so only one of the two nodes needs its warp target set
             // in the inspector.
@@ -1067,7 +1067,7 @@ namespace Evdarel
         {
 
             GameObject toSpawn = Resources.Load("Actor_Transport_Entrance", typeof(GameObject)) as GameObject;
-            GameObject transportVisual = Instantiate(toSpawn, this.transform.position, this.transform.rotation) as GameObject;
+            GameObject transportVisual = Instantiate(toSpawn, this.transform.position, this.transform.rotation);
             transportVisual.transform.SetParent(this.transform, true);
             transportVisual.transform.localPosition = Vector3.zero;
             this.warpAnimator = transportVisual.GetComponent<Animator>();
