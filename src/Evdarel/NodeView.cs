@@ -96,8 +96,7 @@ namespace Evdarel
             targetSpriteCol.a = 0;
             Color targetMeshCol = originMeshCol;
             targetMeshCol.a = 0;
-            Color targetLineCol = Color.white;
-            targetLineCol = originLineCol;
+            Color targetLineCol = originLineCol;
             targetLineCol.a = 0;
 
             // The progress value l goes from 0 toward 1 over the duration. For example, with a
@@ -315,16 +314,14 @@ namespace Evdarel
 
         public bool HasConnection(Transform t)
         {
-            bool b = false;
             foreach (NodeConnection c in Connections)
             {
                 if (c.targetNode.MyTransform.Equals(t))
                 {
-                    b = true;
-                    return b;
+                    return true;
                 }
             }
-            return b;
+            return false;
         }
 
         public enum VerticalNodeDirection
@@ -883,7 +880,6 @@ namespace Evdarel
         bool progressLoaded = false;
         private void onLevelProgressLoaded()
         {
-            int current = SceneManager.GetActiveScene().buildIndex;
             // Only checkpoints whose name contains "Node" restore node discovery and the player's
             // position.
             if (LevelProgress.CurrentProgress.LastCheckPoint.Contains("Node"))
