@@ -672,7 +672,6 @@ namespace Evdarel
                     break;
             }
 
-            traversPathRoutine = null;
             traversPathRoutine = PathMoveRoutine();
 
 
