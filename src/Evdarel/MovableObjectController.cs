@@ -34,7 +34,7 @@ namespace Evdarel
                 {
                     // Identity rotation; LookRotation of a zero vector would log a warning and
                     // return identity anyway, so the check just avoids that.
-                    LookDir = Quaternion.Euler(0f, 0f, 0.0f);
+                    LookDir = Quaternion.identity;
                 }
                 else
                 {
