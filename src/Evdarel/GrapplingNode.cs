@@ -248,9 +248,9 @@ namespace Evdarel
 
         private void SetUpMarker()
         {
-            GameObject _EffectCanvas = (GameObject)Resources.Load("AbilityEffectCanvas", typeof(GameObject));
+            GameObject effectCanvasPrefab = (GameObject)Resources.Load("AbilityEffectCanvas", typeof(GameObject));
 
-            EffectCanvas = Instantiate(_EffectCanvas, transform.position, Quaternion.identity);
+            EffectCanvas = Instantiate(effectCanvasPrefab, transform.position, Quaternion.identity);
             EffectCanvas.transform.SetParent(myTransform);
             EffectCanvas.transform.localPosition = Vector3.zero;
 
