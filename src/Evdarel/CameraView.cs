@@ -205,7 +205,7 @@ namespace Evdarel
         public void OnDetectActor()
         {
             // A positive devmode pref disables losing to cameras.
-            var devmode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            var devmode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
             if (devmode) return;
             OnActorDetected?.Invoke();
             // Detection ends the run by switching to the death screen state.
@@ -242,7 +242,7 @@ namespace Evdarel
             Controller.IsInGame = isInGameState();
             // The vision mesh updates every frame, even when paused by state, hack or stopped
             // sway.
-            var hits = Controller.VisionMeshHits(VisualRotation.gameObject, getApropriateRayFanCount()).ToArray();
+            var hits = Controller.VisionMeshHits(VisualRotation.gameObject, getApropriateRayFanCount());
             Detector.UpdateHitPoints(hits, false);
             if (!isInGameState()) return;
             if (IsHacked) return;
@@ -353,37 +353,37 @@ namespace Evdarel
         /// </summary>
         private IEnumerator HideDetectorRoutine()
         {
-            float startScale = runtimeModel.WatchDistance;
-            float endScale = 0;
+            float startDistance = runtimeModel.WatchDistance;
+            float endDistance = 0;
             var time = 0f;
             while (time < runtimeModel.SwayHideDuration)
             {
                 var norm = Mathf.InverseLerp(0, runtimeModel.SwayHideDuration, time);
                 var easing = runtimeModel.SwayTransitionEasing.Evaluate(norm);
-                runtimeModel.WatchDistance = Mathf.Lerp(startScale, endScale, easing);
+                runtimeModel.WatchDistance = Mathf.Lerp(startDistance, endDistance, easing);
                 yield return null;
                 time += Time.deltaTime;
             }
 
-            runtimeModel.WatchDistance = endScale;
+            runtimeModel.WatchDistance = endDistance;
         }
 
         private IEnumerator ShowDetectorRoutine()
         {
-            float startScale = runtimeModel.WatchDistance;
+            float startDistance = runtimeModel.WatchDistance;
             // Restores from the asset's Model value, since runtimeModel was reduced toward zero.
-            float endScale = Model.WatchDistance;
+            float endDistance = Model.WatchDistance;
             var time = 0f;
             while (time < runtimeModel.SwayHideDuration)
             {
                 var norm = Mathf.InverseLerp(0, runtimeModel.SwayHideDuration, time);
                 var easing = runtimeModel.SwayTransitionEasing.Evaluate(norm);
-                runtimeModel.WatchDistance = Mathf.Lerp(startScale, endScale, easing);
+                runtimeModel.WatchDistance = Mathf.Lerp(startDistance, endDistance, easing);
                 yield return null;
                 time += Time.deltaTime;
             }
 
-            runtimeModel.WatchDistance = endScale;
+            runtimeModel.WatchDistance = endDistance;
         }
 
         #region Hacking

@@ -11,9 +11,9 @@ namespace Evdarel
     public class SharedDistanceShaderPlayerData : MonoListener
     {
         List<Renderer> rends = new List<Renderer>();
-        PlayerView P = null;
+        PlayerView player = null;
 
-        bool initalized = false;
+        bool initialized = false;
 
         Camera cam = null;
         bool isDevMode = false;
@@ -34,57 +34,57 @@ namespace Evdarel
         private void onSettingsChanged()
         {
             // Any stored value above zero counts as dev mode.
-            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
         }
 
-        public void AddRenderer(Renderer mat)
+        public void AddRenderer(Renderer rend)
         {
-            if (!rends.Contains(mat))
+            if (!rends.Contains(rend))
             {
                 // Only renderers using the distance shader are tracked. Others are ignored, so
                 // adding them has no effect.
-                if (mat.sharedMaterial.shader.name.Contains("DistanceAlpha"))
+                if (rend.sharedMaterial.shader.name.Contains("DistanceAlpha"))
                 {
-                    rends.Add(mat);
+                    rends.Add(rend);
                 }
             }
         }
 
-        public void RemoveRenderer(Renderer mat)
+        public void RemoveRenderer(Renderer rend)
         {
-            if (rends.Contains(mat))
-                rends.Remove(mat);
+            if (rends.Contains(rend))
+                rends.Remove(rend);
         }
 
         /// <summary>
         /// Without reIni, a second call does nothing. If there is no player yet, it returns before
-        /// setting initalized, so a later call can try again.
+        /// setting initialized, so a later call can try again.
         /// </summary>
         public void Ini(bool reIni = false)
         {
             if (!reIni)
             {
-                if (initalized)
+                if (initialized)
                     return;
             }
 
-            P = GameView.Instance.Player;
+            player = GameView.Instance.Player;
 
-            if (P == null)
+            if (player == null)
                 return;
 
             cam = Camera.main;
-            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0 ? true : false;
+            isDevMode = BFPlayerPrefs.GetInt("devmode", 0) > 0;
             // The child renderers are captured here and kept with those already registered
             // through AddRenderer. Children added later must be registered through AddRenderer.
             rends = rends.Union(gameObject.GetComponentsInChildren<Renderer>()).ToList<Renderer>();
             shaderPropID = Shader.PropertyToID("_PlayerPos");
-            initalized = true;
+            initialized = true;
         }
 
         private void FixedUpdate()
         {
-            if (!initalized)
+            if (!initialized)
                 return;
 
             adjustPlayerPos();
@@ -99,7 +99,7 @@ namespace Evdarel
 
                 // This writes to the shared material, so every object using that material sees the
                 // same player position.
-                item.sharedMaterial.SetVector(shaderPropID, P.transform.position);
+                item.sharedMaterial.SetVector(shaderPropID, player.transform.position);
             }
         }
 
