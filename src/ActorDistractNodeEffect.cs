@@ -26,8 +26,7 @@ public class ActorDistractNodeEffect : NodeEffect
     public override void DoEffect(IActor actor, bool linearTrigger = false)
     {
         // Players are never distracted; only non-player actors continue past this check.
-        bool playerInList = actor is PlayerView;
-        if(playerInList)
+        if(actor is PlayerView)
         {
             return;
         }
