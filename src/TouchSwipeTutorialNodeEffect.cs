@@ -39,12 +39,10 @@ public class TouchSwipeTutorialNodeEffect : NodeEffect
 
         // Returns null when no tutorial has this label, and showInstruction then fails on that
         // null.
-        TouchSwipeTutorial tut = TouchSwipeTutorial.All.Find(delegate (TouchSwipeTutorial c)
+        return TouchSwipeTutorial.All.Find(delegate (TouchSwipeTutorial c)
         {
             return c.Label.Equals(label);
         });
-
-        return tut;
     }
 
     public override void ReallyDoEffect(IActor actor)

@@ -178,14 +178,12 @@ public class TutorialHintNodeEffect : NodeEffect
         uiElement.GetWorldCorners(worldCorners);
         // Corner 0 is bottom-left and corner 2 is top-right, so the width and height come from the
         // difference between them.
-        var result = new Rect(worldCorners[0].x, worldCorners[0].y, worldCorners[2].x - worldCorners[0].x, worldCorners[2].y - worldCorners[0].y);
-        return result;
+        return new Rect(worldCorners[0].x, worldCorners[0].y, worldCorners[2].x - worldCorners[0].x, worldCorners[2].y - worldCorners[0].y);
     }
 
     private Vector2 getScreenPosition(Transform t)
     {
-        Vector2 v = CanvasExtensions.WorldToCanvas(HintMarkerCanvas.Instance.MyCanvas, transform.position, Camera.main) / HintMarkerCanvas.Instance.MyCanvas.scaleFactor + UIAdjustmentOffset;
-        return v;
+        return CanvasExtensions.WorldToCanvas(HintMarkerCanvas.Instance.MyCanvas, transform.position, Camera.main) / HintMarkerCanvas.Instance.MyCanvas.scaleFactor + UIAdjustmentOffset;
     }
 
     void DestroyHighlighter()
