@@ -104,7 +104,7 @@ public class AnimationPropertiesNodeEffect : NodeEffect
                     anim.SetInteger(pair.ParameterName, Mathf.RoundToInt(pair.Value));
                     break;
                 case AnimatorParameterSet.ParameterType.BOOL:
-                    bool active = pair.Value > 0 ? true : false;
+                    bool active = pair.Value > 0;
                     anim.SetBool(pair.ParameterName, active);
                     break;
                 case AnimatorParameterSet.ParameterType.TRIGGER:
