@@ -15,7 +15,7 @@ public class AnnouncerNodeEffect : NodeEffect
     public float Delay = 1f;
 
     private System.Collections.IEnumerator announceRoutine;
-    private bool triggereOutsideGame;
+    private bool triggeredOutsideGame;
 
     public AnnouncerNodeEffect()
         : base()
@@ -32,7 +32,7 @@ public class AnnouncerNodeEffect : NodeEffect
         // once the game screen returns.
         if (GameView.Instance.CurrentState != GameController.State.GAME_SCREEN && GameView.Instance.CurrentState != GameController.State.LEVELSTART_SCREEN)
         {
-            triggereOutsideGame = true;
+            triggeredOutsideGame = true;
             return;
         }
         if (OnlyAffectPlayer)
@@ -60,9 +60,9 @@ public class AnnouncerNodeEffect : NodeEffect
 
     private void onGameStateChanged(GameController.State e)
     {
-        if (e == GameController.State.GAME_SCREEN && triggereOutsideGame)
+        if (e == GameController.State.GAME_SCREEN && triggeredOutsideGame)
         {
-            triggereOutsideGame = false;
+            triggeredOutsideGame = false;
             // The replay always targets the player, whatever actor triggered the effect
             // originally.
             ReallyDoEffect(GameView.Instance.Player);

@@ -8,7 +8,7 @@ public class AutoRunNodeEffect : NodeEffect
 {
     public NodeView TargetNode;
 
-    private bool triggereOutsideGame;
+    private bool triggeredOutsideGame;
 
     private IActor act;
 

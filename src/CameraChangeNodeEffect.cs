@@ -12,7 +12,7 @@ public class CameraChangeNodeEffect : NodeEffect
 
     public bool RevertToOriginalCam;
 
-    private bool triggereOutsideGame;
+    private bool triggeredOutsideGame;
 
 
     public CameraChangeNodeEffect()
@@ -75,9 +75,9 @@ public class CameraChangeNodeEffect : NodeEffect
 
     private void onGameStateChanged(GameController.State e)
     {
-        if (e == GameController.State.GAME_SCREEN && triggereOutsideGame)
+        if (e == GameController.State.GAME_SCREEN && triggeredOutsideGame)
         {
-            triggereOutsideGame = false;
+            triggeredOutsideGame = false;
             // A deferred change skips recording LastCamera, unlike a direct trigger.
             CameraManager.Instance.ChangeTo(NewCamera, false);
         }
@@ -90,7 +90,7 @@ public class CameraChangeNodeEffect : NodeEffect
         // defer the change until the game screen returns.
         if(GameView.Instance.CurrentState != GameController.State.GAME_SCREEN && GameView.Instance.CurrentState != GameController.State.STORY_SCREEN)
         {
-            triggereOutsideGame = true;
+            triggeredOutsideGame = true;
             return;
         }
 

@@ -6,7 +6,7 @@ using Evdarel;
 /// </summary>
 public class CheckPointNodeEffect : NodeEffect
 {
-    private bool triggereOutsideGame;
+    private bool triggeredOutsideGame;
     private bool checkPointFound = false;
     private bool isFirstInlevel = false;
 

@@ -22,7 +22,7 @@ public class StoryNodeEffect : NodeEffect
 
     public StoryView MyStory;
     public List<AbilityStorySwitch> StorySwitches;
-    private bool triggereOutsideGame;
+    private bool triggeredOutsideGame;
 
     public override void Awake()
     {

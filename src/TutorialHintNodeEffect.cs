@@ -24,7 +24,7 @@ public class TutorialHintNodeEffect : NodeEffect
 {
     public List<AbilityModel> RequiredAbilities;
     public List<TutorialSet> Hints;
-    private bool triggereOutsideGame;
+    private bool triggeredOutsideGame;
     public static Action<TutorialPack> OnHint;
 
     public Vector2 UIAdjustmentOffset;
@@ -115,7 +115,7 @@ public class TutorialHintNodeEffect : NodeEffect
         if (GameView.Instance.CurrentState != GameController.State.GAME_SCREEN && GameView.Instance.CurrentState != GameController.State.STORY_SCREEN)
         {
             //Callback later on - wait until we are in the game to exucute this hint
-            triggereOutsideGame = true;
+            triggeredOutsideGame = true;
         }
         else
         {
@@ -207,9 +207,9 @@ public class TutorialHintNodeEffect : NodeEffect
     {
         // A deferred hint is sent without a highlighter and switches the game to TUTORIAL_SCREEN.
         // Returning to the game with a highlighter present removes it after 2 seconds.
-        if (e == GameController.State.GAME_SCREEN && triggereOutsideGame)
+        if (e == GameController.State.GAME_SCREEN && triggeredOutsideGame)
         {
-            triggereOutsideGame = false;
+            triggeredOutsideGame = false;
             TutorialPack tp = new TutorialPack();
             tp.Pack = Hints.ToArray();
 
