@@ -32,7 +32,7 @@ public class LevelFinishedNodeEffect : NodeEffect
         }
     }
 
-    int buildInd;
+    int nextBuildIndex;
 
     public override void Awake()
     {
@@ -42,7 +42,7 @@ public class LevelFinishedNodeEffect : NodeEffect
         }
 
         // The next level is the build index after this scene.
-        buildInd = SceneManager.GetActiveScene().buildIndex + 1;
+        nextBuildIndex = SceneManager.GetActiveScene().buildIndex + 1;
 
         base.Awake();
     }
@@ -123,10 +123,10 @@ public class LevelFinishedNodeEffect : NodeEffect
         // LevelProgress below.
         if (actor is PlayerView)
         {
-            PlayerProgress.SaveLevelReached(buildInd);
+            PlayerProgress.SaveLevelReached(nextBuildIndex);
             if (!LoadMainMenu)
             {
-                LevelLoader.Instance.Load(buildInd, GameController.State.LEVELSTART_SCREEN, FadeOutDuration);
+                LevelLoader.Instance.Load(nextBuildIndex, GameController.State.LEVELSTART_SCREEN, FadeOutDuration);
             }
             else
             {
@@ -138,7 +138,7 @@ public class LevelFinishedNodeEffect : NodeEffect
         }
 
         LevelProgress.Clear();
-        LevelProgress.Clear(buildInd);
+        LevelProgress.Clear(nextBuildIndex);
 
    
         delayRoutine = null;
