@@ -210,11 +210,11 @@ public class FadeInObjectNodeEffect : NodeEffect
                     continue;
                 FadeOutTransparent(FadeDuration, mr);
             }
-            foreach (SpriteRenderer mr in Controller.FadeSprites)
+            foreach (SpriteRenderer sr in Controller.FadeSprites)
             {
-                if (mr == null)
+                if (sr == null)
                     continue;
-                FadeOutSprite(FadeDuration, mr);
+                FadeOutSprite(FadeDuration, sr);
             }
             foreach (Evdarel.NodeView nv in Controller.FadeNodes)
             {
@@ -316,65 +316,65 @@ public class FadeInObjectNodeEffect : NodeEffect
             mr.materials[i].SetFloat("_Cutoff", 1);
     }
 
-    private void FadeOutSprite(float duration, SpriteRenderer mr)
+    private void FadeOutSprite(float duration, SpriteRenderer sr)
     {
         if (duration > 0.0f)
         {
-            StartCoroutine(FadeOutSpriteRoutine(duration, mr));
+            StartCoroutine(FadeOutSpriteRoutine(duration, sr));
         }
         else
         {
-            Color col = mr.material.color;
+            Color col = sr.material.color;
             col.a = 0.0f;
-            mr.material.color = col;
+            sr.material.color = col;
         }
     }
 
-    private void FadeInSprite(float duration, SpriteRenderer mr)
+    private void FadeInSprite(float duration, SpriteRenderer sr)
     {
         if (duration > 0.0f)
         {
-            StartCoroutine(FadeInSpriteRoutine(duration, mr));
+            StartCoroutine(FadeInSpriteRoutine(duration, sr));
         }
         else
         {
-            Color col = mr.material.color;
+            Color col = sr.material.color;
             col.a = 1.0f;
-            mr.material.color = col;
+            sr.material.color = col;
         }
     }
 
-    private IEnumerator FadeOutSpriteRoutine(float duration, SpriteRenderer mr)
+    private IEnumerator FadeOutSpriteRoutine(float duration, SpriteRenderer sr)
     {
         // The RGB values are taken from the renderer's colour, but the alpha always restarts at 1
         // (or 0 in the fade-in). A reversed fade therefore jumps to the far end before easing
         // back.
-        Color c = mr.color;
+        Color c = sr.color;
         for (float timer = 0.0f; timer < duration; timer += Time.deltaTime)
         {
             float t = Mathf.InverseLerp(0.0f, duration, timer);
             float tt = FadeEasing.Evaluate(t);
             c.a = Mathf.Lerp(1.0f, 0.0f, tt);
-            mr.material.color = c;
+            sr.material.color = c;
             yield return null;
         }
         c.a = 0.0f;
-        mr.material.color = c;
+        sr.material.color = c;
     }
 
-    private IEnumerator FadeInSpriteRoutine(float duration, SpriteRenderer mr)
+    private IEnumerator FadeInSpriteRoutine(float duration, SpriteRenderer sr)
     {
-        Color c = mr.color;
+        Color c = sr.color;
         for (float timer = 0.0f; timer < duration; timer += Time.deltaTime)
         {
             float t = Mathf.InverseLerp(0.0f, duration, timer);
             float tt = FadeEasing.Evaluate(t);
             c.a = Mathf.Lerp(0.0f, 1.0f, tt);
-            mr.material.color = c;
+            sr.material.color = c;
             yield return null;
         }
         c.a = 1.0f;
-        mr.material.color = c;
+        sr.material.color = c;
     }
 
     private void FadeOutTransparent(float duration, MeshRenderer mr)

@@ -542,40 +542,40 @@ public class FadeOutObjectNodeEffect : NodeEffect
 
     }
 
-    void FadeOutSprite(float duration, SpriteRenderer mr)
+    void FadeOutSprite(float duration, SpriteRenderer sr)
     {
         if (duration > 0)
         {
-            StartCoroutine(FadeOutSpriteRoutine(duration, mr));
+            StartCoroutine(FadeOutSpriteRoutine(duration, sr));
         }
         else
         {
-            Color origColor = mr.material.color;
+            Color origColor = sr.material.color;
             origColor.a = 0;
-            mr.material.color = origColor;
+            sr.material.color = origColor;
         }
     }
 
-    void FadeInSprite(float duration, SpriteRenderer mr)
+    void FadeInSprite(float duration, SpriteRenderer sr)
     {
 
         if (duration > 0)
         {
-            StartCoroutine(FadeInSpriteRoutine(duration, mr));
+            StartCoroutine(FadeInSpriteRoutine(duration, sr));
         }
         else
         {
-            Color origColor = mr.material.color;
+            Color origColor = sr.material.color;
             origColor.a =1;
-            mr.material.color = origColor;
+            sr.material.color = origColor;
         }
     }
 
-    IEnumerator FadeOutSpriteRoutine(float duration, SpriteRenderer mr)
+    IEnumerator FadeOutSpriteRoutine(float duration, SpriteRenderer sr)
     {
         // The alpha starts at 0.1 whatever the sprite's current alpha is, so a sprite at alpha 1
         // drops to 0.1 on the first frame.
-        Color color = mr.color;
+        Color color = sr.color;
 
         for (float t = 0; t < duration; t += Time.deltaTime)
         {
@@ -583,20 +583,20 @@ public class FadeOutObjectNodeEffect : NodeEffect
             float eased = FadeEasing.Evaluate(value);
             color.a = Mathf.Lerp(0.1f, 0, eased);
 
-            mr.material.color = color;
+            sr.material.color = color;
 
             yield return null;
         }
 
         color.a = 0;
-        mr.material.color = color;
+        sr.material.color = color;
 
     }
 
-    IEnumerator FadeInSpriteRoutine(float duration, SpriteRenderer mr)
+    IEnumerator FadeInSpriteRoutine(float duration, SpriteRenderer sr)
 
     {
-        Color color = mr.color;
+        Color color = sr.color;
 
         for (float t = 0; t < duration; t += Time.deltaTime)
         {
@@ -604,12 +604,12 @@ public class FadeOutObjectNodeEffect : NodeEffect
             float eased = FadeEasing.Evaluate(value);
             color.a = Mathf.Lerp(0f, 1, eased);
 
-            mr.material.color = color;
+            sr.material.color = color;
 
             yield return null;
         }
 
         color.a =1;
-        mr.material.color = color;
+        sr.material.color = color;
     }
 }
