@@ -60,9 +60,9 @@ public class LevelLoader : MonoListener {
         if (fadeRoutine != null) StartCoroutine(fadeRoutine);
     }
 
-    public void Load(int buldIndex, GameController.State newState, float fadeInDuration = -1) {
+    public void Load(int buildIndex, GameController.State newState, float fadeInDuration = -1) {
         if (OnStartLevelLoading != null) {
-            LevelModel lm = LevelManager.Levels.Find(l => ((LevelModel)l).UnityScene.BuildIndex == buldIndex);
+            LevelModel lm = LevelManager.Levels.Find(l => ((LevelModel)l).UnityScene.BuildIndex == buildIndex);
             OnStartLevelLoading.Invoke(lm);
         }
 
@@ -76,7 +76,7 @@ public class LevelLoader : MonoListener {
             fadeRoutine = null;
         }
 
-        int scenebuldIndex = buldIndex;
+        int scenebuldIndex = buildIndex;
         fadeRoutine = FadeIn(duration: fadeInDuration, buildIndex: scenebuldIndex, newState: newState);
         StartCoroutine(fadeRoutine);
     }
