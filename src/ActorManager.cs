@@ -142,10 +142,7 @@ public class ActorManager : MonoBehaviour
 
 
 
-        List<IActor> nearbySentinels =
-          Sentinels.Where(s => (s.MyTransform.position - origin).sqrMagnitude <= Mathf.Pow(radius,2)).ToList();
-
-        return nearbySentinels;
+        return Sentinels.Where(s => (s.MyTransform.position - origin).sqrMagnitude <= Mathf.Pow(radius,2)).ToList();
     }
 
     public void UnregisterActor(IActor a){

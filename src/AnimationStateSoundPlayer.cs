@@ -22,8 +22,7 @@ public class AnimationStateSoundPlayer : StateMachineBehaviour
 	AudioClip getRandomClip()
 	{
 		int indx = UnityEngine.Random.Range(0, PossibleSounds.Length);
-		AudioClip _retClip = PossibleSounds[indx];
-		return _retClip;
+		return PossibleSounds[indx];
 	}
 
 	// OnStateEnter is called when a transition starts and the state machine starts to evaluate this state

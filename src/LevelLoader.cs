@@ -76,8 +76,7 @@ public class LevelLoader : MonoListener {
             fadeRoutine = null;
         }
 
-        int scenebuldIndex = buildIndex;
-        fadeRoutine = FadeIn(duration: fadeInDuration, buildIndex: scenebuldIndex, newState: newState);
+        fadeRoutine = FadeIn(duration: fadeInDuration, buildIndex: buildIndex, newState: newState);
         StartCoroutine(fadeRoutine);
     }
 

@@ -61,8 +61,7 @@ public class LevelManager : MonoBehaviour {
     }
 
     public LevelModel GetCurrentLevelModel() {
-        var levelModel = levels.Find(l => l.UnityScene.BuildIndex == SceneManager.GetActiveScene().buildIndex);
-        return levelModel;
+        return levels.Find(l => l.UnityScene.BuildIndex == SceneManager.GetActiveScene().buildIndex);
     }
 
 }

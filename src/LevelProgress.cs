@@ -101,8 +101,7 @@ public static class LevelProgress
         if (currentLevel >= 1 && currentLevel <= 6)
         {
             // Create a new save game data for the current scene
-            LevelProgressData _newLevelProgress = new LevelProgressData(CurrentSaveGameVersion);
-            CurrentProgress = _newLevelProgress;
+            CurrentProgress = new LevelProgressData(CurrentSaveGameVersion);
         }
     }
 

@@ -305,8 +305,7 @@ public class PlayerProgress
             }
 		}else{
 			// Create a new save game for this slot
-			PlayerProgressData _newPlayerProgress = new PlayerProgressData(CurrentSaveGameVersion);
-			CurrentProgress = _newPlayerProgress;
+			CurrentProgress = new PlayerProgressData(CurrentSaveGameVersion);
 
 		}
 
