@@ -62,7 +62,7 @@ public class LevelLoader : MonoListener {
 
     public void Load(int buildIndex, GameController.State newState, float fadeInDuration = -1) {
         if (OnStartLevelLoading != null) {
-            LevelModel lm = LevelManager.Levels.Find(l => ((LevelModel)l).UnityScene.BuildIndex == buildIndex);
+            LevelModel lm = LevelManager.Levels.Find(l => l.UnityScene.BuildIndex == buildIndex);
             OnStartLevelLoading.Invoke(lm);
         }
 
