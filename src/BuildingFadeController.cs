@@ -49,7 +49,7 @@ public class BuildingFadeController : MonoBehaviour
             FadeIn();
         }
 
-        if (LevelProgress.CurrentProgress.InisibleFadeControllers.Contains(gameObject.name))
+        if (LevelProgress.CurrentProgress.InvisibleFadeControllers.Contains(gameObject.name))
         {
             IsVisible = true;
             Debug.Log("Fading out!");

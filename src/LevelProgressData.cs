@@ -63,7 +63,7 @@ public class LevelProgressData
             return visibleFadeControllers;
         }
     }
-    public List<string> InisibleFadeControllers
+    public List<string> InvisibleFadeControllers
     {
         get
         {

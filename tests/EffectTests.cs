@@ -101,7 +101,7 @@ public class EffectTests
 		PlayerView player = GameView.Instance.Player;
 		// The glass's alpha each frame: a reversed fade only moves one way.
 		float[] Alphas() { return Enumerable.Range(0, 66).Select(i => { Host.Frame(); return glass.material.color.a; }).ToArray(); }
-		bool Hidden() { return LevelProgress.CurrentProgress.InisibleFadeControllers.Contains("Building"); }
+		bool Hidden() { return LevelProgress.CurrentProgress.InvisibleFadeControllers.Contains("Building"); }
 
 		LevelProgress.CurrentProgress = new LevelProgressData(1);
 		LevelProgress.CurrentProgress.UpdateFadeController(building, false);

@@ -194,7 +194,7 @@ public class MoveTests
 		foreach (string n in new[] { "Node_A", "Node_B", "Node_A" }) data.AddDiscoveredNode(n);
 		var building = Asleep<BuildingFadeController>("Building");
 		data.UpdateFadeController(building, false);
-		Assert.Equal(new[] { "Building" }, data.InisibleFadeControllers);
+		Assert.Equal(new[] { "Building" }, data.InvisibleFadeControllers);
 		data.UpdateFadeController(building, true);
 		data.UpdateFadeController(building, true);
 		data.SetLastCheckPoint("Node_B");
@@ -204,7 +204,7 @@ public class MoveTests
 		var read = (LevelProgressData)BinaryFileHelper.ReadFromFile(path);
 		Assert.Equal(new[] { "Node_A", "Node_B" }, read.NodeData);
 		Assert.Equal(new[] { "Building" }, read.VisibleFadeControllers);
-		Assert.Empty(read.InisibleFadeControllers);
+		Assert.Empty(read.InvisibleFadeControllers);
 		Assert.Equal("Node_B", read.LastCheckPoint);
 	}
 }
