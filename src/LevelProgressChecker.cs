@@ -34,12 +34,12 @@ public class LevelProgressChecker : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        checkAbility();
+        checkLevel();
     }
 
     void OnEnable()
     {
-        checkAbility();
+        checkLevel();
     }
 
     void OnDestroy()
@@ -56,15 +56,15 @@ public class LevelProgressChecker : MonoBehaviour
 
     private void onProgressSaved()
     {
-        checkAbility();
+        checkLevel();
     }
 
     private void onProgressLoaded()
     {
-        checkAbility();
+        checkLevel();
     }
 
-    private void checkAbility()
+    private void checkLevel()
     {
         // A "devmode" pref above 0 unlocks every button, whatever the progress.
         int devMode = BFPlayerPrefs.GetInt("devmode", 0);
