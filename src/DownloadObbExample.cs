@@ -7,18 +7,18 @@ public class DownloadObbExample : MonoBehaviour
 	void Start()
     {
 	    // Checks only when the build uses expansion files.
-	    var vx = AppOBB.ReadVersionFile();
-	    if (vx.UsingOBB)
+	    var obb = AppOBB.ReadVersionFile();
+	    if (obb.UsingOBB)
 	    {
-	        var oExpPath = GooglePlayDownloader.GetExpansionFilePath();
-	        if (oExpPath == null)
+	        var expansionPath = GooglePlayDownloader.GetExpansionFilePath();
+	        if (expansionPath == null)
 	        {
 	            Debug.Log("External storage is not available!");
 	        }
 	        else
 	        {
-	            string mainPath = GooglePlayDownloader.GetMainOBBPath(oExpPath);
-	            string patchPath = GooglePlayDownloader.GetPatchOBBPath(oExpPath);
+	            string mainPath = GooglePlayDownloader.GetMainOBBPath(expansionPath);
+	            string patchPath = GooglePlayDownloader.GetPatchOBBPath(expansionPath);
 	            // A fetch starts if either the main or the patch file path is missing.
 	            if (mainPath == null || patchPath == null)
 	            {
