@@ -111,13 +111,13 @@ public static class ClassExtensions
 		return rect;
 	}
 
-	public static Vector3 Invert(this Vector3 leftHand)
+	public static Vector3 Invert(this Vector3 vector)
 	{
-		Vector3 vStickStrenth = leftHand;
-		vStickStrenth.x = -vStickStrenth.x;
-		vStickStrenth.y = -vStickStrenth.y;
-		vStickStrenth.z = -vStickStrenth.z;
-		return vStickStrenth;
+		Vector3 inverted = vector;
+		inverted.x = -inverted.x;
+		inverted.y = -inverted.y;
+		inverted.z = -inverted.z;
+		return inverted;
 	}
 
 }
