@@ -28,15 +28,15 @@ public class DetectorMesh : MonoBehaviour {
     /// </summary>
     private bool meshLock;
 
-    public virtual void SetOwner(IActor _o, Material mat)
+    public virtual void SetOwner(IActor actor, Material mat)
     {
-        owner = _o;
+        owner = actor;
         MR.material = mat;
         
         SetColors(owner, mat);
     }
 
-    public virtual void SetColors(IActor _o, Material mat)
+    public virtual void SetColors(IActor actor, Material mat)
     {
         Color col = Color.blue;
         if (owner is SentinelView) col = (owner as SentinelView).runtimeModel.SwayColor;

@@ -6,7 +6,7 @@ using Evdarel;
 /// </summary>
 public class DetectorRangeMesh : DetectorMesh {
 
-    public override void SetColors(IActor _o, Material mat)
+    public override void SetColors(IActor actor, Material mat)
     {
         Color col = Color.blue;
         if (owner is SentinelView) col = (owner as SentinelView).runtimeModel.SwayColor;
