@@ -98,7 +98,7 @@ public static class LevelProgress
         // value, which may be null.
         int currentLevel = SceneManager.GetActiveScene().buildIndex;
 
-        if (currentLevel >= 1 && currentLevel <= 6)
+        if (currentLevel >= 1 && currentLevel <= (int)SceneIndex.ScrapLegAndSS)
         {
             // Create a new save game data for the current scene
             CurrentProgress = new LevelProgressData(CurrentSaveGameVersion);

@@ -67,7 +67,7 @@ public class NewGameLoadChecker : MonoBehaviour
         }
         else
         {
-            if (PlayerProgress.CurrentProgress.LastVisitedLevel == 6)
+            if (PlayerProgress.CurrentProgress.LastVisitedLevel == (int)SceneIndex.ScrapLegAndSS)
             {
                 //last played level has been 6, so the game has been finished
                 ContinueButton.gameObject.SetActive(false);
