@@ -98,11 +98,10 @@ public static class LevelProgress
         // value, which may be null.
         int currentLevel = SceneManager.GetActiveScene().buildIndex;
 
-        if (currentLevel >= 1 && currentLevel <= 6)
+        if (currentLevel >= 1 && currentLevel <= (int)SceneIndex.ScrapLegAndSS)
         {
             // Create a new save game data for the current scene
-            LevelProgressData _newLevelProgress = new LevelProgressData(CurrentSaveGameVersion);
-            CurrentProgress = _newLevelProgress;
+            CurrentProgress = new LevelProgressData(CurrentSaveGameVersion);
         }
     }
 
