@@ -541,10 +541,10 @@ public class UIMethods : MonoBehaviour
         if (currentLevelSelected != null && container.GetChild(currentLevelSelected.UnityScene.BuildIndex - 1) != null)
         {
             // Define old text color
-            MaskableGraphic[] immis = container.GetChild(currentLevelSelected.UnityScene.BuildIndex - 1)
+            MaskableGraphic[] previousGraphics = container.GetChild(currentLevelSelected.UnityScene.BuildIndex - 1)
                 .GetComponentsInChildren<MaskableGraphic>();
 
-            foreach (MaskableGraphic graph in immis)
+            foreach (MaskableGraphic graph in previousGraphics)
             {
                 graph.color = LevelUnSelected;
             }
@@ -553,9 +553,9 @@ public class UIMethods : MonoBehaviour
         currentLevelSelected = lm;
         int actualIndex = currentLevelSelected.UnityScene.BuildIndex - 1;
         // Define new text color
-        MaskableGraphic[] especialImmi = container.GetChild(actualIndex).GetComponentsInChildren<MaskableGraphic>();
+        MaskableGraphic[] selectedGraphics = container.GetChild(actualIndex).GetComponentsInChildren<MaskableGraphic>();
 
-        foreach (MaskableGraphic graph in especialImmi)
+        foreach (MaskableGraphic graph in selectedGraphics)
         {
             graph.color = LevelSelected;
         }
