@@ -416,7 +416,7 @@ public class LogController : MonoBehaviour
         item.GetComponent<Text>().text = Lang.Instance.GetText(stm.SecretText);
 
         //make colored
-        string secifc = Lang.Instance.GetText(stm.SecretText);
+        string coloredText = Lang.Instance.GetText(stm.SecretText);
         string title = Lang.Instance.GetText(stm.SecretTitle);
         // The level again comes from its first secret, and its build index selects the
         // solved-state record.
@@ -431,15 +431,15 @@ public class LogController : MonoBehaviour
             if (!LevelStatisticsManager.Instance.IsSecretSolved(i, levelIndex))
             {
                 // Replace hits every occurrence, including words inside longer words of the text.
-                secifc = secifc.Replace(currentWord, "<color=cyan>_____________</color>");
+                coloredText = coloredText.Replace(currentWord, "<color=cyan>_____________</color>");
             }
             else
             {
-                secifc = secifc.Replace(currentWord, "<color=cyan>" + currentWord + "</color>");
+                coloredText = coloredText.Replace(currentWord, "<color=cyan>" + currentWord + "</color>");
             }
         }
 
-        item.GetComponent<Text>().text = secifc;
+        item.GetComponent<Text>().text = coloredText;
         item.transform.GetChild(0).gameObject.GetComponent<Text>().text = title;
         item.transform.SetParent(h.transform);
         item.transform.localScale = Vector3.one;
