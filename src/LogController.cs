@@ -266,7 +266,7 @@ public class LogController : MonoBehaviour
 
         populateConversations();
         populateItems();
-        poppulateSecrets();
+        populateSecrets();
         populateHints();
     }
 
@@ -324,7 +324,7 @@ public class LogController : MonoBehaviour
         }
     }
 
-    void poppulateSecrets()
+    void populateSecrets()
     {
         LogData log = getCurrentLogData();
         if (log == null)
@@ -341,7 +341,7 @@ public class LogController : MonoBehaviour
         }
     }
 
-    public void PoppulateSecret(int levelIndex, Transform holder)
+    public void PopulateSecret(int levelIndex, Transform holder)
     {
         LogData log = getLogData(levelIndex);
         if (log == null)
