@@ -75,7 +75,7 @@ public class InGameLog : MonoListener
 
     void spawnLogOnCanvas(Log l)
     {
-        GameObject go = (GameObject)Instantiate(LogPrefab, Vector3.zero, Quaternion.identity);
+        GameObject go = Instantiate(LogPrefab, Vector3.zero, Quaternion.identity);
         // The prefab needs at least three children in order: icon Image, title Text and content
         // Text, plus a LogEntity on the root.
         go.transform.SetParent(Container.transform);

@@ -288,7 +288,7 @@ public class LogController : MonoBehaviour
 
         foreach (ConversationData cd in log.Conversations)
         {
-            GameObject item = (GameObject)Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
+            GameObject item = Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
             // Messages are stored as keys and translated when shown, so they follow language
             // changes.
             item.GetComponent<Text>().text = Lang.Instance.GetText(cd.Message);
@@ -373,7 +373,7 @@ public class LogController : MonoBehaviour
 
     public void AddSingleConversation(StoryView am)
     {
-        GameObject item = (GameObject)Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
+        GameObject item = Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
         item.GetComponent<Text>().text = Lang.Instance.GetText(am.name.ToUpperInvariant());
 
         item.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().sprite = StoryController.GetCharacterImage(am.StoryImageType);
@@ -385,7 +385,7 @@ public class LogController : MonoBehaviour
 
     public void AddSingleHint(HintData tp)
     {
-        GameObject item = (GameObject)Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
+        GameObject item = Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
         item.GetComponent<Text>().text = Lang.Instance.GetText(tp.Message);
 
         item.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().sprite = null;
@@ -396,7 +396,7 @@ public class LogController : MonoBehaviour
 
     public void AddSingleItem(AbilityModel am)
     {
-        GameObject item = (GameObject)Instantiate(ItemPrefab, ItemPrefab.transform.position, ItemPrefab.transform.rotation);
+        GameObject item = Instantiate(ItemPrefab, ItemPrefab.transform.position, ItemPrefab.transform.rotation);
         item.transform.SetParent(ItemsHolder.transform);
         // Item prefab needs an Image at child 0 and a Text at child 1, plus a Button on the root.
         Image itemImage = item.transform.GetChild(0).GetComponent<Image>();
@@ -412,7 +412,7 @@ public class LogController : MonoBehaviour
     {
         Transform h = holder == null ? SecretsHolder.transform : holder;
 
-        GameObject item = (GameObject)Instantiate(SecretTextPrefab, SecretTextPrefab.transform.position, SecretTextPrefab.transform.rotation);
+        GameObject item = Instantiate(SecretTextPrefab, SecretTextPrefab.transform.position, SecretTextPrefab.transform.rotation);
         item.GetComponent<Text>().text = Lang.Instance.GetText(stm.SecretText);
 
         //make colored
