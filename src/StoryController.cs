@@ -494,10 +494,8 @@ public class StoryController : MonoBehaviour
     /// </summary>
     private int getConstalationHash(StoryView.CharacterImageEnum a, StoryView.CharacterImageEnum b)
     {
-        int hash = 0;
         string first = a.ToString() + "first";
         string second = b.ToString() + "second";
-        hash = (first.GetHashCode() + second.ToString().GetHashCode()).GetHashCode();
-        return hash;
+        return first.GetHashCode() + second.GetHashCode();
     }
 }
