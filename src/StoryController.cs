@@ -492,7 +492,7 @@ public class StoryController : MonoBehaviour
     /// hash. string.GetHashCode can differ between runtimes, so the value is not stable across
     /// runs.
     /// </summary>
-    private int getConstalationHash(StoryView.CharacterImageEnum a, StoryView.CharacterImageEnum b)
+    private int getConstellationHash(StoryView.CharacterImageEnum a, StoryView.CharacterImageEnum b)
     {
         string first = a.ToString() + "first";
         string second = b.ToString() + "second";
