@@ -170,10 +170,7 @@ public class UICanvas : Evdarel.MonoListener
     {
         // The stored int is cast straight to the enum. Any value outside 0..2 falls into
         // getPanel's default branch and uses the first panel.
-        var trueValue = Evdarel.BFPlayerPrefs.GetInt("inputmode", (int)InputModeEnum.DEFAULT);
-        var trueMode = (InputModeEnum)trueValue;
-
-        InputMode = trueMode;
+        InputMode = (InputModeEnum)Evdarel.BFPlayerPrefs.GetInt("inputmode", (int)InputModeEnum.DEFAULT);
 
         // A hidden canvas is left alone here. The new mode takes effect on the next Show through
         // getPanel and the Get*Transition methods.
