@@ -928,19 +928,19 @@ public class UIMethods : MonoBehaviour
 
     private void setInputModeFromPlayerPrefs()
     {
-        int inputmode = BFPlayerPrefs.GetInt("inputmode", 0);
+        int inputmode = BFPlayerPrefs.GetInt("inputmode", (int)UICanvas.InputModeEnum.DEFAULT);
 
         switch (inputmode)
         {
             // Unknown stored values fall back to default input.
-            case 0:
+            case (int)UICanvas.InputModeEnum.DEFAULT:
             default:
                 SetDefaultInput();
                 break;
-            case 1:
+            case (int)UICanvas.InputModeEnum.RIGHT_HAND:
                 SetRightHandInput();
                 break;
-            case 2:
+            case (int)UICanvas.InputModeEnum.LEFT_HAND:
                 SetLeftHandInput();
                 break;
         }
@@ -1063,7 +1063,7 @@ public class UIMethods : MonoBehaviour
             return;
         }
 
-        int inputmode = 0;
+        int inputmode = (int)UICanvas.InputModeEnum.DEFAULT;
 
         var colors = LeftHandMode.colors;
         colors.normalColor = Color.gray;
@@ -1088,7 +1088,7 @@ public class UIMethods : MonoBehaviour
             return;
         }
 
-        int inputmode = 1;
+        int inputmode = (int)UICanvas.InputModeEnum.RIGHT_HAND;
 
         var colors = LeftHandMode.colors;
         colors.normalColor = Color.gray;
@@ -1113,7 +1113,7 @@ public class UIMethods : MonoBehaviour
             return;
         }
 
-        int inputmode = 2;
+        int inputmode = (int)UICanvas.InputModeEnum.LEFT_HAND;
 
         var colors = LeftHandMode.colors;
         colors.normalColor = Color.gray;
