@@ -81,7 +81,7 @@ public class UICanvas : Evdarel.MonoListener
     public float AutoHideAfter = 2f;
     private float showTime;
 
-    protected bool deactivateWHoleGameObject;
+    protected bool deactivateWholeGameObject;
     public bool MobileOnly;
     public bool AllowInIntro = true;
 
@@ -145,7 +145,7 @@ public class UICanvas : Evdarel.MonoListener
     public virtual void setPositions()
     {
         // When true, the routines activate the panel on show and deactivate it on hide.
-        deactivateWHoleGameObject = true;
+        deactivateWholeGameObject = true;
 
         positions = new Vector2[9];
 
@@ -654,7 +654,7 @@ public class UICanvas : Evdarel.MonoListener
 
         // A panel still active is one whose hide was cut short: its colours are part faded, so
         // the originals read before are kept.
-        if (deactivateWHoleGameObject && enabledisable && !panel.activeSelf)
+        if (deactivateWholeGameObject && enabledisable && !panel.activeSelf)
         {
             panel.SetActive(true);
             refreshMaskableGraphics();
@@ -738,7 +738,7 @@ public class UICanvas : Evdarel.MonoListener
 
         // After hiding, the original colours are restored on the now-inactive panel, so the next
         // activation without a fade shows it at full colour.
-        if (deactivateWHoleGameObject && !enabledisable)
+        if (deactivateWholeGameObject && !enabledisable)
         {
             panel.SetActive(false);
 
@@ -767,7 +767,7 @@ public class UICanvas : Evdarel.MonoListener
     {
         GameObject pan = getPanel();
 
-        if (deactivateWHoleGameObject && enabledisable)
+        if (deactivateWholeGameObject && enabledisable)
         {
             pan.SetActive(true);
             refreshMaskableGraphics();
@@ -787,7 +787,7 @@ public class UICanvas : Evdarel.MonoListener
 
         // The final assignment guarantees the exact end position whatever the last eased step was.
         panel.anchoredPosition = toPos;
-        if (deactivateWHoleGameObject && !enabledisable)
+        if (deactivateWholeGameObject && !enabledisable)
         {
             pan.SetActive(false);
         }
@@ -802,7 +802,7 @@ public class UICanvas : Evdarel.MonoListener
     private System.Collections.IEnumerator slideScaleRoutine(float duration, AnimationCurve easing, Vector2 fromPos, Vector2 toPos, bool enabledisable)
     {
         GameObject pan = getPanel();
-        if (deactivateWHoleGameObject && enabledisable)
+        if (deactivateWholeGameObject && enabledisable)
         {
             pan.SetActive(true);
             refreshMaskableGraphics();
@@ -836,7 +836,7 @@ public class UICanvas : Evdarel.MonoListener
         panel.anchoredPosition = toPos;
         panel.localScale = scaleTo;
 
-        if (deactivateWHoleGameObject && !enabledisable)
+        if (deactivateWholeGameObject && !enabledisable)
         {
             pan.SetActive(false);
         }

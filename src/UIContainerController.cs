@@ -128,7 +128,7 @@ public class UIContainerController : UICanvas
     public override void setPositions()
     {
         // Containers slide around their own spot and stay active after hiding.
-        deactivateWHoleGameObject = false;
+        deactivateWholeGameObject = false;
 
         positions = new Vector2[9];
 
