@@ -37,11 +37,7 @@ public class SplashScreenLoader : MonoBehaviour
         // The compatibility flag is read but does not affect the result. SceneIndexToLoad is
         // always returned.
         int type = BFPlayerPrefs.GetInt("iscompatible", -1);
-        int scene = 0;
-
-        scene = SceneIndexToLoad;
-
-        return scene;
+        return SceneIndexToLoad;
     }
 
     IEnumerator preLoadMenu()
