@@ -394,7 +394,7 @@ public class SecretTextController : MonoListener
             {
                 averageOfQuad += textGenerator.verts[indexOfTextQuad + i].position;
             }
-            averageOfQuad /= (float)vertexCountPerCharacter; // Calculate the average position between the four vertices.
+            averageOfQuad /= vertexCountPerCharacter; // Calculate the average position between the four vertices.
         }
 
         averageOfQuad.x = averageOfQuad.x / myCanvas.scaleFactor;
