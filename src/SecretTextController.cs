@@ -350,10 +350,10 @@ public class SecretTextController : MonoListener
         int indexOfTextQuad = (charIndex * vertexCountPerCharacter); // Get the index of the first vertex of this character.
         int indexOfTextQuadEnd = (charEndIndex * vertexCountPerCharacter); // Get the index of the cornor of this word.
         // Vertex offsets derived from the line count, used to estimate one character's width.
-        int indexOfLowerRIghtQuad = (lineCount * vertexCountPerCharacter) - vertexCountPerCharacter; // Get lower tight corner vertex x value
+        int indexOfLowerRightQuad = (lineCount * vertexCountPerCharacter) - vertexCountPerCharacter; // Get lower tight corner vertex x value
         int indexOfUpperLeftQuad = (vertexCountPerCharacter + (lineCount * vertexCountPerCharacter) - vertexCountPerCharacter); // Get upper left corner vertex x value
         float sizeOfChar = 0f;
-        UIVertex lowerRight = textGenerator.verts[indexOfLowerRIghtQuad];
+        UIVertex lowerRight = textGenerator.verts[indexOfLowerRightQuad];
         UIVertex upperRight = textGenerator.verts[indexOfUpperLeftQuad];
 
         sizeOfChar = Mathf.Abs(lowerRight.position.x - upperRight.position.x);
