@@ -30,14 +30,14 @@ public class UIMethodsGameOver : MonoListener {
     }
     void Awake()
     {
-        GameController.OnGameStateChanged += onBeforeGameStateChanged;
+        GameController.OnGameStateChanged += onGameStateChanged;
     }
     private void OnDestroy()
     {
-        GameController.OnGameStateChanged -= onBeforeGameStateChanged;
+        GameController.OnGameStateChanged -= onGameStateChanged;
     }
 
-    private void onBeforeGameStateChanged(GameController.State e)
+    private void onGameStateChanged(GameController.State e)
     {
  
 
