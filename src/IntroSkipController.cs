@@ -24,7 +24,7 @@ public class IntroSkipController : MonoBehaviour
 
     public Text TapToSkip;
 
-    private float l;
+    private float holdTime;
 
     /// <summary>
     /// Static, so the state survives across instances and scenes; it is set back to true on every
@@ -128,9 +128,9 @@ public class IntroSkipController : MonoBehaviour
                 relais = GameObject.FindObjectOfType<AnimationEventRelais>();
             }
 
-            // Once l reaches IntroSkipTime, Skip is called on every frame that the input stays
-            // held.
-            if (l >= IntroSkipTime)
+            // Once holdTime reaches IntroSkipTime, Skip is called on every frame that the input
+            // stays held.
+            if (holdTime >= IntroSkipTime)
             {
                 TapToSkip.text = string.Empty;
                 relais.Skip();
@@ -139,15 +139,15 @@ public class IntroSkipController : MonoBehaviour
             else
             {
                 TapToSkip.text = Lang.Instance.GetText("01_SKIPPING");
-                l += Time.deltaTime;
+                holdTime += Time.deltaTime;
                 // fillAmount is the share of IntroSkipTime held so far, so the bar is full when the
                 // skip happens.
-                Middleline.fillAmount = l / IntroSkipTime;
+                Middleline.fillAmount = holdTime / IntroSkipTime;
             }
         }
         else
         {
-            l = 0;
+            holdTime = 0;
             TapToSkip.text = Lang.Instance.GetText("01_TAP_TO_SKIP");
             Middleline.fillAmount = 0.0f;
         }
