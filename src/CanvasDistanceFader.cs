@@ -31,16 +31,16 @@ public class CanvasDistanceFader : MonoBehaviour
         // Squared distances avoid a square root. With 2 and 0.5, alpha runs from 0 at a squared
         // distance of 6.25 to 1 at 4. Because the spacing is squared, the ramp is not linear in
         // distance.
-        var nA = UnityEngine.Mathf.InverseLerp(Mathf.Pow(FadeDistance+FadeTransitionDistance,2f), Mathf.Pow(FadeDistance,2f), currDist);
+        var alpha = UnityEngine.Mathf.InverseLerp(Mathf.Pow(FadeDistance+FadeTransitionDistance,2f), Mathf.Pow(FadeDistance,2f), currDist);
 
         foreach (var img in imgs)
         {
-            setAlpha(img, nA);
+            setAlpha(img, alpha);
         }
 
         foreach (var txt in txts)
         {
-            setAlpha(txt, nA);
+            setAlpha(txt, alpha);
         }
     }
 
