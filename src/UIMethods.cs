@@ -985,9 +985,7 @@ public class UIMethods : MonoBehaviour
     
     float dbToLinear(float l)
     {
-        float db = Mathf.Pow(10, l / 20);
-
-        return db;
+        return Mathf.Pow(10, l / 20);
     }
 
     public void SetMusicVolume()
