@@ -142,8 +142,8 @@ public class UIMethods : MonoBehaviour
             Destroy(AOVoice.gameObject);
         }
 
-        int sfxIndex = UnityEngine.Random.Range(0, RandomVoice.Length);
-        AOVoice = Helpers.AudioObject.Create(SFXManager.VocalGroup, RandomVoice[sfxIndex]);
+        int voiceIndex = UnityEngine.Random.Range(0, RandomVoice.Length);
+        AOVoice = Helpers.AudioObject.Create(SFXManager.VocalGroup, RandomVoice[voiceIndex]);
         AOVoice.Play(1.0f);
     }
 
@@ -983,9 +983,9 @@ public class UIMethods : MonoBehaviour
         return db;
     }
     
-    float dbToLinear(float l)
+    float dbToLinear(float db)
     {
-        return Mathf.Pow(10, l / 20);
+        return Mathf.Pow(10, db / 20);
     }
 
     public void SetMusicVolume()
