@@ -266,7 +266,7 @@ public class LogController : MonoBehaviour
 
         populateConversations();
         populateItems();
-        poppulateSecrets();
+        populateSecrets();
         populateHints();
     }
 
@@ -288,7 +288,7 @@ public class LogController : MonoBehaviour
 
         foreach (ConversationData cd in log.Conversations)
         {
-            GameObject item = (GameObject)Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
+            GameObject item = Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
             // Messages are stored as keys and translated when shown, so they follow language
             // changes.
             item.GetComponent<Text>().text = Lang.Instance.GetText(cd.Message);
@@ -324,7 +324,7 @@ public class LogController : MonoBehaviour
         }
     }
 
-    void poppulateSecrets()
+    void populateSecrets()
     {
         LogData log = getCurrentLogData();
         if (log == null)
@@ -341,7 +341,7 @@ public class LogController : MonoBehaviour
         }
     }
 
-    public void PoppulateSecret(int levelIndex, Transform holder)
+    public void PopulateSecret(int levelIndex, Transform holder)
     {
         LogData log = getLogData(levelIndex);
         if (log == null)
@@ -373,7 +373,7 @@ public class LogController : MonoBehaviour
 
     public void AddSingleConversation(StoryView am)
     {
-        GameObject item = (GameObject)Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
+        GameObject item = Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
         item.GetComponent<Text>().text = Lang.Instance.GetText(am.name.ToUpperInvariant());
 
         item.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().sprite = StoryController.GetCharacterImage(am.StoryImageType);
@@ -385,7 +385,7 @@ public class LogController : MonoBehaviour
 
     public void AddSingleHint(HintData tp)
     {
-        GameObject item = (GameObject)Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
+        GameObject item = Instantiate(ConversationPrefab, ConversationPrefab.transform.position, ConversationPrefab.transform.rotation);
         item.GetComponent<Text>().text = Lang.Instance.GetText(tp.Message);
 
         item.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().sprite = null;
@@ -396,7 +396,7 @@ public class LogController : MonoBehaviour
 
     public void AddSingleItem(AbilityModel am)
     {
-        GameObject item = (GameObject)Instantiate(ItemPrefab, ItemPrefab.transform.position, ItemPrefab.transform.rotation);
+        GameObject item = Instantiate(ItemPrefab, ItemPrefab.transform.position, ItemPrefab.transform.rotation);
         item.transform.SetParent(ItemsHolder.transform);
         // Item prefab needs an Image at child 0 and a Text at child 1, plus a Button on the root.
         Image itemImage = item.transform.GetChild(0).GetComponent<Image>();
@@ -412,11 +412,11 @@ public class LogController : MonoBehaviour
     {
         Transform h = holder == null ? SecretsHolder.transform : holder;
 
-        GameObject item = (GameObject)Instantiate(SecretTextPrefab, SecretTextPrefab.transform.position, SecretTextPrefab.transform.rotation);
+        GameObject item = Instantiate(SecretTextPrefab, SecretTextPrefab.transform.position, SecretTextPrefab.transform.rotation);
         item.GetComponent<Text>().text = Lang.Instance.GetText(stm.SecretText);
 
         //make colored
-        string secifc = Lang.Instance.GetText(stm.SecretText);
+        string coloredText = Lang.Instance.GetText(stm.SecretText);
         string title = Lang.Instance.GetText(stm.SecretTitle);
         // The level again comes from its first secret, and its build index selects the
         // solved-state record.
@@ -431,15 +431,15 @@ public class LogController : MonoBehaviour
             if (!LevelStatisticsManager.Instance.IsSecretSolved(i, levelIndex))
             {
                 // Replace hits every occurrence, including words inside longer words of the text.
-                secifc = secifc.Replace(currentWord, "<color=cyan>_____________</color>");
+                coloredText = coloredText.Replace(currentWord, "<color=cyan>_____________</color>");
             }
             else
             {
-                secifc = secifc.Replace(currentWord, "<color=cyan>" + currentWord + "</color>");
+                coloredText = coloredText.Replace(currentWord, "<color=cyan>" + currentWord + "</color>");
             }
         }
 
-        item.GetComponent<Text>().text = secifc;
+        item.GetComponent<Text>().text = coloredText;
         item.transform.GetChild(0).gameObject.GetComponent<Text>().text = title;
         item.transform.SetParent(h.transform);
         item.transform.localScale = Vector3.one;

@@ -492,12 +492,10 @@ public class StoryController : MonoBehaviour
     /// hash. string.GetHashCode can differ between runtimes, so the value is not stable across
     /// runs.
     /// </summary>
-    private int getConstalationHash(StoryView.CharacterImageEnum a, StoryView.CharacterImageEnum b)
+    private int getConstellationHash(StoryView.CharacterImageEnum a, StoryView.CharacterImageEnum b)
     {
-        int hash = 0;
         string first = a.ToString() + "first";
         string second = b.ToString() + "second";
-        hash = (first.GetHashCode() + second.ToString().GetHashCode()).GetHashCode();
-        return hash;
+        return first.GetHashCode() + second.GetHashCode();
     }
 }

@@ -142,8 +142,8 @@ public class UIMethods : MonoBehaviour
             Destroy(AOVoice.gameObject);
         }
 
-        int sfxIndex = UnityEngine.Random.Range(0, RandomVoice.Length);
-        AOVoice = Helpers.AudioObject.Create(SFXManager.VocalGroup, RandomVoice[sfxIndex]);
+        int voiceIndex = UnityEngine.Random.Range(0, RandomVoice.Length);
+        AOVoice = Helpers.AudioObject.Create(SFXManager.VocalGroup, RandomVoice[voiceIndex]);
         AOVoice.Play(1.0f);
     }
 
@@ -541,10 +541,10 @@ public class UIMethods : MonoBehaviour
         if (currentLevelSelected != null && container.GetChild(currentLevelSelected.UnityScene.BuildIndex - 1) != null)
         {
             // Define old text color
-            MaskableGraphic[] immis = container.GetChild(currentLevelSelected.UnityScene.BuildIndex - 1)
+            MaskableGraphic[] previousGraphics = container.GetChild(currentLevelSelected.UnityScene.BuildIndex - 1)
                 .GetComponentsInChildren<MaskableGraphic>();
 
-            foreach (MaskableGraphic graph in immis)
+            foreach (MaskableGraphic graph in previousGraphics)
             {
                 graph.color = LevelUnSelected;
             }
@@ -553,9 +553,9 @@ public class UIMethods : MonoBehaviour
         currentLevelSelected = lm;
         int actualIndex = currentLevelSelected.UnityScene.BuildIndex - 1;
         // Define new text color
-        MaskableGraphic[] especialImmi = container.GetChild(actualIndex).GetComponentsInChildren<MaskableGraphic>();
+        MaskableGraphic[] selectedGraphics = container.GetChild(actualIndex).GetComponentsInChildren<MaskableGraphic>();
 
-        foreach (MaskableGraphic graph in especialImmi)
+        foreach (MaskableGraphic graph in selectedGraphics)
         {
             graph.color = LevelSelected;
         }
@@ -928,19 +928,19 @@ public class UIMethods : MonoBehaviour
 
     private void setInputModeFromPlayerPrefs()
     {
-        int inputmode = BFPlayerPrefs.GetInt("inputmode", 0);
+        int inputmode = BFPlayerPrefs.GetInt("inputmode", (int)UICanvas.InputModeEnum.DEFAULT);
 
         switch (inputmode)
         {
             // Unknown stored values fall back to default input.
-            case 0:
+            case (int)UICanvas.InputModeEnum.DEFAULT:
             default:
                 SetDefaultInput();
                 break;
-            case 1:
+            case (int)UICanvas.InputModeEnum.RIGHT_HAND:
                 SetRightHandInput();
                 break;
-            case 2:
+            case (int)UICanvas.InputModeEnum.LEFT_HAND:
                 SetLeftHandInput();
                 break;
         }
@@ -983,11 +983,9 @@ public class UIMethods : MonoBehaviour
         return db;
     }
     
-    float dbToLinear(float l)
+    float dbToLinear(float db)
     {
-        float db = Mathf.Pow(10, l / 20);
-
-        return db;
+        return Mathf.Pow(10, db / 20);
     }
 
     public void SetMusicVolume()
@@ -1063,7 +1061,7 @@ public class UIMethods : MonoBehaviour
             return;
         }
 
-        int inputmode = 0;
+        int inputmode = (int)UICanvas.InputModeEnum.DEFAULT;
 
         var colors = LeftHandMode.colors;
         colors.normalColor = Color.gray;
@@ -1088,7 +1086,7 @@ public class UIMethods : MonoBehaviour
             return;
         }
 
-        int inputmode = 1;
+        int inputmode = (int)UICanvas.InputModeEnum.RIGHT_HAND;
 
         var colors = LeftHandMode.colors;
         colors.normalColor = Color.gray;
@@ -1113,7 +1111,7 @@ public class UIMethods : MonoBehaviour
             return;
         }
 
-        int inputmode = 2;
+        int inputmode = (int)UICanvas.InputModeEnum.LEFT_HAND;
 
         var colors = LeftHandMode.colors;
         colors.normalColor = Color.gray;
