@@ -86,7 +86,7 @@ public class RandomUIWaveForm : MonoBehaviour
         {
             de = Mathf.InverseLerp(0, Samples + 1, i);
 
-            float x = Mathf.Sin(57.29578f * de + startOffset) * 0.5f + 0.5f;
+            float x = Mathf.Sin(Mathf.Rad2Deg * de + startOffset) * 0.5f + 0.5f;
             wave[i] = new Vector2(de, x);
         }
         return wave;
