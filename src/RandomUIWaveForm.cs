@@ -78,16 +78,16 @@ public class RandomUIWaveForm : MonoBehaviour
         wave[0] = new Vector2(0, 0.5f);
         wave[wave.Length - 1] = new Vector2(1, 0.5f);
 
-        float de = 0;
+        float x = 0;
         // A random phase per wave makes each new wave different. x runs evenly between the end
         // points at 0 and 1 across the inner points.
         float startOffset = Random.Range(0f, 865f);
         for (int i = 1; i < Samples + 1; i++)
         {
-            de = Mathf.InverseLerp(0, Samples + 1, i);
+            x = Mathf.InverseLerp(0, Samples + 1, i);
 
-            float x = Mathf.Sin(Mathf.Rad2Deg * de + startOffset) * 0.5f + 0.5f;
-            wave[i] = new Vector2(de, x);
+            float y = Mathf.Sin(Mathf.Rad2Deg * x + startOffset) * 0.5f + 0.5f;
+            wave[i] = new Vector2(x, y);
         }
         return wave;
     }
