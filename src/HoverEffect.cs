@@ -30,9 +30,9 @@ public class HoverEffect : MonoBehaviour
 	/// </summary>
 	Vector3 normalizedPos()
 	{
-		var i = transform.localPosition;
-		i.y = originalPos.y;
-		return i;
+		var pos = transform.localPosition;
+		pos.y = originalPos.y;
+		return pos;
 	}
 
 
