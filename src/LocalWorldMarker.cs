@@ -60,11 +60,11 @@ public class LocalWorldMarker : WorldMarker
         }
     }
 
-    void setAllCurrentRingsTo(Vector3 pos, float _le)
+    void setAllCurrentRingsTo(Vector3 pos, float eased)
     {
         // The eased value e selects how many rings are active. For example, with 4 rings and e =
         // 0.3, ceil(1.2) = 2.
-        float lep = (Mathf.Lerp(0, rings.Length, _le));
+        float lep = (Mathf.Lerp(0, rings.Length, eased));
         int ringCount = Mathf.CeilToInt(lep);
         // Only the first rings.Length - ringCount rings are moved, so the set moved shrinks as e
         // grows.
@@ -74,9 +74,9 @@ public class LocalWorldMarker : WorldMarker
         }
     }
 
-    void rotateAllRings(float _le)
+    void rotateAllRings(float eased)
     {
-        float lep = (Mathf.Lerp(0, rings.Length, _le));
+        float lep = (Mathf.Lerp(0, rings.Length, eased));
         int ringCount = Mathf.CeilToInt(lep);
         for (int i = 0; i < (ringCount); i++)
         {
