@@ -24,7 +24,7 @@ namespace ArabicSupport
             string[] splits = str.Split(' ');
 
             string newStr = string.Empty;
-            string twoBeFixed = string.Empty;
+            string toBeFixed = string.Empty;
 
             foreach (string s in splits)
             {
@@ -32,18 +32,18 @@ namespace ArabicSupport
                 // so lowercase after ToLower. Arabic letters have no case and fail the check.
                 if (s.Length > 0 && char.IsLower(s.ToLower()[s.Length / 2])) // A to Z and a to z
                 {
-                    newStr += Fix(twoBeFixed) + s + " ";
-                    twoBeFixed = string.Empty;
+                    newStr += Fix(toBeFixed) + s + " ";
+                    toBeFixed = string.Empty;
                 }
                 else
                 {
-                    twoBeFixed += s + " ";
+                    toBeFixed += s + " ";
                 }
 
             }
-            if (twoBeFixed != string.Empty)
+            if (toBeFixed != string.Empty)
             {
-                newStr += Fix(twoBeFixed);
+                newStr += Fix(toBeFixed);
             }
 
             return newStr;
@@ -60,8 +60,8 @@ namespace ArabicSupport
 
             if (str.Contains(Environment.NewLine))
             {
-                string[] detecter = new string[] { Environment.NewLine };
-                string[] lines = str.Split(detecter, StringSplitOptions.None);
+                string[] separators = new string[] { Environment.NewLine };
+                string[] lines = str.Split(separators, StringSplitOptions.None);
 
                 if (lines.Length == 0)
                     return ArabicFixerTool.FixLine(str);
