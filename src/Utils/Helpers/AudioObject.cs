@@ -337,11 +337,11 @@ namespace Utils.Helpers
 			
 			// The AudioSource must be added before the AudioObject. Awake runs inside AddComponent
 			// on an active object and caches Source, and the next lines depend on that cache.
-			AudioSource AS = go.AddComponent<AudioSource>() as AudioSource;
+			AudioSource AS = go.AddComponent<AudioSource>();
 			AS.outputAudioMixerGroup = AMG;
 			AS.spatialBlend = spatial;
 			
-			AudioObject AO = go.AddComponent<AudioObject>() as AudioObject;
+			AudioObject AO = go.AddComponent<AudioObject>();
 			AO.Source.clip = clip;
 			
 			return go;
@@ -355,7 +355,7 @@ namespace Utils.Helpers
 		// Use this for initialization
 		public void Awake ()
 		{
-			Source = this.gameObject.GetComponent<AudioSource>() as AudioSource;
+			Source = this.gameObject.GetComponent<AudioSource>();
 		}
 		
 		// Update is called once per frame

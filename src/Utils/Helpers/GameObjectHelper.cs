@@ -33,13 +33,13 @@ namespace Utils.Helpers
 		
 		public static GameObject Instantiate (GameObject original)
 		{
-			return GameObject.Instantiate(original) as GameObject;
+			return GameObject.Instantiate(original);
 		}
 		
 		public static GameObject Instantiate(GameObject original, Vector3 position)
 		{
 			// Position is applied after instantiation, so the copy keeps the prefab's rotation.
-			GameObject go = GameObject.Instantiate(original) as GameObject; 
+			GameObject go = GameObject.Instantiate(original); 
 			go.transform.position = position;
 			return go;
 		}
@@ -47,14 +47,14 @@ namespace Utils.Helpers
 		public static GameObject Instantiate(GameObject original, Quaternion rotation)
 		{
 			// Rotation is applied after instantiation, so the copy keeps the prefab's position.
-			GameObject go = GameObject.Instantiate(original) as GameObject; 
+			GameObject go = GameObject.Instantiate(original); 
 			go.transform.rotation = rotation;
 			return go;
 		}
 
 		public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
 		{
-			GameObject go = GameObject.Instantiate(original) as GameObject; 
+			GameObject go = GameObject.Instantiate(original); 
 			go.transform.position = position;
 			go.transform.rotation = rotation;
 			return go;
@@ -67,7 +67,7 @@ namespace Utils.Helpers
 
 		public static GameObject Instantiate(GameObject original, Transform parent, Vector3 offset)
 		{
-			GameObject go = GameObject.Instantiate(original) as GameObject;
+			GameObject go = GameObject.Instantiate(original);
 			// Assigning the parent keeps the world position, so the position is set afterwards.
 			// The offset is in world space and is not rotated by the parent. The parent must not
 			// be null.
