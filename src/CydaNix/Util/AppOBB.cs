@@ -16,11 +16,10 @@ namespace CydaNix.Util
 
 			int resource_state = int.Parse(val);
 
-			ObbObject oObj = new ObbObject
+			return new ObbObject
 			{
 				UsingOBB = (resource_state > 0 ? true : false)
 			};
-			return oObj;
 		}
 
 		public static void WriteVersionFile(ObbObject oo)

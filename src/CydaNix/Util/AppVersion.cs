@@ -16,13 +16,12 @@ namespace CydaNix.Util
 
 			string[] splittedVersion = val.Split(new char[] { ',' });
 
-			VersionObject vObj = new VersionObject
+			return new VersionObject
 			{
 				Version = splittedVersion[0],
 				BuildNumber = int.Parse(splittedVersion[1]),
 				PatchNumber = int.Parse(splittedVersion[2])
 			};
-			return vObj;
 		}
 
 		public static void WriteVersionFile(VersionObject vo)

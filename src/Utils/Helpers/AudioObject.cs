@@ -40,8 +40,7 @@ namespace Utils.Helpers
 			GameObject go = CreateAudioGameObject(AMG, clip, spatial);
 			go.transform.position = position;
 
-			AudioObject AO = go.GetComponent<AudioObject>();
-			return AO;
+			return go.GetComponent<AudioObject>();
 		}
 
 		public static AudioObject Create (AudioMixerGroup AMG, AudioClip clip, Transform parent)
@@ -58,8 +57,7 @@ namespace Utils.Helpers
 			go.transform.parent = parent;
 			go.transform.position = parent.position + offset;
 
-			AudioObject AO = go.GetComponent<AudioObject>();
-			return AO;
+			return go.GetComponent<AudioObject>();
 		}
 
 
