@@ -18,7 +18,7 @@ namespace CydaNix.Util
 
 			return new ObbObject
 			{
-				UsingOBB = (resource_state > 0 ? true : false)
+				UsingOBB = resource_state > 0
 			};
 		}
 
