@@ -205,17 +205,17 @@ namespace Utils.Metrics
             {
                 // Date and time parts are not zero-padded. For example, 9 h 5 min 3 s 7 ms becomes
                 // "9:5:3.7".
-                string values = ToCSVCell(MessageTime.Year.ToString() + "-" + MessageTime.Month.ToString() + "-" + MessageTime.Day.ToString());
-                values += "," + ToCSVCell(MessageTime.Hour.ToString() + ":" + MessageTime.Minute.ToString() + ":" + MessageTime.Second.ToString() + "." + MessageTime.Millisecond.ToString());
-                values += "," + ToCSVCell(Message);
+                string row = ToCSVCell(MessageTime.Year.ToString() + "-" + MessageTime.Month.ToString() + "-" + MessageTime.Day.ToString());
+                row += "," + ToCSVCell(MessageTime.Hour.ToString() + ":" + MessageTime.Minute.ToString() + ":" + MessageTime.Second.ToString() + "." + MessageTime.Millisecond.ToString());
+                row += "," + ToCSVCell(Message);
                 // With no extra values, params gives an empty array, so the row has only three
                 // cells.
                 foreach (string str in Values)
                 {
-                    values += "," + ToCSVCell(str);
+                    row += "," + ToCSVCell(str);
                 }
-                values += "\n";
-                return values;
+                row += "\n";
+                return row;
             }
 
             /// <summary>
