@@ -16,11 +16,10 @@ namespace CydaNix.Util
 
 			int resource_state = int.Parse(val);
 
-			ObbObject oObj = new ObbObject
+			return new ObbObject
 			{
-				UsingOBB = (resource_state > 0 ? true : false)
+				UsingOBB = resource_state > 0
 			};
-			return oObj;
 		}
 
 		public static void WriteVersionFile(ObbObject oo)
