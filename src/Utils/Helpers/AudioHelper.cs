@@ -18,7 +18,7 @@ namespace Utils.Helpers
 		/// <summary>
 		/// Sets the volume to 1 plus a random offset in [subtract, add], clamped to [0, 1].
 		/// </summary>
-		public static void RandimizeVolume(AudioSource source, float subtract = -0.2f, float add = 0.2f)
+		public static void RandomizeVolume(AudioSource source, float subtract = -0.2f, float add = 0.2f)
 		{
 			source.volume = Mathf.Clamp01(1f + Random.Range(subtract, add));
 		}

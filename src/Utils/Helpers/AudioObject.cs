@@ -415,7 +415,7 @@ namespace Utils.Helpers
 		
 		public AudioObject RandomizeVolume (float subtract = -0.2f, float add = 0.2f)
 		{
-			Utils.Helpers.AudioHelper.RandimizeVolume(Source, subtract, add);
+			Utils.Helpers.AudioHelper.RandomizeVolume(Source, subtract, add);
 			return this; // so it can chain together!
 		}
 
