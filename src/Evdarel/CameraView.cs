@@ -105,7 +105,7 @@ namespace Evdarel
             // Widens the sway by one ray step relative to SwayRange; the ray count comes from the
             // current player distance at Awake.
             linearCorrection = Mathf.InverseLerp(0, runtimeModel.SwayRange,
-                runtimeModel.FieldOfView / (getApropriateRayFanCount() - 2));
+                runtimeModel.FieldOfView / (getAppropriateRayFanCount() - 2));
         }
 
         private void OnDisable()
@@ -221,7 +221,7 @@ namespace Evdarel
             OnDetectActor();
         }
 
-        int getApropriateRayFanCount()
+        int getAppropriateRayFanCount()
         {
             var min = runtimeModel.RayFanCount;
             var max = runtimeModel.MaxRayFanCount;
@@ -242,7 +242,7 @@ namespace Evdarel
             Controller.IsInGame = isInGameState();
             // The vision mesh updates every frame, even when paused by state, hack or stopped
             // sway.
-            var hits = Controller.VisionMeshHits(VisualRotation.gameObject, getApropriateRayFanCount());
+            var hits = Controller.VisionMeshHits(VisualRotation.gameObject, getAppropriateRayFanCount());
             Detector.UpdateHitPoints(hits, false);
             if (!isInGameState()) return;
             if (IsHacked) return;
