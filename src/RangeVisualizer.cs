@@ -47,7 +47,7 @@ public class RangeVisualizer : MonoBehaviour
         StartCoroutine(routine);
     }
 
-    public void HideRangeImmedaitely()
+    public void HideRangeImmediately()
     {
         if (!shown)
             return;

@@ -462,7 +462,7 @@ namespace Evdarel
                 }
                 else
                 {
-                    RangeViz.HideRangeImmedaitely();
+                    RangeViz.HideRangeImmediately();
                 }
 
                 Controller.GoTo(node, false);
@@ -535,7 +535,7 @@ namespace Evdarel
             }
             else
             {
-                RangeViz.HideRangeImmedaitely();
+                RangeViz.HideRangeImmediately();
             }
             CurrentPosition.UndoAbilityEffects(this);
             StartCoroutine(PullToHookRoutine(hookNode, hook));
@@ -961,7 +961,7 @@ namespace Evdarel
         {
             if (RangeViz != null)
             {
-                RangeViz.HideRangeImmedaitely();
+                RangeViz.HideRangeImmediately();
             }
 
             unselectAbility();
@@ -1054,7 +1054,7 @@ namespace Evdarel
                     }
                     else
                     {
-                        RangeViz.HideRangeImmedaitely();
+                        RangeViz.HideRangeImmediately();
                     }
                     CurrentPosition.UndoAbilityEffects(this);
                     // With the cheat active, the player moves to the clicked node directly.
