@@ -25,7 +25,7 @@ public class GyroOrbit : MonoBehaviour
         // same across re-enables.
         if (initalDistance <= 0)
         {
-            initalDistance = Vector3.Distance(myVirtualCamera.CameraComposerTarget.position, cam.transform.position);
+            initalDistance = Vector3.Distance(myVirtualCamera.LookAt.position, cam.transform.position);
         }
         // Current tilt becomes the neutral pose on every enable.
         ReCalibrate(Input.gyro.attitude.eulerAngles);
@@ -64,7 +64,7 @@ public class GyroOrbit : MonoBehaviour
     Vector3 newPos;
     void ProcessOrbit(Vector3 attitude)
     {
-        var camTarget = myVirtualCamera.CameraComposerTarget.position;
+        var camTarget = myVirtualCamera.LookAt.position;
         var lookAtTarget = camTarget + myVirtualCamera.ComposerSettings.TrackedObjectOffset; 
         // Euler deltas are wrapped into (-180,180]; rounding to whole degrees then removes jitter
         // below one degree.

@@ -215,7 +215,7 @@ public class EffectTests
 		{
 			pivot = Add<iPadVR>("VRPivot");
 			orbit = Add<GyroOrbit>("VCam_Orbit");
-			Add<CinemachineVirtualCamera>("CM VCam_Orbit", orbit.transform).CameraComposerTarget = new GameObject("Target").transform;
+			Add<CinemachineVirtualCamera>("CM VCam_Orbit", orbit.transform).LookAt = new GameObject("Target").transform;
 			layer = new GameObject("Layer", typeof(RectTransform)).GetComponent<RectTransform>();
 			layer.gameObject.AddComponent<GyroParallax>();
 		});

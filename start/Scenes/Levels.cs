@@ -65,8 +65,8 @@ public class Level
 		cam.Add<VirtualCamera>();
 		Build.Go("CM " + name, cam.transform).Add<CinemachineVirtualCamera>(c =>
 		{
-			if (follow) { c.TransposerTarget = target; c.TransposerTrackingOffset = offset; }
-			c.CameraComposerTarget = target;
+			if (follow) { c.Follow = target; c.TransposerTrackingOffset = offset; }
+			c.LookAt = target;
 		});
 		cam.SetActive(false);
 		return cam;

@@ -21,14 +21,14 @@ namespace Cinemachine
 		/// <summary>The body (transposer) places the camera at its target plus this offset.</summary>
 		Vector3 TransposerTrackingOffset { get; set; }
 		/// <summary>The object the camera looks at.</summary>
-		Transform CameraComposerTarget { get; }
+		Transform LookAt { get; }
 		CinemachineComposerSettings ComposerSettings { get; }
 	}
 
 	/// <summary>
 	/// A virtual camera: it does not render, it describes where the real camera should be. Its
-	/// state: position = TransposerTarget (or, without one, its own transform) + TransposerTrackingOffset;
-	/// rotation looks at CameraComposerTarget + ComposerSettings.TrackedObjectOffset (or, without a
+	/// state: position = Follow (or, without one, its own transform) + TransposerTrackingOffset;
+	/// rotation looks at LookAt + ComposerSettings.TrackedObjectOffset (or, without a
 	/// target, its own rotation); field of view = m_Lens.FieldOfView.
 	/// </summary>
 	public class CinemachineVirtualCamera : MonoBehaviour, ICinemachineCamera
@@ -39,9 +39,9 @@ namespace Cinemachine
 		public int Priority = 10;
 		public LensSettings m_Lens = new LensSettings { FieldOfView = 40f };
 		/// <summary>The object the body follows (set as in the inspector).</summary>
-		public Transform TransposerTarget;
+		public Transform Follow;
 		public Vector3 TransposerTrackingOffset { get; set; }
-		public Transform CameraComposerTarget { get; set; }
+		public Transform LookAt { get; set; }
 		public CinemachineComposerSettings ComposerSettings { get; } = new CinemachineComposerSettings();
 
 		void OnEnable()
@@ -57,15 +57,15 @@ namespace Cinemachine
 
 		internal Vector3 StatePosition
 		{
-			get { return (TransposerTarget != null ? TransposerTarget.position : transform.position) + TransposerTrackingOffset; }
+			get { return (Follow != null ? Follow.position : transform.position) + TransposerTrackingOffset; }
 		}
 
 		internal Quaternion StateRotation
 		{
 			get
 			{
-				if (CameraComposerTarget == null) return transform.rotation;
-				Vector3 dir = CameraComposerTarget.position + ComposerSettings.TrackedObjectOffset - StatePosition;
+				if (LookAt == null) return transform.rotation;
+				Vector3 dir = LookAt.position + ComposerSettings.TrackedObjectOffset - StatePosition;
 				return dir.sqrMagnitude < 1e-8f ? transform.rotation : Quaternion.LookRotation(dir);
 			}
 		}
