@@ -125,7 +125,7 @@ namespace Evdarel
 			base.Awake();
 			Load();
 
-			var isCanvasScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Contains("Canvas") ? true : false;
+			var isCanvasScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Contains("Canvas");
 
 			//Load Canvasscene
 			if (!canvasLoaded && !isCanvasScene)
